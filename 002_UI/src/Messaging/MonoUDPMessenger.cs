@@ -1,0 +1,93 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+
+namespace Messaging
+{
+    public class MonoUDPMessenger : IUDPMessenger
+    {
+        private IPEndPoint ReceiveEndPoint;
+        private UdpClient ReceiverUdpClient;
+        private UdpClient SenderUdpClient;
+
+        private int receivePort;
+        private IUDPMessengerDelegate messengerDelegate;
+
+        public void Initialize(int receivePort, IUDPMessengerDelegate messengerDelegate)
+        {
+            this.receivePort = receivePort;
+            this.messengerDelegate = messengerDelegate;
+
+            ReceiverUdpClient = new UdpClient(receivePort);
+            SenderUdpClient = new UdpClient();
+
+            ReceiveEndPoint = new IPEndPoint(IPAddress.Broadcast, receivePort);
+
+            ReceiverUdpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            ReceiverUdpClient.EnableBroadcast = true;
+
+            SenderUdpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            SenderUdpClient.EnableBroadcast = true;
+            
+            StartWatchingForUDPBroadcasts();
+        }
+
+
+        public void Close()
+        {
+            if (SenderUdpClient != null)
+            {
+                SenderUdpClient.Close();
+            }
+            if (ReceiverUdpClient != null)
+            {
+                ReceiverUdpClient.Close();
+            }
+        }
+
+
+        public void SendData(byte[] data)
+        {
+            IPEndPoint endpoint = new IPEndPoint(IPAddress.Broadcast, receivePort);
+            SenderUdpClient.BeginSend(data, data.Length, endpoint, new AsyncCallback(SendDataCallback), null);
+        }
+
+        #region Private methods
+
+        private void StartWatchingForUDPBroadcasts()
+        {
+            if (ReceiverUdpClient != null)
+            {
+                ReceiverUdpClient.BeginReceive(new AsyncCallback(ReceiveDataCallback), null);
+            }
+        }
+
+        private void ReceiveDataCallback(IAsyncResult ar)
+        {
+            if (ReceiverUdpClient != null)
+            {
+                Byte[] data = ReceiverUdpClient.EndReceive(ar, ref ReceiveEndPoint);
+
+                if (messengerDelegate != null)
+                {
+                    messengerDelegate.DidReceiveData(data);
+                }
+
+                if (ReceiverUdpClient != null)
+                {
+                    ReceiverUdpClient.BeginReceive(new AsyncCallback(ReceiveDataCallback), null);
+                }
+            }
+        }
+
+        private void SendDataCallback(IAsyncResult ar)
+        {
+            if (SenderUdpClient != null)
+            {
+                SenderUdpClient.EndSend(ar);
+            }
+        }
+
+        #endregion
+    }
+}
