@@ -206,6 +206,7 @@ namespace InterprocessUtils
                     this.ClientProcess.StartInfo.WindowStyle = ProcessWindowStyle.Maximized;
                     break;
                 case WindowsVisibility.minimized:
+                case WindowsVisibility.MinimizeChildWindow:
                     this.ClientProcess.StartInfo.WindowStyle = ProcessWindowStyle.Minimized;
                     break;
             }
@@ -217,7 +218,8 @@ namespace InterprocessUtils
             hidden,
             maximized,
             minimized,
-            normal
+            normal,
+            MinimizeChildWindow
         }
         #endregion
 

@@ -94,7 +94,7 @@ namespace InterprocessUtils
                 properties["secure"] = true;
 
                 TcpChannel t = new TcpChannel(properties, clientProv, p);
-                ChannelServices.RegisterChannel(t, true);
+                ChannelServices.RegisterChannel(t, false);
 
                 this.LocalPort = new Uri(((ChannelDataStore)t.ChannelData).ChannelUris[0]).Port;
             }
