@@ -86,7 +86,7 @@ namespace WebBrowserProcess
             GuestHandle = Win32APIs.GetActiveWindow();
             HostHandle = new IntPtr( 0 );
 
-            ipcHandle = new ClientInterprocessHandle( "WebView" );
+            ipcHandle = new ClientInterprocessHandle( "WebView", true );
             if ( ipcHandle.IsStandaloneExecution == false )
             {
                 HostHandle = ipcHandle.HostWindowHandle;
@@ -179,7 +179,7 @@ namespace WebBrowserProcess
             Thread.Sleep( 1000 );
             wc.Show();
 
-            string prettifyTestPath = "http://172.20.141.15:8000/";
+            string prettifyTestPath = System.Configuration.ConfigurationManager.AppSettings[ "TestServerUrl" ];
 
             Thread.Sleep( 1000 );
 

@@ -219,7 +219,7 @@ namespace CameraProcess
                 // in the exact location
 
                 InterprocessUtils.Win32APIs.RECT gameWindowRect = new InterprocessUtils.Win32APIs.RECT();
-                InterprocessUtils.Win32APIs.GetClientRect(ProcessManager.HostHandle, ref gameWindowRect);
+                InterprocessUtils.Win32APIs.GetClientRect(ProcessManager.HostHandle, out gameWindowRect);
 
                 float windowWidth = (gameWindowRect.Right - gameWindowRect.Left);
                 float windowHeight = (gameWindowRect.Bottom - gameWindowRect.Top);
@@ -308,7 +308,7 @@ namespace CameraProcess
 
             // The capture leaves the stream position at its end, so it is rewound before copying.
             stream.Seek(0);
-            await stream.CopyAndCloseAsync(fileOutputStream.AsOutputStream());
+            await Windows.Storage.Streams.RandomAccessStream.CopyAndCloseAsync(stream, fileOutputStream.AsOutputStream());
             fileOutputStream.Close();
 
             CallbackReceiver.OnImageRecorded(path);
@@ -401,6 +401,27 @@ namespace CameraProcess
             }));
         }
 
+        /// <summary>
+        /// Stops and drops the preview and the capture, so nothing of a session is left. Either
+        /// may be missing, as after a failed start.
+        /// </summary>
+        private void ReleaseCaptureAndPreview()
+        {
+            if (CapturePreview != null)
+            {
+                CapturePreview.StopAsync();
+                PreviewImage.Source = null;
+                CapturePreview = null;
+            }
+
+            if (Capture != null)
+            {
+                Capture.Failed -= CaptureFailed;
+                Capture.Dispose();
+                Capture = null;
+            }
+        }
+
         private void WatchForDevices()
         {
             Watcher = DeviceInformation.CreateWatcher(DeviceClass.VideoCapture);
@@ -433,7 +454,7 @@ namespace CameraProcess
                         restartNeeded = true;
 
                     // Keeps the index on the same device after entries before it shift down.
-                    if (i <= VideoDeviceIndex)
+                    if (i < VideoDeviceIndex)
                         --VideoDeviceIndex;
                 }
 

@@ -4,12 +4,8 @@ using System.Net.Sockets;
 using System.Runtime.Remoting;
 using System.Windows;
 using Windows.Foundation;
-using Windows.Graphics.Display;
-using Windows.Graphics.Imaging;
 using Windows.Media.Capture;
-using Windows.Media.Capture.Frames;
 using Windows.Media.MediaProperties;
-using Windows.UI.Xaml.Media.Imaging;
 using Windows.Storage.Streams;
 using InterprocessUtils;
 
@@ -39,16 +35,16 @@ namespace CameraProcess
         {
             try
             {
-                Logger.Log("IPC CALL -> " + methodName, Logger.LogLevel.INFO);
+                Logger.Log("IPC CALL -> " + methodName, Logger.LogLevel.Debug);
                 // The END entry is written only when the action returns normally; a CALL entry
                 // with no matching END in the log marks a call that threw.
                 action.Invoke();
-                Logger.Log("IPC END <- " + methodName, Logger.LogLevel.INFO);
+                Logger.Log("IPC END <- " + methodName, Logger.LogLevel.Debug);
             }
             catch (Exception ex)
             {
                 Logger.Log("Failed to IPC invoke with: " + ex.Message);
-                Logger.Log(ex.StackTrace, Logger.LogLevel.ERROR);
+                Logger.Log(ex.StackTrace, Logger.LogLevel.Error);
                 // The exception is logged and then rethrown, so the remote caller still sees the
                 // failure and this process keeps its own record of it.
                 throw ex;
@@ -64,16 +60,16 @@ namespace CameraProcess
         {
             try
             {
-                Logger.Log("IPC CALL -> " + methodName, Logger.LogLevel.INFO);
+                Logger.Log("IPC CALL -> " + methodName, Logger.LogLevel.Debug);
                 var result = func.Invoke();
-                Logger.Log("IPC END <- " + methodName, Logger.LogLevel.INFO);
+                Logger.Log("IPC END <- " + methodName, Logger.LogLevel.Debug);
 
                 return result;
             }
             catch (Exception ex)
             {
                 Logger.Log("Failed to IPC invoke with: " + ex.Message);
-                Logger.Log(ex.StackTrace, Logger.LogLevel.ERROR);
+                Logger.Log(ex.StackTrace, Logger.LogLevel.Error);
                 throw ex;
             }
         }

@@ -45,7 +45,7 @@ namespace CameraProcess
             // Stays zero when standalone.
             HostHandle = new IntPtr(0);
 
-            ipcHandle = new ClientInterprocessHandle("Camera", false);
+            ipcHandle = new ClientInterprocessHandle("Camera", true);
 
             if (!ipcHandle.IsStandaloneExecution)
             {

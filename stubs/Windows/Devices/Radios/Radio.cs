@@ -1,0 +1,23 @@
+// Stand-in for Windows.Devices.Radios (WinRT): this machine has one Bluetooth radio, switched on.
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Windows.Devices.Radios
+{
+    public enum RadioKind { Other, WiFi, MobileBroadband, Bluetooth, FM }
+
+    public enum RadioState { Unknown, On, Off, Disabled }
+
+    public partial class Radio
+    {
+        public RadioKind Kind { get; private set; }
+        public string Name { get; private set; }
+        public RadioState State { get; private set; }
+
+        public static Task<IReadOnlyList<Radio>> GetRadiosAsync()
+        {
+            IReadOnlyList<Radio> radios = new List<Radio> { new Radio { Kind = RadioKind.Bluetooth, Name = "Bluetooth", State = SimulatedHub.Hubs.RadioOn ? RadioState.On : RadioState.Off } };
+            return Task.FromResult(radios);
+        }
+    }
+}
