@@ -12,4 +12,6 @@ public enum ColliderType
     LoopInsideStatic,
     LoopRightStatic,
     None,
+    // The connector under a block that a dragged block's top snaps beneath.
+    SprocketTopStatic,
 }

@@ -9,7 +9,7 @@ public interface IVideoPlayer
     /// <summary>
     /// The false return means playback did not start; onCompletion and OnError are reported later.
     /// </summary>
-    bool PlayVideoAtPath(string path, Content.WebViewInsets insideInsets, Action onCompletion, Action OnError);
+    bool PlayVideoAtPath(string path, WebViewInsets insideInsets, Action onCompletion, Action OnError);
     void CleanupAfterPlayback();
     bool IsCurrentlyPlaying();
 }

@@ -36,6 +36,6 @@ public class LinkLessonPlans : MonoBehaviour
             return;
         }
 
-        CaptureTool.UI.CaptureToolPane.Instance.CurrentCaptureManager.OpenURLInBrowser(ConfigurationManager.Instance.Configuration.AppSpecifics.LessonPlansURL);
+        UI.CaptureToolPane.Instance.CurrentCaptureManager.OpenURLInBrowser(ConfigurationManager.Instance.Configuration.AppSpecifics.LessonPlansURL);
     }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-using UI = CaptureTool.UI;
+
 
 
 /// <summary>

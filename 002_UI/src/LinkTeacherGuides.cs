@@ -35,6 +35,6 @@ public class LinkTeacherGuides : MonoBehaviour
             return;
         }
 
-        CaptureTool.UI.CaptureToolPane.Instance.CurrentCaptureManager.OpenURLInBrowser(ConfigurationManager.Instance.Configuration.AppSpecifics.TeacherResourcesGuideURL);
+        UI.CaptureToolPane.Instance.CurrentCaptureManager.OpenURLInBrowser(ConfigurationManager.Instance.Configuration.AppSpecifics.TeacherResourcesGuideURL);
     }
 }

@@ -1,5 +1,6 @@
 using Managers;
-using Messaging.NotificationCenter;
+using Messaging;
+using static Messaging.NotificationCenter;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -32,7 +32,7 @@ public class RGBLightController
         NotificationCenter.Instance.ProgramDidStopRunning += ProgramDidStopRunning;
         // Only devices that are connected at construction are switched to discrete mode; devices
         // that finish interrogation later are not changed here.
-        List<LEGODevice> devices = AppManager.Instance.LEGODeviceManager.DevicesInState(DeviceState.InterrogationFinished);
+        List<ILEGODevice> devices = AppManager.Instance.LEGODeviceManager.DevicesInState(DeviceState.InterrogationFinished);
         foreach (LEGODevice device in devices)
         {
             LEGORGBLight light = RGBLightForDevice(device);
@@ -45,7 +45,7 @@ public class RGBLightController
 
     private void ProgramDidStopRunning(object sender, EventArgs e)
     {
-        List<LEGODevice> devices = AppManager.Instance.LEGODeviceManager.DevicesInState(DeviceState.InterrogationFinished);
+        List<ILEGODevice> devices = AppManager.Instance.LEGODeviceManager.DevicesInState(DeviceState.InterrogationFinished);
         foreach (LEGODevice device in devices)
         {
             LEGORGBLight light = RGBLightForDevice(device);
@@ -63,7 +63,7 @@ public class RGBLightController
         {
             colorNumber = 10;
         }
-        List<LEGODevice> devices = AppManager.Instance.LEGODeviceManager.DevicesInState(DeviceState.InterrogationFinished);
+        List<ILEGODevice> devices = AppManager.Instance.LEGODeviceManager.DevicesInState(DeviceState.InterrogationFinished);
         foreach (LEGODevice device in devices)
         {
             LEGORGBLight light = RGBLightForDevice(device);

@@ -30,7 +30,7 @@ public class VideoPlayerUnityNative : MonoBehaviour, IVideoPlayer
 		return !extensionWithDot.ToLower().Equals(".avi");
 	}
 
-	public bool PlayVideoAtPath(string path, Content.WebViewInsets insideInsets, Action onCompletion, Action OnError)
+	public bool PlayVideoAtPath(string path, WebViewInsets insideInsets, Action onCompletion, Action OnError)
 	{
 		onCompletionAction = onCompletion;
 		onErrorAction = OnError;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Content;
 
 public class WebViewEditorStubImpl : MonoBehaviour, IWebView
 {

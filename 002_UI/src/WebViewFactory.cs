@@ -1,4 +1,5 @@
 using UnityEngine;
+using Content;
 
 /// <summary>
 /// Lazily created singleton; the getter has no locking.

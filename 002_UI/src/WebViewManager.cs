@@ -9,6 +9,7 @@ using Model;
 using Model.Project;
 using UI;
 using UnityEngine;
+using Content;
 using UnityEngine.UI;
 using Utils;
 using Debug = UnityEngine.Debug;
@@ -164,7 +165,7 @@ public class WebViewManager : MonoBehaviour
         SensorPanelsController.Instance.OnConnectedStateChanged += messageHandler.SetConnectedState;
     }
 
-    public void EvaluatingJavaScript(string javaScript, bool requiresCallback)
+    public void EvaluatingJavaScript(string javaScript, bool requiresCallback = false)
     {
         if (javaScript.StartsWith("window.goto"))
         {

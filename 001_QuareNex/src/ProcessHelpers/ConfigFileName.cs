@@ -10,7 +10,7 @@ namespace ProcessHelpers
             string applicationPath = Path.GetDirectoryName(applicationFilename);
             string configFilename = Path.GetFileNameWithoutExtension(applicationFilename) + ".ini";
 
-            string configFilenameWithPath = applicationPath + "\\" + configFilename;
+            string configFilenameWithPath = Path.Combine(applicationPath, configFilename);
             return configFilenameWithPath;
         }
     }

@@ -40,6 +40,16 @@ namespace Hardware
         };
 
         /// <summary>
+        /// The port labels shown on the hub panel: port One is the left connector, port Two the
+        /// right one.
+        /// </summary>
+        public static class PortLabel
+        {
+            public const HardwarePortHubConnectorSide One = HardwarePortHubConnectorSide.Left;
+            public const HardwarePortHubConnectorSide Two = HardwarePortHubConnectorSide.Right;
+        }
+
+        /// <summary>
         /// Which part of hardware do you want to address? <see cref="HardwarePortHub"/>
         /// </summary>
         public HardwarePortHub Hub { get; set; }

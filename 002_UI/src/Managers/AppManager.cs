@@ -138,7 +138,7 @@ namespace Managers
 
 		public ApplicationModeChangedDelegate OnApplicationModeChanged;
 
-		private ApplicationMode applicationMode = ApplicationMode.OutsideLevels;
+		private ApplicationMode applicationMode = ApplicationMode.Startup;
 
 		public ApplicationMode ApplicationMode
 		{

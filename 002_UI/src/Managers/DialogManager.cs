@@ -138,7 +138,7 @@ namespace Managers
                 BackgroundImage.gameObject.SetActive(true);
                 if (BackgroundImage.GetComponent<Image>()) BackgroundImage.GetComponent<Image>().raycastTarget = isRaycastBackground;
 
-                if (AppManager.Instance.BTKeyboardDetectionManager != null) AppManager.Instance.BTKeyboardDetectionManager.BecomeFirstResponder();
+                if (AppManager.Instance.BTKeyboardDetectionManager != null) AppManager.Instance.BTKeyboardDetectionManager.BecomeFirstResponder(true);
 
                 if (hideAllTabs)
                     TopBar.Instance.QueueActiveGroupSelection(TopBar.TopBarGroups.None);

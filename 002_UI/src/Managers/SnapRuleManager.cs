@@ -1,4 +1,4 @@
-using UI.Snap;
+using static UI.Snap;
 using UnityEngine;
 using Views;
 

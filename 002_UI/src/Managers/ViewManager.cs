@@ -5,6 +5,7 @@ using Views;
 using UnityEngine.EventSystems;
 using Model;
 using BTKeyboardDetection;
+using Extensions;
 
 namespace Managers
 {

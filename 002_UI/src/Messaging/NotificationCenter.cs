@@ -24,9 +24,9 @@ namespace Messaging
 		{
 			public bool IsCapturing { get; set; }
 
-			public CaptureEventArgs(bool isCapturing)
+			public CaptureEventArgs(bool show)
 			{
-				this.IsCapturing = isCapturing;
+				this.IsCapturing = show;
 			}
 		}
 

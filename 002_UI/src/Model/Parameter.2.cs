@@ -53,6 +53,13 @@ namespace Model
         RandomInput,
         SoundSensorInput,
         DisplayInput,
+        // Sound inputs that WaitForController names; no palette block creates them.
+        SoundLeftMiddle,
+        SoundMiddleRight,
+        SoundLeftRight,
+        SoundLeftMiddleRight,
+        SoundCarBrake,
+        SoundMachineSqueal,
      }
 
     public enum ParameterFormat

@@ -386,7 +386,7 @@ namespace Model
 					var playType = instruction.Parameter.Type;
 					switch (playType)
 					{
-						case ParameterType.SoundInput:
+						case ParameterType.NumberInput:
 						case Model.ParameterType.SoundLeftMiddle:
 						case Model.ParameterType.SoundMiddleRight:
 						case Model.ParameterType.SoundLeftRight:

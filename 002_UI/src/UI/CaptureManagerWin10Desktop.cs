@@ -307,7 +307,7 @@ namespace UI
                 {
                     if (IOUtil.File.Exists(imageUrl))
                     {
-                        CaptureToolPane.Instance.OnImageSelectedFromPicker(imageUrl, isNetworkPath: true);
+                        CaptureToolPane.Instance.OnImageSelectedFromPicker(imageUrl, embed: true);
                     }
                 }
                 else

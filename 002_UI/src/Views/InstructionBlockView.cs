@@ -1,3 +1,4 @@
+using Managers;
 using Messaging;
 using Model;
 using System.Collections;
@@ -167,7 +168,7 @@ namespace Views
             InstructionView = instructionView;
             Instruction = instruction;
             Instruction.RegisterInstructionStateListener(this);
-            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode != Hardware.HardwareAddressing.Mode.None)
+            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode != Hardware.HardwareAddressing.Mode.Unsupported)
             {
                 GameObject hardwareAddressingViewGo = GameObject.Instantiate(this.HardwareAddressingViewPrefab, transform.position, transform.rotation);
                 if (hardwareAddressingViewGo)
@@ -293,7 +294,7 @@ namespace Views
             // Shows the port selector only if the instruction supports addressing and it is
             // hidden. If the mode is not None, Initialize has assigned HardwareAddressingView when
             // instantiation succeeded.
-            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode != Hardware.HardwareAddressing.Mode.None
+            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode != Hardware.HardwareAddressing.Mode.Unsupported
                 && !this.HardwareAddressingView.gameObject.activeSelf)
             {
                 this.ActivateInstructionHardwareAddressingView();
@@ -382,7 +383,7 @@ namespace Views
 
         private void ActivateInstructionHardwareAddressingView()
         {
-            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode == Hardware.HardwareAddressing.Mode.None)
+            if (Instruction.InstructionTypeDefinition.SupportedHardwareAddressingMode == Hardware.HardwareAddressing.Mode.Unsupported)
             {
                 Debug.LogWarning("Cannot add hardware addressing view for mode HardwarePortAddressingModeAll");
                 return;
@@ -459,7 +460,7 @@ namespace Views
                 return;
             }
 
-            Instruction previousInstruction = Instruction.PreviousInstruction;
+            Instruction previousInstruction = Instruction.PreviousInstruction as Instruction;
             if (previousInstruction != null && previousInstruction.View)
             {
                 SetParentTransform(previousInstruction.View.RightAttachPoint);

@@ -210,7 +210,7 @@ namespace Views
             // based on whether the instruction may take a parameter.
             var hasParameter = instructionTypeDefinition.MayHaveParameter() ? "WithPar" : "WithoutPar";
 
-            if (instructionTypeDefinition.InstructionCategory == InstructionCategory.ExpressionOutput)
+            if (instructionTypeDefinition.InstructionCategory == InstructionCategory.HardwareOutput)
             {
                 backgroundSprite = ApplicationSpriteManager.Instance.Load("BlockGreen" + hasParameter + "Palette");
             }
@@ -242,7 +242,7 @@ namespace Views
 
             switch (parameterTypeDefinition.ParameterCategory)
             {
-                case ParameterCategory.ExpressionInput:
+                case ParameterCategory.HardwareInput:
                     backgroundSprite = ApplicationSpriteManager.Instance.Load("ParameterOrangePalette");
                     break;
                 case ParameterCategory.SmartDeviceInput:

@@ -324,7 +324,7 @@ namespace Views
                 if(Parameter.ParameterTypeDefinition.ParameterType == ParameterType.TextInput
                     || Parameter.ParameterTypeDefinition.ParameterType == ParameterType.NumberInput)
                 {
-                    if (Parameter.Instruction.InstructionTypeDefinition.ParameterFormatDefinition.SupportedFormat == ParameterFormat.Text)
+                    if (Parameter.Instruction.InstructionTypeDefinition.ParameterFormatDefinition.SupportedFormat == ParameterFormat.String)
                     {
                         // For Say and LED text
                         ShowKeyboard(eventData);

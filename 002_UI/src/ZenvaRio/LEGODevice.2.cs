@@ -100,7 +100,7 @@ namespace ZenvaRio
     public enum DeviceState
     {
         /// <summary>
-        /// The members are numbered 0 to 4 in declaration order, and default(DeviceState) is
+        /// The members are numbered 0 to 5 in declaration order, and default(DeviceState) is
         /// DisconnectedAdvertising. Inserting a member shifts every later value wherever states
         /// travel as integers.
         /// </summary>
@@ -108,7 +108,8 @@ namespace ZenvaRio
         DisconnectedNotAdvertising,
         Connecting,
         Interrogating,
-        InterrogationFinished
+        InterrogationFinished,
+        Error
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using ZenvaRio;
 using ZenvaRio.Internal;
-using LEGOPlatformUtils.Windows.SDK;
 
 
 namespace ZenvaRio
@@ -38,7 +37,7 @@ namespace ZenvaRio
 
         private static void LEGODevice_updateDeviceName(string legoDeviceID, string name)
         {
-			DeviceWrapper.ChangeDeviceName(legoDeviceID, name);
+			LEGOPlatformUtils.Windows.SDK.DeviceWrapper.ChangeDeviceName(legoDeviceID, name);
         }
 
         #region ILEGODevice implementation

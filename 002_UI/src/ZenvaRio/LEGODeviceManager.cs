@@ -9,6 +9,8 @@ using Utils;
 
 namespace ZenvaRio
 {
+    using Hardware = LEGO.Tracking.Interfaces.Hardware;
+
     /// <summary>
     /// Keeps the device registry keyed by DeviceID, forwards commands to the platform wrapper, and
     /// turns native JSON callbacks into delegate notifications.

@@ -141,7 +141,7 @@ namespace ZenvaRio
             }
             else
             {
-                (threadQActionAdder)(SetupCallbacksImpl);
+                threadQActionAdder(SetupCallbacksImpl);
             }
 
             ++setupCallbacksCalled;

@@ -1,5 +1,4 @@
 using QuareNex.Interfaces;
-using Windows.System.Profile;
 
 namespace QuareNex.Generic
 {

@@ -1,5 +1,3 @@
-using Windows.Storage;
-using Windows.UI.Xaml.Shapes;
 using QuareNex.Generic;
 
 namespace QuareNex.Interfaces

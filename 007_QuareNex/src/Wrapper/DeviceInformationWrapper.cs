@@ -27,7 +27,7 @@ namespace QuareNex.Wrapper
         /// Pairing progress arrives through the callbacks: connected, still unconnected after a
         /// timeout, or asking the user to press the button.
         /// </summary>
-        Task PairAsync(IDeviceInformation device, Action connectedHandler, Action notConnectedAfterTimeoutHandler, Action<bool> AskForUserToPressButtonHandler);
+        Task PairAsync(IDeviceInformation nativeDevice, Action connected, Action connecting, Action<bool> pairingProgress);
         Task UnpairAsync(IDeviceInformation device);
     }
 }

@@ -1,6 +1,5 @@
 using QuareNex.Wrapper.Helpers;
 using QuareNex.Interfaces;
-using QuareNex.Discovery;
 using System;
 using ZenvaRio;
 using System.Collections.Generic;

@@ -8,8 +8,9 @@ namespace QuareNex.Wrapper
   using QuareNex.Interfaces.Services;
   using QuareNex.Wrapper.Helpers;
   using RemotableLegoSdk;
+  using Windows.UI;
 
-  public class ServiceWrapper :
+  public partial class ServiceWrapper :
     MarshalByRefObject,
     IServiceWrapperImpl,
     IServiceWrapper,
@@ -61,7 +62,14 @@ namespace QuareNex.Wrapper
     {
       // Each command is marshalled to the UI thread, so the service lookup and the device call run
       // there rather than on the remoting thread that delivered the string arguments.
-      this.invoker.InvokeOnUIThread(() => this.UnityServiceDelegate.UpdateServiceData(deviceID, connectID));
+      this.invoker.InvokeOnUIThread(() =>
+      {
+        IService service = this.deviceManagerWrapper.FindService(deviceID, connectID);
+        if (service != null)
+        {
+          InvokeUnityMethod(this.UnityServiceDelegate == null ? null : new Action<string>(this.UnityServiceDelegate.LEServiceUpdateServiceData), this.wrapperSerialization.SerializeServiceWithData(service));
+        }
+      });
     }
 
     public void UpdateInputFormat(string deviceID, string connectID, string mode, string unit, string deltaInterval, bool notificationEnabled)

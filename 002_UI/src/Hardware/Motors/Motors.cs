@@ -90,7 +90,7 @@ namespace Hardware.Motors {
                     // NotSpecified can't reach this line, since stored options always carry a
                     // direction from the defaults or a past merge. Anything other than Left maps
                     // to Right.
-                    ZenvaRio.LEGOMotor.MotorDirection direction = mergedOptions.Direction == MotorOptions.MotorOptionsDirection.MotorOptionsDirectionLeft ? ZenvaRio.LEGOMotor.MotorDirection.MotorDirectionLeft : ZenvaRio.LEGOMotor.MotorDirection.MotorDirectionRight;
+                    ZenvaRio.LEGOMotor.MotorDirection direction = mergedOptions.Direction == MotorOptions.MotorOptionsDirection.MotorOptionsDirectionLeft ? ZenvaRio.LEGOMotor.MotorDirection.LEMotorDirectionLeft : ZenvaRio.LEGOMotor.MotorDirection.LEMotorDirectionRight;
                     attachedMotor.Run(direction, mergedOptions.RawSpeed);
                 }
 

@@ -1,4 +1,3 @@
-using IO;
 using Managers;
 using Newtonsoft.Json;
 using System;

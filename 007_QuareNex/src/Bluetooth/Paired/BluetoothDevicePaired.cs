@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Windows.Devices.HumanInterfaceDevice;
 
 namespace QuareNex.Bluetooth.Paired
 {
@@ -252,8 +251,8 @@ namespace QuareNex.Bluetooth.Paired
             SdkLogger.I(Tag, "[FindPairedNativeDevice] started");
             string selector = GattConfiguration.GattDeviceServiceWrapper.GetDeviceSelectorFromUuid(GuidHelper.GetFullGuid(QuareNex.Bluetooth.Definitions.DeviceServiceDefinition.HubService16BitUuid));
             IEnumerable<IDeviceInformation> nativeDevices = await GattConfiguration.DeviceInformationWrapper.FindAllAsync(selector, new String[] { "System.Devices.ContainerId" });
-            String bleDeviceId = DeviceId.FromDeviceId(bleNativeDevice.Id);
-            return nativeDevices.FirstOrDefault(d => DeviceId.FromDeviceId(d.Id) == bleDeviceId);
+            String bleDeviceId = Helpers.DeviceId.FromDeviceId(bleNativeDevice.Id);
+            return nativeDevices.FirstOrDefault(d => Helpers.DeviceId.FromDeviceId(d.Id) == bleDeviceId);
         }
 
 

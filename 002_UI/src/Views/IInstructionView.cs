@@ -1,0 +1,9 @@
+namespace Views
+{
+    /// <summary>
+    /// Marks the views that show an instruction.
+    /// </summary>
+    public interface IInstructionView
+    {
+    }
+}

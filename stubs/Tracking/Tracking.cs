@@ -1,0 +1,124 @@
+// Stand-in for the outside usage-analytics library (TrackMan and its wrappers) that the app's
+// LEGORestWrapper builds its tracker from. Analytics is an outside service: this tracker takes
+// every call the app makes and records nothing, so nothing leaves the machine. File wrappers are
+// taken as object: their interface (003's IFileWrapper) is compiled into the app's own assembly.
+using System.Collections.Generic;
+using LEGO.Tracking.Interfaces;
+
+namespace LEGO.Tracking.Interfaces
+{
+    public enum Language { DK, DE, EN, EN_AU, EN_GB, ES, FR, JA, Kr, No, PT, RU, SV, ZH, NL, AR }
+
+    public enum Hardware { GYRO, MOTOR, INPUT }
+
+    /// <summary>The usage events the app reports.</summary>
+    public interface ITracker
+    {
+        ProgrammingEvents Programming { get; }
+        NavigationEvents Navigation { get; }
+        void TrackCustom(string name, Dictionary<string, object> data);
+    }
+
+    /// <summary>Sends events to the analytics service.</summary>
+    public interface IAdobeWrapper
+    {
+    }
+
+    public class NavigationEvents
+    {
+        public void TrackState(string state) { }
+        public void TrackState(string state, Dictionary<string, int> data) { }
+    }
+
+    public class ProgrammingNavigationEvents
+    {
+        public void OpenCanvas() { }
+        public void OpenLanguage() { }
+        public void OpenLobby() { }
+        public void OpenMicrophone() { }
+        public void OpenSettings() { }
+    }
+
+    public class ProgrammingEvents
+    {
+        public ProgrammingNavigationEvents Navigation { get; } = new ProgrammingNavigationEvents();
+        public void BlockAdd(string block) { }
+        public void BlockRemove(string block) { }
+        public void BlockModeChange(string block, string mode) { }
+        public void BlockParameterChange(string block, string value) { }
+        public void ChangeLanguage(Language language) { }
+        public void HelpPressed(string section) { }
+        public void MicrophonePlayRecording() { }
+        public void MicrophoneStartRecording() { }
+        public void MicrophoneStopRecording() { }
+        public void NewProject() { }
+        public void OpenExistingUserProject() { }
+        public void OpenTeacherAssistant() { }
+        public void ProgramExecute(int blockCount) { }
+        public void ProgramStop() { }
+        public void RenameProject() { }
+        public void RobotConnected(string firmwareRevision, Dictionary<int, Hardware> externalHardware) { }
+        public void RobotConnectionDisconnect() { }
+        public void RobotConnectionFailed() { }
+        public void RobotConnectionSearch() { }
+        public void RobotRename() { }
+        public void VideoPlay(string videoId) { }
+    }
+}
+
+namespace LEGO.Tracking.Domain
+{
+    public class ApplicationConfiguration
+    {
+        public ApplicationConfiguration(string appVersion, string appName)
+        {
+            AppVersion = appVersion;
+            AppName = appName;
+        }
+
+        public string AppVersion { get; }
+        public string AppName { get; }
+    }
+}
+
+namespace LEGO.Tracking
+{
+    /// <summary>Runs the tracker's lifecycle (launches, sessions).</summary>
+    public class LifecycleRunner
+    {
+    }
+
+    /// <summary>The tracker; it records nothing.</summary>
+    public class TrackMan : ITracker
+    {
+        public TrackMan(LifecycleRunner runner, IAdobeWrapper adobeWrapper, Domain.ApplicationConfiguration configuration, string version, object fileWrapper, bool logging)
+        {
+            Configuration = configuration;
+            Version = version;
+        }
+
+        public Domain.ApplicationConfiguration Configuration { get; }
+        public string Version { get; }
+        public ProgrammingEvents Programming { get; } = new ProgrammingEvents();
+        public NavigationEvents Navigation { get; } = new NavigationEvents();
+        public void TrackCustom(string name, Dictionary<string, object> data) { }
+    }
+}
+
+namespace LEGO.Tracking.Scripts.LEGOEducation.UnityCompatibility
+{
+    /// <summary>The managed wrapper that would send events over HTTP; here it sends nothing.</summary>
+    public class UnityCSharpAdobeWrapper : IAdobeWrapper
+    {
+        public UnityCSharpAdobeWrapper(LifecycleRunner runner, string onlineCheckURL, string serverName, string reportingSuiteId, string appDescription,
+            string operatingSystemDescription, string deviceModelDescription, int maxCachedEvents, int secondsToWaitForOnlineCheck, bool logging,
+            int lifeCycleTimeoutInSeconds, object fileWrapper, string debugUrl)
+        {
+        }
+    }
+}
+
+/// <summary>The native wrapper of tablet builds; here it sends nothing.</summary>
+public class AdobeWrapper : IAdobeWrapper
+{
+}

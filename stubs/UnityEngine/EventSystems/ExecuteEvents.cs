@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine API: ExecuteEvents (an event sent to every enabled handler on a target) and EventTrigger.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        static T Pointer<T>(BaseEventData data) where T : BaseEventData => (T)data;
+
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler => (h, d) => h.OnPointerEnter(Pointer<PointerEventData>(d));
+        public static EventFunction<IPointerExitHandler> pointerExitHandler => (h, d) => h.OnPointerExit(Pointer<PointerEventData>(d));
+        public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, d) => h.OnPointerDown(Pointer<PointerEventData>(d));
+        public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, d) => h.OnPointerUp(Pointer<PointerEventData>(d));
+        public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick(Pointer<PointerEventData>(d));
+        public static EventFunction<IBeginDragHandler> beginDragHandler => (h, d) => h.OnBeginDrag(Pointer<PointerEventData>(d));
+        public static EventFunction<IDragHandler> dragHandler => (h, d) => h.OnDrag(Pointer<PointerEventData>(d));
+        public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag(Pointer<PointerEventData>(d));
+
+        // Calls the handler on every component of the target that implements it and is enabled on an active object.
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null || !target.activeInHierarchy)
+                return false;
+            var handlers = new List<T>();
+            foreach (Component c in target.components.ToArray())
+                if (c is T handler && (!(c is Behaviour b) || b.isActiveAndEnabled))
+                    handlers.Add(handler);
+            foreach (T handler in handlers)
+            {
+                try
+                {
+                    functor(handler, eventData);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+            return handlers.Count > 0;
+        }
+    }
+
+    public enum EventTriggerType
+    {
+        PointerEnter = 0,
+        PointerExit = 1,
+        PointerDown = 2,
+        PointerUp = 3,
+        PointerClick = 4,
+        Drag = 5,
+        Drop = 6,
+        Scroll = 7,
+        UpdateSelected = 8,
+        Select = 9,
+        Deselect = 10,
+        Move = 11,
+        InitializePotentialDrag = 12,
+        BeginDrag = 13,
+        EndDrag = 14,
+        Submit = 15,
+        Cancel = 16
+    }
+
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
+        IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        [Serializable]
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        [SerializeField] List<Entry> m_Delegates;
+
+        public List<Entry> triggers
+        {
+            get => m_Delegates ?? (m_Delegates = new List<Entry>());
+            set => m_Delegates = value;
+        }
+
+        void Raise(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (Entry e in triggers.ToArray())
+                if (e.eventID == id)
+                    e.callback?.Invoke(eventData);
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData) => Raise(EventTriggerType.PointerEnter, eventData);
+        public virtual void OnPointerExit(PointerEventData eventData) => Raise(EventTriggerType.PointerExit, eventData);
+        public virtual void OnPointerDown(PointerEventData eventData) => Raise(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Raise(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerClick(PointerEventData eventData) => Raise(EventTriggerType.PointerClick, eventData);
+        public virtual void OnBeginDrag(PointerEventData eventData) => Raise(EventTriggerType.BeginDrag, eventData);
+        public virtual void OnDrag(PointerEventData eventData) => Raise(EventTriggerType.Drag, eventData);
+        public virtual void OnEndDrag(PointerEventData eventData) => Raise(EventTriggerType.EndDrag, eventData);
+    }
+}

@@ -1,0 +1,158 @@
+// Stand-in for the Unity engine API: UnityEngine.UI controls (Selectable, Button, Toggle, Slider, InputField,
+// ScrollRect). A click reaches them through ExecuteEvents; their events are UnityEvents.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [Serializable]
+    public struct SpriteState
+    {
+        public Sprite highlightedSprite { get; set; }
+        public Sprite pressedSprite { get; set; }
+        public Sprite disabledSprite { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+
+        [SerializeField] bool m_Interactable = true;
+        [SerializeField] Graphic m_TargetGraphic;
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
+        public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
+        public Transition transition { get; set; } = Transition.ColorTint;
+        public SpriteState spriteState { get; set; }
+
+        public virtual bool IsInteractable() => m_Interactable;
+
+        public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+                m_OnClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] bool m_IsOn;
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value)
+                    return;
+                m_IsOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+                isOn = !isOn;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] float m_MinValue;
+        [SerializeField] float m_MaxValue = 1f;
+        [SerializeField] float m_Value;
+        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
+        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        public virtual float value
+        {
+            get => m_Value;
+            set
+            {
+                float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+                if (v == m_Value)
+                    return;
+                m_Value = v;
+                m_OnValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        [SerializeField] string m_Text = "";
+        [SerializeField] int m_CharacterLimit;
+
+        public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
+        public bool isFocused { get; private set; }
+
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                string v = value ?? "";
+                m_Text = m_CharacterLimit > 0 && v.Length > m_CharacterLimit ? v.Substring(0, m_CharacterLimit) : v;
+            }
+        }
+
+        public void ActivateInputField() => isFocused = true;
+        public void DeactivateInputField() => isFocused = false;
+        public void MoveTextEnd(bool shift) { }
+    }
+
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public enum MovementType { Unrestricted, Elastic, Clamped }
+
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        [SerializeField] RectTransform m_Content;
+        [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+
+        public RectTransform content { get => m_Content; set => m_Content = value; }
+        public MovementType movementType { get; set; } = MovementType.Elastic;
+        public float scrollSensitivity { get; set; } = 1f;
+        public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        // A drag moves the content by the pointer's delta and reports the new position.
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (m_Content == null)
+                return;
+            m_Content.anchoredPosition += eventData.delta;
+            m_OnValueChanged.Invoke(m_Content.anchoredPosition);
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData) { }
+    }
+}
