@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 
 
 
-
 /// <summary>
 /// Opens the support page in the browser when this object is clicked.
 /// </summary>

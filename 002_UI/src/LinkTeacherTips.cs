@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 
 
 
-
 /// <summary>
 /// Opens the teacher resources slides as a separate onboarding tour when clicked.
 /// </summary>
