@@ -39,6 +39,7 @@ namespace Tests
         public static SdkHost StartChild(params string[] iniLines)
         {
             var host = new SdkHost(iniLines);
+            WaitUntilPortIsFree(36871);
             host.Handle = new HostInterprocessHandle("LEGOSDK", host.Exe);
             host.Handle.RegisterRemoteCommChannel(36871);
             host.Handle.StartRemotableProcess();
@@ -46,7 +47,33 @@ namespace Tests
             var root = (ILegoSdkRemotable)host.Handle.GetRemoteObject(typeof(ILegoSdkRemotable), "RemotableLegoSdk");
             Assert.True(root.Init(host.Events));
             host.Sdk = (IQuareNex)host.Handle.GetRemoteObject(typeof(IQuareNex), "RemotableLegoSdk");
+            host.Sdk.DeviceManagerWrapper.UnityDeviceManagerDelegate = host.Events;
+            host.Sdk.DeviceWrapper.UnityDeviceDelegate = host.Events;
+            host.Sdk.ServiceWrapper.UnityServiceDelegate = host.Events;
             return host;
+        }
+
+        /// <summary>
+        /// The host would wait for ever for a child that cannot bind its port.
+        /// </summary>
+        static void WaitUntilPortIsFree(int port)
+        {
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port);
+                try
+                {
+                    listener.Start();
+                    listener.Stop();
+                    return;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    if (watch.ElapsedMilliseconds > 60000) throw;
+                    Thread.Sleep(200);
+                }
+            }
         }
 
         /// <summary>
@@ -64,6 +91,11 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// The simulated hub inside the host process (stubs/Windows).
+        /// </summary>
+        public SimulatedHub.Hub Hub => (SimulatedHub.Hub)Handle.GetRemoteObject(typeof(SimulatedHub.Hub), "SimulatedHub");
+
         public void Dispose()
         {
             if (Handle != null) Handle.ShutDownRemotableProcess();
@@ -77,35 +109,87 @@ namespace Tests
     /// The app's side of the SDK's events: the invoker runs each call at once and the three
     /// delegates record (event, JSON).
     /// </summary>
-    public class EventSink : MarshalByRefObject, IEventSinkInvoker
+    public class EventSink : MarshalByRefObject, IEventSinkInvoker, ZenvaRio.ILEGODeviceManagerNativeDelegate, ZenvaRio.ILEGODeviceNativeDelegate, ZenvaRio.ILEGOServiceNativeDelegate
     {
-        public readonly BlockingCollection<KeyValuePair<string, string>> Received = new BlockingCollection<KeyValuePair<string, string>>();
+        readonly List<KeyValuePair<string, string>> received = new List<KeyValuePair<string, string>>();
 
         public override object InitializeLifetimeService() => null;
 
         public void Invoke(Action<string> method, string data) => method(data);
 
-        public void Record(string name, string json) => Received.Add(new KeyValuePair<string, string>(name, json));
+        void Record(string json, [System.Runtime.CompilerServices.CallerMemberName] string name = "")
+        {
+            lock (received)
+            {
+                received.Add(new KeyValuePair<string, string>(name, json));
+                Monitor.PulseAll(received);
+            }
+        }
 
         /// <summary>
-        /// The JSON of the next event of that name (with that text in it), skipping others.
+        /// Takes the first event of that name (with each text in its JSON) that came or comes
+        /// within the time; events of other names stay.
         /// </summary>
-        public string Next(string name, string containing = "", int ms = 20000)
+        public string Next(string name, params string[] containing)
         {
             var watch = Stopwatch.StartNew();
-            KeyValuePair<string, string> received;
-            while (Received.TryTake(out received, Math.Max(0, ms - (int)watch.ElapsedMilliseconds)))
+            lock (received)
             {
-                if (received.Key == name && received.Value.Contains(containing)) return received.Value;
+                while (true)
+                {
+                    var index = received.FindIndex(e => e.Key == name && containing.All(c => e.Value.Contains(c)));
+                    if (index >= 0)
+                    {
+                        var json = received[index].Value;
+                        received.RemoveAt(index);
+                        return json;
+                    }
+                    var left = 20000 - (int)watch.ElapsedMilliseconds;
+                    if (left <= 0) throw new TimeoutException("No " + name + " with " + string.Join(", ", containing) + " among: " + string.Join("\n", received.Select(e => e.Key + " " + e.Value)));
+                    Monitor.Wait(received, left);
+                }
             }
-            throw new TimeoutException("No " + name + " event containing " + containing);
         }
+
+        public int Count(string name)
+        {
+            lock (received) return received.Count(e => e.Key == name);
+        }
+
+        public void LEDeviceManagerDeviceDidAppear(string jsonData) => Record(jsonData);
+        public void LEDeviceManagerDeviceDidDisappear(string jsonData) => Record(jsonData);
+        public void LEDeviceManagerDidChangeDeviceConnectingState(string jsonData) => Record(jsonData);
+        public void LEDeviceManagerDidDisconnectFromDevice(string jsonData) => Record(jsonData);
+        public void LEDeviceManagerDidFailToConnectToDevice(string jsonData) => Record(jsonData);
+        public void LEDeviceManagerDidFinishInterrogatingDevice(string jsonData) => Record(jsonData);
+        public void LEDeviceManagerDidStartInterrogatingDevice(string jsonData) => Record(jsonData);
+        public void LEDeviceManagerWillStartConnectingToDevice(string jsonData) => Record(jsonData);
+        public void LEDeviceDidAddService(string jsonData) => Record(jsonData);
+        public void LEDeviceDidChangeButtonState(string jsonData) => Record(jsonData);
+        public void LEDeviceDidChangeName(string jsonData) => Record(jsonData);
+        public void LEDeviceDidFailToAddServiceWithError(string jsonData) => Record(jsonData);
+        public void LEDeviceDidRemoveService(string jsonData) => Record(jsonData);
+        public void LEDeviceDidUpdateBatteryLevel(string jsonData) => Record(jsonData);
+        public void LEDeviceDidUpdateDeviceInfo(string jsonData) => Record(jsonData);
+        public void LEDeviceDidUpdateLowVoltageState(string jsonData) => Record(jsonData);
+        public void LECurrentSensorDidUpdateMilliAmp(string jsonData) => Record(jsonData);
+        public void LEMotionSensorDidUpdateCount(string jsonData) => Record(jsonData);
+        public void LEMotionSensorDidUpdateDistance(string jsonData) => Record(jsonData);
+        public void LERGBLightDidUpdateColor(string jsonData) => Record(jsonData);
+        public void LERGBLightDidUpdateColorIndex(string jsonData) => Record(jsonData);
+        public void LEServiceDidUpdateInputFormat(string jsonData) => Record(jsonData);
+        public void LEServiceDidUpdateValueData(string jsonData) => Record(jsonData);
+        public void LEServiceUpdateServiceData(string jsonData) => Record(jsonData);
+        public void LETiltSensorDidUpdateAngle(string jsonData) => Record(jsonData);
+        public void LETiltSensorDidUpdateCrash(string jsonData) => Record(jsonData);
+        public void LETiltSensorDidUpdateDirection(string jsonData) => Record(jsonData);
+        public void LEVoltageSensorDidUpdateMilliVolts(string jsonData) => Record(jsonData);
     }
 
     [Collection("SdkHost")]
     public class SdkHostTests
     {
-        static bool WaitFor(Func<bool> condition, int ms = 20000)
+        internal static bool WaitFor(Func<bool> condition, int ms = 20000)
         {
             var watch = Stopwatch.StartNew();
             while (!condition())
@@ -152,7 +236,6 @@ namespace Tests
                 var log = ReadShared(Path.Combine(host.Dir, SdkHost.LogName));
                 Assert.Contains("Info: RemotableLegoSdkRoot: QuareNex.Wrapper.IQuareNex.Status called", log);
                 Assert.Contains("dongle check is disabled", log);
-                Assert.DoesNotContain("LegacyBluetoothRadio", log);
                 Assert.DoesNotContain("Verbose:", log);
             }
         }

@@ -188,7 +188,7 @@ namespace WinDesktopSDKHostApp
 
         private static void LogMessage(string msg)
         {
-            LogMessage(msg, sharedLogger.LogLevel);
+            LogMessage(msg, sharedLogger == null ? LoggerLevel.Error : sharedLogger.LogLevel);
         }
 
         private static void LogMessage(string msg, LoggerLevel level)

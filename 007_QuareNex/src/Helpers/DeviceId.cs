@@ -51,13 +51,13 @@ namespace QuareNex.Helpers
             SdkLogger.I ( Tag, $"[FromBLEDeviceId]: bleDeviceId = { bleDeviceId }" );
 
             string[] tokensOne = bleDeviceId.Split ( new string[] { "-" }, StringSplitOptions.None );
-            if ( (tokensOne).Length == 0 )
+            if ( (tokensOne).Length < 2 )
             {
-                SdkLogger.I ( Tag, $"[FromBLEDeviceId]: [DeviceId.FromBLEDeviceId] Invalid token count for '-' = #{tokensOne.Length}, should have been 6" );
+                SdkLogger.I ( Tag, $"[FromBLEDeviceId]: [DeviceId.FromBLEDeviceId] Invalid token count for '-' = #{tokensOne.Length}, should have been > 1" );
 
                 throw new Exception ( "[DeviceId.FromBLEDeviceId] Invalid token count for '-' = #" +
                     tokensOne.Length
-                     + ", should have been > 0 for string = "
+                     + ", should have been > 1 for string = "
                      + bleDeviceId );
             }
 
