@@ -76,6 +76,7 @@ namespace Tests
                 var info = JObject.Parse(host.Events.Next("LEDeviceDidUpdateDeviceInfo", HubId));
                 Assert.Equal("1.0.0.224", (string)info["DeviceInfo"]["FirmwareRevision"]);
                 host.Events.Next("LEDeviceManagerDidFinishInterrogatingDevice", HubId, "\"ConnectedState\":4");
+                Assert.Equal(7, host.Events.Count("LEDeviceDidAddService"));
                 var types = Enumerable.Range(1, 7).Select(id => (int)JObject.Parse(host.Events.Next("LEDeviceDidAddService", "\"ConnectID\":" + id + ","))["ConnectInfo"]["Type"]).ToArray();
                 Assert.Equal(new[] { 0x01, 0x22, 0x23, 0x14, 0x16, 0x17, 0x15 }, types);
                 Assert.True(host.Hub.IsConnected);
@@ -83,6 +84,9 @@ namespace Tests
 
                 host.Sdk.DeviceManagerWrapper.DisconnectDevice(HubId);
                 host.Events.Next("LEDeviceManagerDidDisconnectFromDevice", HubId, "\"ConnectedState\":0");
+                Assert.Equal(7, host.Events.Count("LEDeviceDidRemoveService"));
+                // The app reads the removed service's ConnectID at the top level.
+                Assert.Equal(3, (int)JObject.Parse(host.Events.Next("LEDeviceDidRemoveService", "\"ConnectID\":3"))["ConnectID"]);
                 Assert.False(host.Hub.IsConnected);
             }
         }

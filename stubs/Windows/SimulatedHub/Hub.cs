@@ -68,9 +68,11 @@ namespace SimulatedHub
             Address = address;
             Name = name;
             IsPowered = true;
+            // The two ports are hub index 0 and 1; the third external IO has no port left and
+            // takes 3, since 2 is where the app addresses the hub itself (internal).
             AddPort(1, 0, 0x01);
             AddPort(2, 1, 0x22, new float[] { 0, 0 }, new float[] { 0 }, new float[] { 0, 0, 0 });
-            AddPort(3, 2, 0x23, new float[] { 10 }, new float[] { 0 });
+            AddPort(3, 3, 0x23, new float[] { 10 }, new float[] { 0 });
             AddPort(6, 50, 0x17);
             AddPort(5, 51, 0x16);
             AddPort(4, 52, 0x14, new float[] { 7200 });

@@ -44,7 +44,7 @@ namespace QuareNex.Wrapper
         public void DidRemoveService(IDevice device, IService service)
         {
             service.RemoveDelegate(ServiceWrapper);
-            InvokeUnityMethod(UnityDeviceDelegate == null ? null : new Action<string>(UnityDeviceDelegate.LEDeviceDidRemoveService), wrapperSerialization.SerializeService(service));
+            InvokeUnityMethod(UnityDeviceDelegate == null ? null : new Action<string>(UnityDeviceDelegate.LEDeviceDidRemoveService), wrapperSerialization.SerializeService(service, true));
         }
 
         public void DidFailToAddServiceWithError(IDevice device, Exception error)
