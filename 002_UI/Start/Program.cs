@@ -5,7 +5,7 @@
 //
 // Settings: the project folder and the preferences live under the user's home (HOME); the
 // environment variable APP_PERSISTENT_DATA points the preferences (persistentDataPath) elsewhere.
-// Lines on standard input act as a user would (Console.cs): "click <object name>", "state".
+// Lines on standard input act as a user would (Console.cs): "click <object name>", "state", ...
 using System;
 using System.IO;
 using Managers;

@@ -1,18 +1,19 @@
 // The app's scene and prefabs, built in code as the editor would have saved them. The objects are
 // made under one inactive root, so that, as in a scene load, every serialized field is set before
 // any Awake runs. Fields not set here by hand are set as the editor's references would be
-// (Fill): a reference to one of the app's singletons points at the object of that type in the
-// scene; any other reference to a component or object gets a child object of its own, a prefab
-// field gets a prefab holding the app's component of that name; arrays, lists, strings and
-// serializable classes are empty rather than null.
+// (Fill): a reference to one of the app's components points at the object of that type in the
+// scene (or prefab) when there is one; any other reference to a component or object gets a child
+// object of its own; a field "XPrefab" gets a prefab holding the component named X; arrays,
+// lists, strings and serializable classes are empty rather than null.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using BTKeyboardDetection;
 using DoOnMainThread;
 using Managers;
+using Views;
+using Views.Ghosts;
 using UI;
 using UI.CanvasInput;
 using UI.Lobby;
@@ -27,11 +28,29 @@ namespace Start
 	{
 		static readonly Assembly appAssembly = typeof(AppManager).Assembly;
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+		const int SnapLayer = 8;
 
 		public static GameObject Build()
 		{
 			var root = new GameObject("Scene");
 			root.SetActive(false);
+
+			// The project's physics settings, then the prefabs that hold more than the component
+			// named by their field.
+			Physics2D.IgnoreLayerCollision(SnapLayer, SnapLayer);
+			prefabs["PaletteView"] = Prefab("PaletteView", typeof(LayoutElement), typeof(PaletteView));
+			Child(prefabs["Button"] = Prefab("Button", typeof(Button)), "Text", typeof(Text));
+			var format = Prefab("FormatAdorner", typeof(Image), typeof(FormatAdorner)).GetComponent<FormatAdorner>();
+			foreach (string button in new[] { "textsizesmall", "textsizelarge", "textalignleft", "textalignright", "textcolorblack", "textcolorred" })
+			{
+				Child(format.Content.gameObject, button, typeof(Image));
+			}
+			prefabs["FormatAdorner"] = format.gameObject;
+			prefabs["Ghost"] = Prefab("Ghost", typeof(Image), typeof(GhostView));
+			prefabs["InstructionBlockView"] = Block("InstructionBlockView", typeof(InstructionBlockView), ColliderType.InstructionStatic);
+			prefabs["LoopInstructionBlockView"] = Block("LoopInstructionBlockView", typeof(LoopBlockView), ColliderType.LoopRightStatic);
+			prefabs["ParameterBlockView"] = Block("ParameterBlockView", typeof(ParameterBlockView), null);
+			prefabs["CommentBlockView"] = Block("CommentBlockView", typeof(CommentBlockView), null);
 
 			// Managers that others read in their Awake come first.
 			var language = Add<LanguageManager>(root, "LanguageManager");
@@ -54,6 +73,8 @@ namespace Start
 			Add<MicrophoneController>(canvas, "MicrophoneController");
 			Add<VideoPlayerController>(canvas, "VideoPlayerController");
 
+			Child(root, "Main Camera", typeof(Camera)).tag = "MainCamera";
+			Child(root, "ProgrammingCamera", typeof(Camera), typeof(ProgrammingCamera));
 			var programming = Add<ProgrammingCanvas>(canvas, "ProgrammingCanvas");
 			programming.tag = TagManager.ProgrammingCanvas;
 			programming.Content = Child(programming.gameObject, "Content", typeof(CanvasContentSizeManager));
@@ -63,19 +84,30 @@ namespace Start
 			programming.canvasRectTransform = (RectTransform)programming.transform;
 			Add<DeletionCanvas>(canvas, "DeletionCanvas").tag = TagManager.DeletionCanvas;
 			Add<SelectionHighlighter>(canvas, "SelectionHighlighter");
-			Add<AdornerManager>(canvas, "AdornerManager");
+			var adorners = Add<AdornerManager>(canvas, "AdornerManager");
+			adorners.PicturePalettePrefab = Prefab("PicturePalette", typeof(PictureAdornerPanel));
+			adorners.ColorPalettePrefab = Prefab("ColorPalette", typeof(ColorKeyboardPanel));
 			var panels = Add<PanelContainer>(canvas, "PanelContainer");
 			var palette = Child(panels.gameObject, "PalettePanel", typeof(CustomScrollRect), typeof(PalettePanel));
 			palette.GetComponent<CustomScrollRect>().content = (RectTransform)Child(palette, "PaletteContent", typeof(HorizontalLayoutGroup)).transform;
 			panels.PalettePanel = palette;
-			Add<CaptureToolPane>(canvas, "CaptureToolPane");
+			var capture = Add<CaptureToolPane>(canvas, "CaptureToolPane");
+			capture.LivePreviewRawImage = Child(capture.gameObject, "LivePreviewRawImage", typeof(RawImage), typeof(AspectRatioFitter)).GetComponent<RawImage>();
+			Add<CaptureToolPluginCallbackReceiver>(canvas, "CaptureToolPluginCallbackReceiver");
 			Add<StopExecutionButton>(canvas, "StopExecutionButton");
 			Add<SensorPanelsController>(canvas, "SensorPanelsController");
 
-			var topBar = Child(canvas, "TopBar", typeof(TopBar), typeof(WebViewManager));
+			BuildTopBar(Child(canvas, "TopBar", typeof(TopBar), typeof(WebViewManager)));
 			BuildLobby(Add<LobbyManager>(canvas, "Lobby"));
 			Add<LobbyLanguageButtonManager>(canvas, "LobbyLanguageButtonManager");
-			Add<DialogManager>(canvas, "DialogManager").tag = TagManager.DialogCanvas;
+			var dialogs = Add<DialogManager>(canvas, "DialogManager");
+			dialogs.DialogCanvas = dialogs.gameObject.AddComponent<Canvas>();
+			dialogs.tag = TagManager.DialogCanvas;
+			dialogs.BaseDialogPanelPrefab = Prefab("BaseDialogPanel", typeof(DialogPanel));
+			dialogs.GenericDialog = Prefab("GenericDialog", typeof(GenericDialog));
+			dialogs.GenericErrorDialog = Prefab("GenericErrorDialog", typeof(GenericDialog));
+			dialogs.AudioDialogContainer = Prefab("AudioRecordingDialog", typeof(AudioRecordingPanel));
+			dialogs.NewSmartHubRenameDialog = Prefab("NewSmartHubRenameDialog", typeof(NewHubRenameDialog));
 			BuildStartupManager(Add<StartupManager>(canvas, "StartupManager"));
 
 			return FillAll(root);
@@ -111,6 +143,30 @@ namespace Start
 			// The ten manager prefabs are made by Fill from their field names.
 		}
 
+		/// <summary>The top bar's groups, left to right, each clicked through its button; the
+		/// documentation tool's and the capture tool's rows of buttons.</summary>
+		static void BuildTopBar(GameObject topBar)
+		{
+			ITopBarGroup[] groups = new[] { typeof(HomeTopbarGroup), typeof(LibraryTopBarGroup), typeof(ModelsTopBarGroup), typeof(CaptureTopBarGroup),
+				typeof(MicrophoneTopBarGroup), typeof(SDTTopBarGroup), typeof(HelpTopBarGroup) }
+				.Select(type => (ITopBarGroup)Child(topBar, type.Name, typeof(Button), type).GetComponent(type)).ToArray();
+			for (int i = 0; i < groups.Length; i++)
+			{
+				groups[i].GetComponent<Button>().onClick.AddListener(groups[i].OnClick);
+				groups[i].GetType().GetField("GroupToLeft")?.SetValue(groups[i], groups[Math.Max(i - 1, 0)]);
+				groups[i].GetType().GetField("GroupToRight")?.SetValue(groups[i], groups[Math.Min(i + 1, groups.Length - 1)]);
+			}
+			var sdt = topBar.GetComponentInChildren<SDTTopBarGroup>(true);
+			GameObject[] sdtButtons = Enumerable.Range(0, 5).Select(i => Child(sdt.gameObject, "SDTButton" + i, typeof(Image), typeof(LayoutElement), typeof(ButtonSpriteSwapper))).ToArray();
+			sdt.SDTButtonImages = sdtButtons.Select(b => b.GetComponent<Image>()).ToArray();
+			sdt.SDTButtonLayoutElements = sdtButtons.Select(b => b.GetComponent<LayoutElement>()).ToArray();
+			var capture = topBar.GetComponentInChildren<CaptureTopBarGroup>(true);
+			GameObject[] modes = Enumerable.Range(0, 3).Select(i => Child(capture.gameObject, "CaptureToolMode" + i, typeof(LayoutElement), typeof(Button))).ToArray();
+			capture.CaptureToolButtonImages = modes.Select(b => b.GetComponent<Image>()).ToArray();
+			capture.CaptureToolModeButtons = modes.Select(b => b.GetComponent<Button>()).ToArray();
+			capture.CaptureToolButtonLayoutElements = modes.Select(b => b.GetComponent<LayoutElement>()).ToArray();
+		}
+
 		static void BuildLobby(LobbyManager lobby)
 		{
 			lobby.ProjectPanels = Child(lobby.gameObject, "ProjectPanel", typeof(ProjectPanel)).GetComponent<ProjectPanel>();
@@ -133,7 +189,55 @@ namespace Start
 			startup.BackgroundImages.Add(Child(startup.gameObject, "Background", typeof(Image)).GetComponent<Image>());
 		}
 
-		public static T Add<T>(GameObject parent, string name) where T : Component
+		/// <summary>A block: dragged and snapped, its background and icon images, its attach points,
+		/// the snap colliders it moves with (left, right, top; a loop's inner one) and, for an
+		/// instruction, the static collider that others snap to, told apart by its ColliderInfo.</summary>
+		static GameObject Block(string name, Type view, ColliderType? staticType)
+		{
+			GameObject prefab = FrameLoop.NewPrefab(name, typeof(RectTransform));
+			AddComponents(prefab, new[] { typeof(DragAndDrop), typeof(Snap), view });
+			var block = (BlockView)prefab.GetComponent(view);
+			block.BackgroundImage = Child(prefab, "Background", typeof(Image)).GetComponent<Image>();
+			block.IconImage = Child(prefab, "Icon", typeof(Image)).GetComponent<Image>();
+			if (block is InstructionBlockView instruction)
+			{
+				block.LeftCollider = Collider(prefab, "LeftCollider", typeof(LeftCollider));
+				block.RightCollider = Collider(prefab, "RightCollider", typeof(RightCollider));
+				block.StaticColliders2D = new Collider2D[] { Collider(prefab, "StaticCollider", null, staticType.Value) };
+				if (block is LoopBlockView loop)
+				{
+					Collider(prefab, "LoopInnerCollider", typeof(LoopInnerCollider));
+					loop.InnerCollider = Collider(prefab, "InnerStaticCollider", null, ColliderType.LoopInsideStatic);
+					loop.TopStaticCollider = Collider(prefab, "TopStaticCollider", null, ColliderType.LoopInsideStatic);
+				}
+			}
+			else if (block is ParameterBlockView)
+			{
+				block.TopCollider = Collider(prefab, "TopCollider", typeof(TopCollider));
+			}
+			return FillPrefab(prefab, 1);
+		}
+
+		static BoxCollider2D Collider(GameObject block, string name, Type script, ColliderType type = ColliderType.None)
+		{
+			GameObject go = Child(block, name, typeof(BoxCollider2D));
+			var collider = go.GetComponent<BoxCollider2D>();
+			if (script != null)
+			{
+				// A snap collider moves with its own body; snap colliders never meet each other.
+				go.layer = SnapLayer;
+				AddComponents(go, new[] { typeof(Rigidbody2D), script });
+			}
+			else
+			{
+				var info = go.AddComponent<ColliderInfo>();
+				info.ColliderType = type;
+				info.Collider2D = collider;
+			}
+			return collider;
+		}
+
+		static T Add<T>(GameObject parent, string name) where T : Component
 		{
 			return Child(parent, name, typeof(T)).GetComponent<T>();
 		}
@@ -157,7 +261,7 @@ namespace Start
 
 		static GameObject FillPrefab(GameObject prefab, int depth)
 		{
-			foreach (MonoBehaviour behaviour in prefab.GetComponents<MonoBehaviour>())
+			foreach (MonoBehaviour behaviour in prefab.GetComponentsInChildren<MonoBehaviour>(true))
 			{
 				Fill(behaviour, prefab, depth);
 			}
@@ -192,7 +296,8 @@ namespace Start
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (field.IsNotSerialized || field.IsInitOnly || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
+					// A reference named Current... holds what is current at run time; the scene leaves it unset.
+					if (field.IsNotSerialized || field.IsInitOnly || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.Name.StartsWith("Current"))
 					{
 						continue;
 					}
@@ -234,11 +339,6 @@ namespace Start
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				Type concrete = type == typeof(Graphic) ? typeof(Image) : type == typeof(Collider2D) ? typeof(BoxCollider2D) : type;
-				if (concrete.IsAbstract)
-				{
-					return null;
-				}
 				if (type.Assembly == appAssembly)
 				{
 					Component existing = root.GetComponentInChildren(type, true);
@@ -246,6 +346,11 @@ namespace Start
 					{
 						return existing;
 					}
+				}
+				Type concrete = type == typeof(Graphic) ? typeof(Image) : type == typeof(Collider2D) ? typeof(BoxCollider2D) : type;
+				if (concrete.IsAbstract)
+				{
+					return null;
 				}
 				GameObject child = Child(owner, name, concrete);
 				Component made = child.GetComponent(concrete);
@@ -263,14 +368,15 @@ namespace Start
 			return null;
 		}
 
-		/// <summary>The prefab for a field "XPrefab": it holds the app's component X (or XPanel,
-		/// XView, XManager) when there is one.</summary>
+		/// <summary>The prefab for a field "XPrefab": it holds the app's (or the engine's) component
+		/// X (or XPanel, XView, XManager, XAdornerPanel, XDialog) when there is one.</summary>
 		static GameObject PrefabFor(string name, int depth)
 		{
 			if (!prefabs.TryGetValue(name, out GameObject prefab))
 			{
-				Type type = new[] { name, name + "Panel", name + "View", name + "Manager" }
-					.Select(n => appAssembly.GetTypes().FirstOrDefault(t => t.Name == n && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract))
+				Type type = new[] { name, name + "Panel", name + "View", name + "Manager", name + "AdornerPanel", name + "Dialog" }
+					.Select(n => appAssembly.GetTypes().Concat(typeof(Button).Assembly.GetTypes())
+						.FirstOrDefault(t => t.Name == n && typeof(Behaviour).IsAssignableFrom(t) && !t.IsAbstract))
 					.FirstOrDefault(t => t != null);
 				prefabs[name] = prefab = FrameLoop.NewPrefab(name, typeof(RectTransform));
 				AddComponents(prefab, depth > 3 || type == null ? Type.EmptyTypes : new[] { type });

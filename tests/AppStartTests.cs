@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs the app's start (002_UI/Start) as a user would, with a fresh home folder, and acts on it
+    /// through the start's standard input ("click ...", "state").
+    /// </summary>
+    public sealed class AppRun : IDisposable
+    {
+        static readonly string StartExe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(AppRun).Assembly.CodeBase).LocalPath), "../../../002_UI/Start/bin/Debug/Start.exe"));
+
+        public readonly string Home;
+        readonly bool ownHome;
+        public readonly Process Process;
+        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        public readonly List<string> Output = new List<string>();
+        public readonly List<Process> Children = new List<Process>();
+
+        public string ProjectsDir => Path.Combine(Home, "WeDo", "Projects");
+
+        public AppRun(Action<AppRun> prepare = null, string home = null)
+        {
+            ownHome = home == null;
+            Home = home ?? Path.Combine(Path.GetTempPath(), "apphome-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Home, "Pictures"));
+            prepare?.Invoke(this);
+            var info = new ProcessStartInfo("mono", "\"" + StartExe + "\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            info.EnvironmentVariables["HOME"] = Home;
+            info.EnvironmentVariables.Remove("XDG_DATA_HOME");
+            info.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+            Process = Process.Start(info);
+            Process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); else lines.CompleteAdding(); };
+            Process.BeginOutputReadLine();
+        }
+
+        /// <summary>Waits for an output line containing one of <paramref name="texts"/> and returns it.</summary>
+        public string WaitFor(params string[] texts)
+        {
+            var end = DateTime.Now.AddSeconds(30);
+            while (lines.TryTake(out string line, (int)Math.Max(0, (end - DateTime.Now).TotalMilliseconds)))
+            {
+                Output.Add(line);
+                if (texts.Any(line.Contains)) return line;
+            }
+            throw new TimeoutException("No line with '" + texts[0] + "' in:\n" + string.Join("\n", Output.Skip(Math.Max(0, Output.Count - 40))));
+        }
+
+        /// <summary>Clicks the object once it is shown.</summary>
+        public void Click(string name)
+        {
+            for (int i = 0; i < 40; i++)
+            {
+                Send("click " + name);
+                if (WaitFor("[Start] clicked: ", "[Start] not found: ").Contains("clicked")) return;
+                System.Threading.Thread.Sleep(250);
+            }
+            throw new TimeoutException(name + " never shown");
+        }
+
+        public void Send(string command) { Process.StandardInput.WriteLine(command); Process.StandardInput.Flush(); }
+
+        /// <summary>Asks for the state until it contains <paramref name="text"/>.</summary>
+        public string WaitForState(string text)
+        {
+            for (int i = 0; i < 40; i++)
+            {
+                Send("state");
+                string state = WaitFor("[Start] state");
+                if (state.Contains(text)) return state;
+                System.Threading.Thread.Sleep(250);
+            }
+            throw new TimeoutException("State never had " + text);
+        }
+
+        /// <summary>Accepts the licence and closes the tour, then waits for the lobby with its projects.</summary>
+        public string ReachLobby()
+        {
+            WaitFor("Setting Screen to ScreenEULA");
+            Click("StartupButton(Clone)");
+            WaitFor("Setting Screen to ScreenOnboarding");
+            Click("OnboardingClose");
+            return WaitForState("mode=Lobby startup=done lobby=loaded");
+        }
+
+        /// <summary>The app's child processes: the ones whose parent it is, started from LocalServices.</summary>
+        public List<Process> FindChildren()
+        {
+            var found = new List<Process>();
+            foreach (string dir in Directory.GetDirectories("/proc").Where(d => Path.GetFileName(d).All(char.IsDigit)))
+            {
+                try
+                {
+                    string stat = File.ReadAllText(Path.Combine(dir, "stat"));
+                    int ppid = int.Parse(stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1]);
+                    if (ppid == Process.Id && File.ReadAllText(Path.Combine(dir, "cmdline")).Contains("/LocalServices/"))
+                        found.Add(System.Diagnostics.Process.GetProcessById(int.Parse(Path.GetFileName(dir))));
+                }
+                catch (Exception) { }
+            }
+            Children.AddRange(found);
+            return found;
+        }
+
+        public void Dispose()
+        {
+            try { if (!Process.HasExited) { FindChildren(); Process.Kill(); } } catch (Exception) { }
+            Process.WaitForExit(10000);
+            foreach (var child in Children)
+            {
+                try { if (!child.HasExited) child.Kill(); } catch (Exception) { }
+            }
+            if (ownHome) try { Directory.Delete(Home, true); } catch (Exception) { }
+        }
+    }
+
+    [Collection("SdkHost")]
+    public class AppStartTests
+    {
+        [Fact]
+        public void StartRunsTheStartupScreensAndListsTheSavedProjectsInTheLobby()
+        {
+            var id = Guid.NewGuid();
+            using (var app = new AppRun(a =>
+            {
+                Directory.CreateDirectory(a.ProjectsDir);
+                File.WriteAllText(Path.Combine(a.ProjectsDir, id + ".proj"), "{\"Name\":\"Saved project\",\"Id\":\"" + id + "\",\"CreationDate\":\"2024-01-01T00:00:00\",\"LastOpenDate\":\"2024-01-01T00:00:00\"}");
+            }))
+            {
+                string state = app.ReachLobby();
+                Assert.EndsWith("projects=Saved project", state);
+                Assert.Contains(app.Output, l => l.Contains("Screen ScreenWindowsDesktopUnsupported should not be shown"));
+            }
+        }
+
+        [Fact]
+        public void StartJoinsTheSdkHostWebViewAndCameraAsChildren()
+        {
+            using (var app = new AppRun())
+            {
+                app.WaitFor("LEGO Remote Device SDK: state OK");
+                app.WaitFor("host_WebView process started and ready");
+                app.WaitFor("host_Camera process started and ready");
+                var names = app.FindChildren().Select(p => File.ReadAllText("/proc/" + p.Id + "/cmdline")).ToList();
+                Assert.Equal(3, names.Count);
+                foreach (string exe in new[] { "WeDo 2.0_LEGO Wireless SDK 2.x.exe", "WeDo 2.0_ContentViewer.exe", "WeDo 2.0_Camera.exe" })
+                    Assert.Contains(names, n => n.Contains("/LocalServices/" + exe));
+            }
+        }
+
+        [Fact]
+        public void LobbyExitQuitsTheAppAndShutsDownItsChildren()
+        {
+            using (var app = new AppRun())
+            {
+                Assert.EndsWith("projects=", app.ReachLobby());
+                var children = app.FindChildren();
+                Assert.Equal(3, children.Count);
+                app.Click("LobbyExitButton");
+                app.WaitFor("[Start] Quit");
+                Assert.True(app.Process.WaitForExit(20000));
+                Assert.Equal(0, app.Process.ExitCode);
+                // Not its own children: the test watches their /proc entries go.
+                var end = DateTime.Now.AddSeconds(20);
+                while (children.Any(c => Directory.Exists("/proc/" + c.Id)) && DateTime.Now < end) System.Threading.Thread.Sleep(200);
+                Assert.DoesNotContain(children, c => Directory.Exists("/proc/" + c.Id));
+            }
+        }
+
+        [Fact]
+        public void WebViewLoadsItsPageAndPassesPageMessagesToTheHandler()
+        {
+            using (var app = new AppRun())
+            {
+                app.ReachLobby();
+                app.WaitForState("web=loaded");
+                app.Send("js window.external.notify('UnityMessage:Language?timestamp=5')");
+                app.WaitFor("Logging WebViewMessage for type Language");
+                Assert.Contains("Arg Key: timestamp with value 5", app.WaitFor("Language :: "));
+            }
+        }
+
+        [Fact]
+        public void CaptureToolTakesAPhotoAndRecordsAVideoThroughTheCameraChild()
+        {
+            using (var app = new AppRun())
+            {
+                app.ReachLobby();
+                string media = Path.Combine(app.Home, "Pictures", "WeDo");
+                app.Send("capture on");
+                app.Send("capture photo");
+                app.WaitFor("Captured Photo");
+                Assert.Single(Directory.GetFiles(media, "*.jpg"));
+                app.Send("capture video");
+                app.WaitFor("[Start] capture video: True");
+                app.Send("capture stop");
+                app.WaitFor("Captured Video");
+                Assert.Single(Directory.GetFiles(media, "*.mp4"));
+            }
+        }
+
+        [Fact]
+        public void WebViewShowsWithItsInsetsAndHidesAsTheHelpTabOpensAndCloses()
+        {
+            using (var app = new AppRun())
+            {
+                app.ReachLobby();
+                app.Click("NewProject");
+                app.WaitForState("mode=Programming");
+                app.Click("HelpTopBarGroup");
+                app.WaitForState("shown=True insets=86,0,1920x994");
+                app.Click("HelpTopBarGroup");
+                app.WaitForState("shown=False");
+            }
+        }
+
+        [Fact]
+        public void LicenceAcceptedOnceIsNotAskedForOnTheNextStart()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "apphome-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (var app = new AppRun(null, home))
+                {
+                    app.ReachLobby();
+                    app.Click("LobbyExitButton");
+                    Assert.True(app.Process.WaitForExit(20000));
+                }
+                using (var app = new AppRun(null, home))
+                {
+                    Assert.DoesNotContain("ScreenEULA", app.WaitFor("Setting Screen to"));
+                }
+            }
+            finally
+            {
+                try { Directory.Delete(home, true); } catch (Exception) { }
+            }
+        }
+    }
+}
