@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine API: 2D physics reduced to triggers. Each frame the enabled BoxCollider2D boxes
 // on active objects (offset and size scaled by lossyScale, rotation ignored) are tested for overlap, and
 // OnTriggerEnter2D/OnTriggerExit2D are sent to both objects as pairs start or stop overlapping. A collider whose
-// Rigidbody2D (on its object or a parent) is not simulated takes no part; Physics2D.IgnoreLayerCollision filters pairs.
+// Rigidbody2D (on its object or a parent) is not simulated takes no part; Physics2D.IgnoreLayerCollision filters pairs,
+// and colliders of one body never meet.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,7 +78,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if (a.gameObject == b.gameObject || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || !boxes[i].Overlaps(boxes[j]))
+                    if (a.gameObject == b.gameObject || (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || !boxes[i].Overlaps(boxes[j]))
                         continue;
                     long key = Math.Min(a.GetInstanceID(), b.GetInstanceID()) * (long)int.MaxValue + Math.Max(a.GetInstanceID(), b.GetInstanceID());
                     now[key] = new KeyValuePair<Collider2D, Collider2D>(a, b);
