@@ -20,9 +20,9 @@ int DeviceIoControl(intptr_t device, uint32_t code, void *in, uint32_t inSize, u
 }
 int CloseHandle(intptr_t handle) { return 1; }
 
-/* The user's locale is the one the environment names (LC_ALL, LC_MESSAGES or LANG, as "da_DK.UTF-8").
- * GetUserDefaultLCID answers LOCALE_USER_DEFAULT, and GetLocaleInfo gives its LOCALE_SNAME ("da-DK")
- * in UTF-16; with no locale set, or for anything else, the call fails and writes nothing. */
+/* The user's locale is the one the environment names (LC_ALL, LC_MESSAGES or LANG, as "da_DK.UTF-8");
+ * with none set, or the C/POSIX locale, it is en_US. GetUserDefaultLCID answers LOCALE_USER_DEFAULT, and
+ * GetLocaleInfo gives its LOCALE_SNAME ("da-DK") in UTF-16; for anything else the call fails. */
 #include <stdlib.h>
 uint32_t GetUserDefaultLCID(void) { return 0x0400; }
 int GetLocaleInfoW(uint32_t lcid, uint32_t type, uint16_t *data, int size)
@@ -30,7 +30,8 @@ int GetLocaleInfoW(uint32_t lcid, uint32_t type, uint16_t *data, int size)
     const char *names[] = { "LC_ALL", "LC_MESSAGES", "LANG" }, *locale = NULL;
     int i, n = 0;
     for (i = 0; i < 3 && (locale == NULL || *locale == '\0'); i++) locale = getenv(names[i]);
-    if (lcid != 0x0400 || type != 0x5c || locale == NULL || *locale == '\0' || !strcmp(locale, "C") || !strcmp(locale, "POSIX")) return 0;
+    if (lcid != 0x0400 || type != 0x5c) return 0;
+    if (locale == NULL || *locale == '\0' || !strncmp(locale, "C.", 2) || !strcmp(locale, "C") || !strcmp(locale, "POSIX")) locale = "en_US";
     for (; locale[n] != '\0' && locale[n] != '.' && locale[n] != '@'; n++) {
         if (n + 1 >= size) return 0;
         data[n] = locale[n] == '_' ? '-' : (unsigned char)locale[n];
