@@ -20,8 +20,6 @@ public class LoadScreen : MonoBehaviour
     public GameObject ModelBackground;
     public GameObject ContentBackground;
 
-    public LoadScreenMode Mode { get; private set; }
-
     private LoadScreenMode pendingMode;
     private bool hasPendingMode;
 
@@ -60,7 +58,6 @@ public class LoadScreen : MonoBehaviour
 
     private void Apply(LoadScreenMode mode)
     {
-        Mode = mode;
         if (FullscreenBackground)
         {
             FullscreenBackground.SetActive(mode == LoadScreenMode.Fullscreen);

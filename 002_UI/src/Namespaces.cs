@@ -11,6 +11,7 @@ namespace ModalDialog { }
 namespace Model.Integration.Content { }
 namespace Model.Interfaces { }
 namespace Package { }
+namespace QuareNexUnityCallbacks { }
 namespace QuareNexWrapper { }
 namespace Services { }
 namespace UI.CodeInteraction { }
@@ -18,3 +19,4 @@ namespace UI.Elements { }
 namespace UI.ListMenu { }
 namespace UI.RobotTest.Borrowed_C__LEGOTracking_TestApplication { }
 namespace UI.Settings { }
+namespace ZenvaRio.Internal { }

@@ -9,24 +9,17 @@ namespace MediaCaptureWPF
 {
     public class CapturePreview : D3DImage
     {
-        private readonly MediaCapture capture;
-
-        public bool IsPreviewing { get; private set; }
-
         public CapturePreview(MediaCapture capture)
         {
-            this.capture = capture;
         }
 
         public Task StartAsync()
         {
-            IsPreviewing = true;
             return Task.FromResult(true);
         }
 
         public Task StopAsync()
         {
-            IsPreviewing = false;
             return Task.FromResult(true);
         }
     }

@@ -72,12 +72,7 @@ namespace LEGO.Tracking.Domain
     {
         public ApplicationConfiguration(string appVersion, string appName)
         {
-            AppVersion = appVersion;
-            AppName = appName;
         }
-
-        public string AppVersion { get; }
-        public string AppName { get; }
     }
 }
 
@@ -93,12 +88,8 @@ namespace LEGO.Tracking
     {
         public TrackMan(LifecycleRunner runner, IAdobeWrapper adobeWrapper, Domain.ApplicationConfiguration configuration, string version, object fileWrapper, bool logging)
         {
-            Configuration = configuration;
-            Version = version;
         }
 
-        public Domain.ApplicationConfiguration Configuration { get; }
-        public string Version { get; }
         public ProgrammingEvents Programming { get; } = new ProgrammingEvents();
         public NavigationEvents Navigation { get; } = new NavigationEvents();
         public void TrackCustom(string name, Dictionary<string, object> data) { }

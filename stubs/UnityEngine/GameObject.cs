@@ -55,8 +55,6 @@ namespace UnityEngine
             FrameLoop.RefreshTree(this);
         }
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         internal void Attach(Component c)
         {
             c.owner = this;
@@ -72,9 +70,8 @@ namespace UnityEngine
             if (type == typeof(RectTransform))
                 return transformRef as RectTransform ?? FrameLoop.ReplaceTransform(this);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null)
-                        AddComponent(t);
+                if (GetComponent(req.m_Type0) == null)
+                    AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             FrameLoop.Added(c);
@@ -90,21 +87,14 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>() => All(typeof(T)).Cast<T>().ToArray();
-        public Component[] GetComponents(Type type) => All(type).ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(All(typeof(T)).Cast<T>()); }
-
         IEnumerable<Component> All(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive) => InChildren(type, includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => InChildren(type, includeInactive).ToArray();
 
         IEnumerable<Component> InChildren(Type type, bool includeInactive)
         {
@@ -115,22 +105,16 @@ namespace UnityEngine
         }
 
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-        public Component GetComponentInParent(Type type) => InParent(type, false).FirstOrDefault();
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive) => InParent(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        IEnumerable<Component> InParent(Type type, bool includeInactive)
+        public Component GetComponentInParent(Type type)
         {
             for (Transform t = transformRef; (object)t != null; t = t.parentRef)
-                if (includeInactive || t.owner.activeInHierarchy)
+                if (t.owner.activeInHierarchy)
                     foreach (Component c in t.owner.All(type))
-                        yield return c;
+                        return c;
+            return null;
         }
 
-        public void SendMessage(string methodName) => FrameLoop.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => FrameLoop.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => FrameLoop.SendMessage(this, methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => FrameLoop.SendMessage(this, methodName, null, options);
+        public void SendMessage(string methodName, object value) => FrameLoop.SendMessage(this, methodName, value);
 
         // Active objects only, like the engine; a name with '/' is a path from a root object.
         public static GameObject Find(string name)
@@ -149,13 +133,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject[] FindGameObjectsWithTag(string tag) => FrameLoop.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-    }
-
-    public enum SendMessageOptions
-    {
-        RequireReceiver,
-        DontRequireReceiver
+        public static GameObject FindGameObjectWithTag(string tag) => FrameLoop.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
     }
 }

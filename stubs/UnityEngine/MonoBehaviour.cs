@@ -12,16 +12,13 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => FrameLoop.StartCoroutine(this, routine);
 
-        public void StopCoroutine(IEnumerator routine) => FrameLoop.StopCoroutines(this, c => c.routine == routine);
         public void StopCoroutine(Coroutine routine) => FrameLoop.StopCoroutines(this, c => c == routine);
         public void StopAllCoroutines() => FrameLoop.StopCoroutines(this, c => true);
 
         public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time);
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal IEnumerator routine;
         internal MonoBehaviour owner;
@@ -29,26 +26,22 @@ namespace UnityEngine
         // What the routine waits for: a frame number, a time, a nested coroutine, a polled condition or the end of the frame.
         internal int resumeFrame;
         internal float resumeTime;
-        internal bool realtime;
         internal Coroutine waitingOn;
         internal Func<bool> waitWhile;
         internal bool endOfFrame;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -58,7 +51,7 @@ namespace UnityEngine
         public override bool keepWaiting => !predicate();
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         // Every operation here completes at once.
         public bool isDone => true;

@@ -41,12 +41,10 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             data = LocalFetch.Read(url, out string e);
             error = e;
         }
 
-        public string url { get; }
         public string error { get; }
         public bool isDone => true;
         public override bool keepWaiting => false;
@@ -66,24 +64,19 @@ namespace UnityEngine.Networking
     {
         internal byte[] bytes;
 
-        public byte[] data => bytes;
         public string text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
         public UnityWebRequest(string url) { this.url = url; }
 
         public string url { get; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
+        public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public string error { get; private set; }
         public bool isNetworkError => error != null;
-        public bool isDone { get; private set; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
 
@@ -91,8 +84,7 @@ namespace UnityEngine.Networking
         {
             downloadHandler.bytes = LocalFetch.Read(url, out string e);
             error = e;
-            isDone = true;
-            return new UnityWebRequestAsyncOperation { webRequest = this };
+            return new UnityWebRequestAsyncOperation();
         }
 
         public void Dispose() { }

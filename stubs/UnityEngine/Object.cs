@@ -52,17 +52,13 @@ namespace UnityEngine
         }
 
         public static void DestroyImmediate(Object obj) => FrameLoop.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => FrameLoop.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target) { }
 
         public static Object Instantiate(Object original) => Instantiation.Clone(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Instantiation.Clone(original, parent, false);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Instantiation.Clone(original, parent, instantiateInWorldSpace);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate(original, position, rotation, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            var clone = Instantiation.Clone(original, parent, false);
+            var clone = Instantiation.Clone(original, null, false);
             Transform t = clone is GameObject g ? g.transform : (clone as Component)?.transform;
             if (t != null)
             {
@@ -72,13 +68,11 @@ namespace UnityEngine
             return clone;
         }
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiation.Clone(original, parent, false);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiation.Clone(original, parent, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
         // Like the engine: only components of active objects in the scene are found.
-        public static Object[] FindObjectsOfType(Type type) => FindAll(type).ToArray();
         public static T[] FindObjectsOfType<T>() where T : Object => FindAll(typeof(T)).Cast<T>().ToArray();
         public static Object FindObjectOfType(Type type) => FindAll(type).FirstOrDefault();
         public static T FindObjectOfType<T>() where T : Object => (T)FindAll(typeof(T)).FirstOrDefault();

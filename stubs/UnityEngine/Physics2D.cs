@@ -53,7 +53,7 @@ namespace UnityEngine
                 ignoredLayers.Remove(LayerKey(layer1, layer2));
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers.Contains(LayerKey(layer1, layer2));
+        static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers.Contains(LayerKey(layer1, layer2));
 
         static bool Takes(Collider2D c)
         {

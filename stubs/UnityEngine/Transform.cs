@@ -53,11 +53,9 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
-        public void Rotate(Vector3 eulers) => localRot = localRot * Quaternion.Euler(eulers);
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
+        public void Rotate(float xAngle, float yAngle, float zAngle) => localRot = localRot * Quaternion.Euler(new Vector3(xAngle, yAngle, zAngle));
 
         public Transform parent { get => parentRef; set => SetParent(value); }
-        public Transform root => (object)parentRef == null ? this : parentRef.root;
         public int childCount => children.Count;
 
         public void SetParent(Transform p) => SetParent(p, true);

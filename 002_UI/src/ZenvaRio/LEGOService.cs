@@ -30,7 +30,7 @@ namespace ZenvaRio
 
         /// <summary>
         /// Builds the class that matches the IO type in the payload's ConnectInfo. Types without
-        /// a class of their own (e.g. the generic IO) become a plain LEGOService.
+        /// a class of their own (e.g. the generic IO or the tone player) become a plain LEGOService.
         /// </summary>
         internal static LEGOService CreateLEGOService(JSONNode jsonData, ILEGODevice legoDevice)
         {
@@ -43,8 +43,6 @@ namespace ZenvaRio
                     return new LEGOVoltageSensor(jsonData, legoDevice);
                 case IOType.LEIOTypeCurrent:
                     return new LEGOCurrentSensor(jsonData, legoDevice);
-                case IOType.LEIOTypePiezoTone:
-                    return new LEGOPiezoTonePlayer(jsonData, legoDevice);
                 case IOType.LEIOTypeRGBLight:
                     return new LEGORGBLight(jsonData, legoDevice);
                 case IOType.LEIOTypeTiltSensor:

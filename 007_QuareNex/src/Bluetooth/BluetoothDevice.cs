@@ -36,7 +36,6 @@ namespace QuareNex.Bluetooth
         private readonly Dictionary<Guid, Wrapper.GattCharacteristic> characteristics = new Dictionary<Guid, Wrapper.GattCharacteristic>();
         private readonly SemaphoreSlim attachedIoAnnounced = new SemaphoreSlim(0);
         private string name;
-        private string endpointId;
         private DeviceConnectingState connectingState;
 
         internal BluetoothDevice(string deviceId, IDeviceInformation standartDevice, BluetoothDeviceManager deviceManager)
@@ -83,7 +82,7 @@ namespace QuareNex.Bluetooth
             get { lock (services) return services.ToList(); }
         }
 
-        internal string NativeId => endpointId;
+        internal string NativeId { get; private set; }
 
         public void AddDelegate(IDeviceDelegate deviceDelegate)
         {
@@ -109,7 +108,7 @@ namespace QuareNex.Bluetooth
         internal void UpdateNativeDevice(IDeviceInformation information)
         {
             nativeDevice = information;
-            endpointId = information.Id;
+            NativeId = information.Id;
             name = information.Name;
             ConnectState = DeviceState.DisconnectedAdvertising;
         }

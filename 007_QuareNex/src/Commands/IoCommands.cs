@@ -7,13 +7,10 @@ namespace QuareNex.Commands
     /// <summary>
     /// Bytes for the IO service's input command characteristic:
     /// [0x01, connectId, typeId, mode, deltaInterval (uint32 LE), unit, notificationsEnabled] sets
-    /// an input format (the hub answers on the input format characteristic with the same bytes),
-    /// [0x00, connectId] asks for the current value (the hub answers on input value with
-    /// [0x01, connectId, values...]).
+    /// an input format (the hub answers on the input format characteristic with the same bytes).
     /// </summary>
     internal static class InputCommand
     {
-        internal const byte ReadValue = 0x00;
         internal const byte WriteInputFormat = 0x01;
 
         internal static byte[] InputFormatCommand(InputFormat format)
@@ -23,11 +20,6 @@ namespace QuareNex.Commands
             bytes.Add((byte)format.Unit);
             bytes.Add((byte)(format.NotificationsEnabled ? 1 : 0));
             return bytes.ToArray();
-        }
-
-        internal static byte[] ReadValueCommand(int connectId)
-        {
-            return new byte[] { ReadValue, (byte)connectId };
         }
     }
 

@@ -20,13 +20,11 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
-        static readonly Queue<Event> guiEvents = new Queue<Event>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly object sync = new object();
         internal static readonly Stopwatch clock = Stopwatch.StartNew();
         internal static bool quitRequested;
         static bool focusSent;
-        static int loading;
 
         class Timer
         {
@@ -47,26 +45,6 @@ namespace UnityEngine
             Application.persistentDataPath = Path.GetFullPath(persistentDataPath ?? Application.dataPath + "/PersistentData").Replace('\\', '/').TrimEnd('/');
             Directory.CreateDirectory(Application.persistentDataPath);
             PlayerPrefs.Reload();
-        }
-
-        /// <summary>Builds the scene as the engine loads one: while <paramref name="build"/> creates objects and
-        /// sets their fields, no Awake/OnEnable runs; afterwards each active object gets Awake and OnEnable, and
-        /// Start follows on the next frame.</summary>
-        public static void LoadScene(Action build)
-        {
-            loading++;
-            try
-            {
-                build();
-            }
-            finally
-            {
-                loading--;
-            }
-            if (loading == 0)
-                foreach (GameObject go in SceneObjects())
-                    if ((object)go.transformRef.parentRef == null && !go.destroyed)
-                        RefreshTree(go);
         }
 
         /// <summary>Makes Resources.Load(path) return <paramref name="asset"/>. A GameObject registered here
@@ -118,7 +96,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs one frame: Start, FixedUpdate, 2D triggers, Update, Invoke timers, coroutines,
-        /// LateUpdate, OnGUI (queued events, then Repaint), end-of-frame coroutines, due Destroy calls.</summary>
+        /// LateUpdate, OnGUI (Repaint), end-of-frame coroutines, due Destroy calls.</summary>
         public static void RunFrame()
         {
             Time.Advance();
@@ -143,19 +121,6 @@ namespace UnityEngine
             RunCoroutines(true);
             RunDestroys();
         }
-
-        /// <summary>Queues an input event (key press, ...) for the next OnGUI pass (Event.current).</summary>
-        public static void PostEvent(Event e)
-        {
-            lock (sync)
-                guiEvents.Enqueue(e);
-        }
-
-        /// <summary>Sends OnApplicationFocus(hasFocus) to the running behaviours.</summary>
-        public static void SetApplicationFocus(bool hasFocus) => Broadcast("OnApplicationFocus", hasFocus);
-
-        /// <summary>Sends OnApplicationPause(paused) to the running behaviours.</summary>
-        public static void SetApplicationPause(bool paused) => Broadcast("OnApplicationPause", paused);
 
         // ---- the scene ----
 
@@ -204,7 +169,7 @@ namespace UnityEngine
         // OnEnable/OnDisable as it is enabled and active or not; coroutines stop on an inactive object.
         internal static void Refresh(MonoBehaviour b)
         {
-            if (b.destroyed || loading > 0)
+            if (b.destroyed)
                 return;
             bool active = b.owner.activeInHierarchy;
             if (active && !b.awoken)
@@ -272,7 +237,7 @@ namespace UnityEngine
                     Call(b, message, args);
         }
 
-        internal static MethodInfo FindMethod(Type type, string name, int maxArgs)
+        static MethodInfo FindMethod(Type type, string name, int maxArgs)
         {
             var key = (type, name, maxArgs);
             lock (methods)
@@ -321,31 +286,22 @@ namespace UnityEngine
             }
         }
 
-        internal static void SendMessage(GameObject go, string name, object value, SendMessageOptions options)
+        internal static void SendMessage(GameObject go, string name, object value)
         {
             bool received = false;
             if (go.activeInHierarchy)
                 foreach (Component c in go.components.ToArray())
                     if (c is MonoBehaviour mb && !mb.destroyed)
                         received |= value == null ? Call(mb, name) : Call(mb, name, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received)
                 Debug.LogError("SendMessage " + name + " has no receiver!");
         }
 
+        // No input device is read, so the only OnGUI event is Repaint.
         static void RunGui()
         {
-            var events = new List<Event>();
-            lock (sync)
-                while (guiEvents.Count > 0)
-                    events.Add(guiEvents.Dequeue());
-            events.Add(new Event { type = EventType.Repaint });
-            foreach (Event e in events)
-                foreach (MonoBehaviour b in Behaviours())
-                    if (b.live && b.started)
-                    {
-                        Event.current = e;
-                        Call(b, "OnGUI");
-                    }
+            Event.current = new Event { type = EventType.Repaint };
+            Phase("OnGUI");
             Event.current = null;
         }
 
@@ -404,7 +360,6 @@ namespace UnityEngine
             switch (c.routine.Current)
             {
                 case WaitForSeconds w:
-                    c.realtime = false;
                     c.resumeTime = Time.time + w.seconds;
                     break;
                 case WaitForEndOfFrame _:
@@ -550,11 +505,11 @@ namespace UnityEngine
         static double last = -1;
 
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
+        // The time scale is never set: scaled and unscaled time are one.
+        public static float deltaTime => unscaledDeltaTime;
         public static float unscaledDeltaTime { get; private set; }
         public static float timeSinceLevelLoad => time;
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup => (float)FrameLoop.clock.Elapsed.TotalSeconds;
 
         internal static void Advance()
@@ -562,7 +517,6 @@ namespace UnityEngine
             double now = FrameLoop.clock.Elapsed.TotalSeconds;
             unscaledDeltaTime = last < 0 ? 0.02f : (float)Math.Min(now - last, 1.0 / 3.0);
             last = now;
-            deltaTime = unscaledDeltaTime * timeScale;
             time += deltaTime;
             frameCount++;
         }

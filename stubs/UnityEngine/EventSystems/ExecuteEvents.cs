@@ -9,16 +9,11 @@ namespace UnityEngine.EventSystems
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-        static T Pointer<T>(BaseEventData data) where T : BaseEventData => (T)data;
-
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler => (h, d) => h.OnPointerEnter(Pointer<PointerEventData>(d));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler => (h, d) => h.OnPointerExit(Pointer<PointerEventData>(d));
-        public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, d) => h.OnPointerDown(Pointer<PointerEventData>(d));
-        public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, d) => h.OnPointerUp(Pointer<PointerEventData>(d));
-        public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick(Pointer<PointerEventData>(d));
-        public static EventFunction<IBeginDragHandler> beginDragHandler => (h, d) => h.OnBeginDrag(Pointer<PointerEventData>(d));
-        public static EventFunction<IDragHandler> dragHandler => (h, d) => h.OnDrag(Pointer<PointerEventData>(d));
-        public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag(Pointer<PointerEventData>(d));
+        public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, d) => h.OnPointerDown((PointerEventData)d);
+        public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, d) => h.OnPointerUp((PointerEventData)d);
+        public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick((PointerEventData)d);
+        public static EventFunction<IBeginDragHandler> beginDragHandler => (h, d) => h.OnBeginDrag((PointerEventData)d);
+        public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag((PointerEventData)d);
 
         // Calls the handler on every component of the target that implements it and is enabled on an active object.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
@@ -65,8 +60,7 @@ namespace UnityEngine.EventSystems
         Cancel = 16
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-        IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IEndDragHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -93,13 +87,10 @@ namespace UnityEngine.EventSystems
                     e.callback?.Invoke(eventData);
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) => Raise(EventTriggerType.PointerEnter, eventData);
-        public virtual void OnPointerExit(PointerEventData eventData) => Raise(EventTriggerType.PointerExit, eventData);
         public virtual void OnPointerDown(PointerEventData eventData) => Raise(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Raise(EventTriggerType.PointerUp, eventData);
         public virtual void OnPointerClick(PointerEventData eventData) => Raise(EventTriggerType.PointerClick, eventData);
         public virtual void OnBeginDrag(PointerEventData eventData) => Raise(EventTriggerType.BeginDrag, eventData);
-        public virtual void OnDrag(PointerEventData eventData) => Raise(EventTriggerType.Drag, eventData);
         public virtual void OnEndDrag(PointerEventData eventData) => Raise(EventTriggerType.EndDrag, eventData);
     }
 }

@@ -11,12 +11,6 @@ namespace UnityEngine.UI
         public int right;
         public int top;
         public int bottom;
-
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
     }
 
     public class LayoutElement : UIBehaviour
@@ -31,7 +25,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
 
-        public RectOffset padding { get => m_Padding; set => m_Padding = value; }
+        public RectOffset padding => m_Padding;
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup

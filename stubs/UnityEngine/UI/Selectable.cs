@@ -23,7 +23,7 @@ namespace UnityEngine.UI
 
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
-        public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
+        public Image image => m_TargetGraphic as Image;
         public Transition transition { get; set; } = Transition.ColorTint;
         public SpriteState spriteState { get; set; }
 
@@ -39,7 +39,7 @@ namespace UnityEngine.UI
 
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public ButtonClickedEvent onClick => m_OnClick;
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -50,24 +50,9 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool> { }
-
         [SerializeField] bool m_IsOn;
 
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get => m_IsOn;
-            set
-            {
-                if (m_IsOn == value)
-                    return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn { get => m_IsOn; set => m_IsOn = value; }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -88,7 +73,7 @@ namespace UnityEngine.UI
 
         public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public SliderEvent onValueChanged => m_OnValueChanged;
 
         public virtual float value
         {
@@ -110,7 +95,6 @@ namespace UnityEngine.UI
         [SerializeField] int m_CharacterLimit;
 
         public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
-        public bool isFocused { get; private set; }
 
         public string text
         {
@@ -122,8 +106,9 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ActivateInputField() => isFocused = true;
-        public void DeactivateInputField() => isFocused = false;
+        // No keyboard is read: focus and the caret change nothing.
+        public void ActivateInputField() { }
+        public void DeactivateInputField() { }
         public void MoveTextEnd(bool shift) { }
     }
 
@@ -140,7 +125,7 @@ namespace UnityEngine.UI
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public MovementType movementType { get; set; } = MovementType.Elastic;
         public float scrollSensitivity { get; set; } = 1f;
-        public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public ScrollRectEvent onValueChanged => m_OnValueChanged;
 
         // A drag moves the content by the pointer's delta and reports the new position.
         public virtual void OnBeginDrag(PointerEventData eventData) { }

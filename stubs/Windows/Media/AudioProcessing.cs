@@ -1,5 +1,5 @@
 // Stand-in for Windows.Media.AudioProcessing (WinRT), used by the camera process (006).
 namespace Windows.Media
 {
-    public enum AudioProcessing { Default, Raw }
+    public enum AudioProcessing { Default }
 }

@@ -2,7 +2,7 @@
 // IO (a motor, a tilt sensor, a motion sensor, the built-in RGB light, piezo, voltage and current
 // sensors). It answers each write by decoding it on its own:
 //   input command  [0x01, connectId, typeId, mode, deltaInterval (uint32 LE), unit, notify] sets a
-//                  port's input format (answered on input format), [0x00, connectId] asks for a value;
+//                  port's input format (answered on input format);
 //   output command [connectId, command, payload length, payload...]: 0x01 motor power (sbyte,
 //                  127 = brake, 0 = drift), 0x02 tone (frequency, milliseconds: uint16 LE each),
 //                  0x03 stop tone, 0x04 RGB colour (r, g, b), 0x05 colour index;
@@ -67,7 +67,6 @@ namespace SimulatedHub
         {
             Address = address;
             Name = name;
-            IsPowered = true;
             // The two ports are hub index 0 and 1; the third external IO has no port left and
             // takes 3, since 2 is where the app addresses the hub itself (internal).
             AddPort(1, 0, 0x01);
@@ -95,12 +94,10 @@ namespace SimulatedHub
         public bool IsPaired { get; internal set; }
         public bool BondLost { get; internal set; }
         public bool IsConnected { get; private set; }
-        public bool IsPowered { get; private set; }
 
         public int MotorPower(int connectId) { lock (this) return ports[connectId].Power; }
         public bool MotorBraking(int connectId) { lock (this) return ports[connectId].Braking; }
         public int PortMode(int connectId) { lock (this) return ports[connectId].Mode; }
-        public bool PortNotifying(int connectId) { lock (this) return ports[connectId].Notify; }
         public byte[] LightColor(int connectId) { lock (this) return (byte[])ports[connectId].Rgb.Clone(); }
         public int LightColorIndex(int connectId) { lock (this) return ports[connectId].ColorIndex; }
         public int ToneFrequency(int connectId) { lock (this) return ports[connectId].ToneFrequency; }
@@ -138,17 +135,15 @@ namespace SimulatedHub
         internal void Attach(BluetoothLEDevice device) { lock (this) devices.Add(device); }
         internal void Detach(BluetoothLEDevice device) { lock (this) devices.Remove(device); }
 
-        internal bool Connect()
+        internal void Connect()
         {
             lock (this)
             {
-                if (!IsPowered) return false;
                 if (!IsConnected)
                 {
                     IsConnected = true;
                     RaiseConnectionStatus();
                 }
-                return true;
             }
         }
 
@@ -171,16 +166,14 @@ namespace SimulatedHub
             Hubs.RaiseChanged();
         }
 
-        internal bool Pair()
+        internal void Pair()
         {
             lock (this)
             {
-                if (!IsPowered) return false;
                 IsPaired = true;
                 BondLost = false;
                 Connect();
                 Hubs.RaiseChanged();
-                return true;
             }
         }
 
@@ -260,11 +253,6 @@ namespace SimulatedHub
         {
             Port port;
             if (value.Length < 2 || !ports.TryGetValue(value[1], out port)) return false;
-            if (value[0] == 0x00 && value.Length == 2)
-            {
-                SendValue(port, true);
-                return true;
-            }
             if (value[0] != 0x01 || value.Length != 10 || value[2] != port.TypeId) return false;
             port.Mode = value[3];
             port.Delta = BitConverter.ToUInt32(value, 4);

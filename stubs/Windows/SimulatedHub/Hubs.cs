@@ -19,7 +19,6 @@ namespace SimulatedHub
     {
         public const ulong AdapterAddress = 0x001A7DDA7113;
         public const string AdapterId = @"\\?\USB#VID_0A5C&PID_21E8#5&2b1c1d3e&0&2#{92383b0e-f90e-4ac9-8d44-8c2d0d0ebda2}";
-        public static bool RadioOn = true;
 
         private static readonly List<Hub> all = new List<Hub>();
         private static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
@@ -35,8 +34,6 @@ namespace SimulatedHub
             var thread = new Thread(() => { foreach (var action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true, Name = "SimulatedHub" };
             thread.Start();
         }
-
-        public static IReadOnlyList<Hub> All => all;
 
         internal static void Post(Action action)
         {
@@ -82,7 +79,6 @@ namespace SimulatedHub
             {
                 { "System.Devices.Aep.DeviceAddress", Colons(hub.Address) },
                 { "System.Devices.Aep.IsConnected", hub.IsConnected },
-                { "System.Devices.Aep.IsPresent", hub.IsPowered },
             };
             return new DeviceInformation(EndpointId(hub), hub.Name, DeviceInformationKind.AssociationEndpoint, properties, hub);
         }
@@ -96,10 +92,7 @@ namespace SimulatedHub
             var infos = new List<DeviceInformation> { new DeviceInformation(AdapterId, "Bluetooth adapter", DeviceInformationKind.DeviceInterface, new Dictionary<string, object>(), null) };
             foreach (var hub in all.ToList())
             {
-                if (hub.IsPowered)
-                {
-                    infos.Add(EndpointInfo(hub));
-                }
+                infos.Add(EndpointInfo(hub));
                 if (hub.IsPaired)
                 {
                     infos.AddRange(Hub.Table.Keys.Select(uuid => new DeviceInformation(ServiceInterfaceId(hub, uuid), hub.Name, DeviceInformationKind.DeviceInterface,

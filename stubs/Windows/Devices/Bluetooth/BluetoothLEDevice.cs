@@ -31,20 +31,14 @@ namespace Windows.Devices.Bluetooth
         public static Task<BluetoothLEDevice> FromBluetoothAddressAsync(ulong bluetoothAddress)
         {
             var hub = Hubs.Find(bluetoothAddress);
-            return Task.FromResult(hub != null && hub.IsPowered ? new BluetoothLEDevice(hub) : null);
+            return Task.FromResult(hub != null ? new BluetoothLEDevice(hub) : null);
         }
 
         public static Task<BluetoothLEDevice> FromIdAsync(string deviceId)
         {
             var hub = Hubs.FromId(deviceId);
-            return Task.FromResult(hub != null && hub.IsPowered ? new BluetoothLEDevice(hub) : null);
+            return Task.FromResult(hub != null ? new BluetoothLEDevice(hub) : null);
         }
-
-        public ulong BluetoothAddress => hub.Address;
-
-        public string Name => hub.Name;
-
-        public string DeviceId => Hubs.EndpointId(hub);
 
         public DeviceInformation DeviceInformation => Hubs.EndpointInfo(hub);
 
@@ -58,10 +52,7 @@ namespace Windows.Devices.Bluetooth
 
         public Task<GattDeviceServicesResult> GetGattServicesAsync()
         {
-            if (!hub.Connect())
-            {
-                return Task.FromResult(new GattDeviceServicesResult(GattCommunicationStatus.Unreachable, new List<GattDeviceService>()));
-            }
+            hub.Connect();
             return Task.FromResult(new GattDeviceServicesResult(GattCommunicationStatus.Success, Hub.Table.Keys.Select(uuid => new GattDeviceService(hub, uuid)).ToList()));
         }
 

@@ -22,8 +22,6 @@ namespace Windows.Devices.Enumeration
 
     public enum DeviceUnpairingResultStatus { Unpaired, AlreadyUnpaired, OperationAlreadyInProgress, AccessDenied, Failed }
 
-    public enum DeviceWatcherStatus { Created, Started, EnumerationCompleted, Stopping, Stopped, Aborted }
-
     public partial class DeviceInformation
     {
         private readonly Dictionary<string, object> properties;
@@ -102,8 +100,8 @@ namespace Windows.Devices.Enumeration
 
         public Task<DevicePairingResult> PairAsync(DevicePairingProtectionLevel minProtectionLevel)
         {
-            var status = hub.Pair() ? DevicePairingResultStatus.Paired : DevicePairingResultStatus.ConnectionRejected;
-            return Task.FromResult(new DevicePairingResult { Status = status, ProtectionLevelUsed = minProtectionLevel });
+            hub.Pair();
+            return Task.FromResult(new DevicePairingResult { Status = DevicePairingResultStatus.Paired, ProtectionLevelUsed = minProtectionLevel });
         }
 
         public Task<DeviceUnpairingResult> UnpairAsync()
@@ -126,8 +124,8 @@ namespace Windows.Devices.Enumeration
     }
 
     /// <summary>
-    /// Reports the devices matching its filter (Added, then EnumerationCompleted) and, while
-    /// started, every later change of the simulated world: Added, Updated (a new name) or Removed.
+    /// Reports the devices matching its filter (Added) and, while started, every later change of
+    /// the simulated world: Added, Updated (a new name) or Removed.
     /// </summary>
     public partial class DeviceWatcher
     {
@@ -137,10 +135,8 @@ namespace Windows.Devices.Enumeration
         public event TypedEventHandler<DeviceWatcher, DeviceInformation> Added;
         public event TypedEventHandler<DeviceWatcher, DeviceInformationUpdate> Updated;
         public event TypedEventHandler<DeviceWatcher, DeviceInformationUpdate> Removed;
-        public event TypedEventHandler<DeviceWatcher, object> EnumerationCompleted;
-        public event TypedEventHandler<DeviceWatcher, object> Stopped;
 
-        public DeviceWatcherStatus Status { get; private set; }
+        private bool stopped;
 
         internal DeviceWatcher(string aqsFilter)
         {
@@ -149,31 +145,21 @@ namespace Windows.Devices.Enumeration
 
         public void Start()
         {
-            Status = DeviceWatcherStatus.Started;
+            stopped = false;
             Hubs.Changed += Refresh;
-            Hubs.Post(() =>
-            {
-                Refresh();
-                Status = DeviceWatcherStatus.EnumerationCompleted;
-                EnumerationCompleted?.Invoke(this, null);
-            });
+            Hubs.Post(Refresh);
         }
 
         public void Stop()
         {
             Hubs.Changed -= Refresh;
-            Status = DeviceWatcherStatus.Stopping;
-            Hubs.Post(() =>
-            {
-                Status = DeviceWatcherStatus.Stopped;
-                Stopped?.Invoke(this, null);
-            });
+            stopped = true;
         }
 
         // Runs on the simulation's thread.
         private void Refresh()
         {
-            if (Status == DeviceWatcherStatus.Stopping || Status == DeviceWatcherStatus.Stopped) return;
+            if (stopped) return;
             var now = DeviceInformation.Matching(aqsFilter);
             foreach (var device in now)
             {

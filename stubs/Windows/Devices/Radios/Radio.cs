@@ -16,7 +16,7 @@ namespace Windows.Devices.Radios
 
         public static Task<IReadOnlyList<Radio>> GetRadiosAsync()
         {
-            IReadOnlyList<Radio> radios = new List<Radio> { new Radio { Kind = RadioKind.Bluetooth, Name = "Bluetooth", State = SimulatedHub.Hubs.RadioOn ? RadioState.On : RadioState.Off } };
+            IReadOnlyList<Radio> radios = new List<Radio> { new Radio { Kind = RadioKind.Bluetooth, Name = "Bluetooth", State = RadioState.On } };
             return Task.FromResult(radios);
         }
     }

@@ -9,9 +9,9 @@ using Windows.Storage.Streams;
 
 namespace Windows.Media.Capture
 {
-    public enum MediaCategory { Other, Communications, Media, GameChat, Speech }
+    public enum MediaCategory { Media }
 
-    public enum PhotoCaptureSource { Auto, VideoPreview, Photo }
+    public enum PhotoCaptureSource { Auto }
 
     public enum StreamingCaptureMode { AudioAndVideo, Audio, Video }
 

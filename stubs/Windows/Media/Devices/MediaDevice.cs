@@ -2,7 +2,7 @@
 // machine has no microphone, so the default audio capture id is empty.
 namespace Windows.Media.Devices
 {
-    public enum AudioDeviceRole { Default, Communications }
+    public enum AudioDeviceRole { Default }
 
     public static class MediaDevice
     {

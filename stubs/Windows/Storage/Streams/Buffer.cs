@@ -7,18 +7,12 @@ namespace Windows.Storage.Streams
 {
     public partial interface IBuffer
     {
-        uint Capacity { get; }
-        uint Length { get; set; }
+        uint Length { get; }
     }
 
     public partial class Buffer : IBuffer
     {
         internal readonly byte[] Bytes;
-
-        public Buffer(uint capacity)
-        {
-            Bytes = new byte[capacity];
-        }
 
         internal Buffer(byte[] bytes)
         {
@@ -26,9 +20,7 @@ namespace Windows.Storage.Streams
             Length = (uint)bytes.Length;
         }
 
-        public uint Capacity => (uint)Bytes.Length;
-
-        public uint Length { get; set; }
+        public uint Length { get; private set; }
 
         internal byte[] ToArray()
         {
@@ -43,8 +35,6 @@ namespace Windows.Storage.Streams
         private readonly List<byte> bytes = new List<byte>();
 
         public void WriteBytes(byte[] value) => bytes.AddRange(value);
-
-        public void WriteByte(byte value) => bytes.Add(value);
 
         public IBuffer DetachBuffer()
         {

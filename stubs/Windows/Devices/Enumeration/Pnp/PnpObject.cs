@@ -9,7 +9,6 @@ namespace Windows.Devices.Enumeration.Pnp
 
     public partial class PnpObject
     {
-        public string Id { get; private set; }
         public IReadOnlyDictionary<string, object> Properties { get; private set; }
 
         public static Task<PnpObject> CreateFromIdAsync(PnpObjectType type, string id, IEnumerable<string> requestedProperties)
@@ -26,7 +25,7 @@ namespace Windows.Devices.Enumeration.Pnp
             {
                 if (all.ContainsKey(key)) properties[key] = all[key];
             }
-            return Task.FromResult(new PnpObject { Id = id, Properties = properties });
+            return Task.FromResult(new PnpObject { Properties = properties });
         }
     }
 }
