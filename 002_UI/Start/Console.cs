@@ -1,83 +1,146 @@
-// Standard input as a user's hands: each line is read on a thread and acted on in a frame.
-//   click <name>   clicks the active object of that name (or path), as a pointer click would
-//   state          prints the app's mode, whether startup screens still run, the lobby's projects
-//                  and the web view's state (page loaded, shown, insets)
+// Standard input as a user's hands: each line is read on a thread and run in the frames, one line
+// after the other (a line that takes frames, such as a drag, ends before the next begins). A line is
+// a verb and its arguments; each verb is a static method of this assembly marked [Command("verb")],
+// taking the rest of the line, that either acts at once or returns an IEnumerator that runs as a
+// coroutine. "help" lists the verbs. The verbs of the app's own areas:
 //   js <script>    runs what the page's script would do in the web view (the web-view child runs no
 //                  script of its own)
 //   capture on|off|photo|video|stop
 //                  the capture tool's calls to the camera, into the app's media folder
+//   state          prints the app's mode, whether startup screens still run, the lobby's projects
+//                  and the web view's state (page loaded, shown, insets)
 using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
-using DoOnMainThread;
 using Managers;
 using Model.Project;
 using UI;
 using UI.Lobby;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 namespace Start
 {
-	public static class ConsoleInput
+	/// <summary>Marks a static method (string arguments; void or IEnumerator) as the verb of a line of input.</summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class CommandAttribute : Attribute
 	{
-		public static void Start()
+		public readonly string Verb;
+		public readonly string Usage;
+
+		public CommandAttribute(string verb, string usage)
+		{
+			Verb = verb;
+			Usage = usage;
+		}
+	}
+
+	public class ConsoleInput : MonoBehaviour
+	{
+		static readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+		static readonly Dictionary<string, MethodInfo> commands = typeof(ConsoleInput).Assembly.GetTypes()
+			.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			.Where(m => m.IsDefined(typeof(CommandAttribute), false))
+			.ToDictionary(m => m.GetCustomAttribute<CommandAttribute>().Verb);
+
+		public static void Listen(GameObject host)
 		{
 			var thread = new Thread(() =>
 			{
 				string line;
-				while ((line = Console.ReadLine()) != null)
+				while ((line = System.Console.ReadLine()) != null)
 				{
-					string command = line.Trim();
-					ExecuteOnMainThread.Enqueue(() => Run(command));
+					lines.Add(line.Trim());
 				}
 			});
 			thread.IsBackground = true;
 			thread.Start();
+			host.AddComponent<ConsoleInput>();
 		}
 
-		static void Run(string command)
+		IEnumerator Start()
 		{
-			if (command.StartsWith("click "))
+			while (true)
 			{
-				string name = command.Substring(6);
-				GameObject target = GameObject.Find(name);
-				if (target == null)
+				if (lines.TryTake(out string line) && line.Length > 0)
 				{
-					Debug.Log("[Start] not found: " + name);
-					return;
+					IEnumerator running = null;
+					try
+					{
+						running = Run(line);
+					}
+					catch (Exception e)
+					{
+						Debug.Log("[Start] failed: " + line + ": " + (e.InnerException ?? e).Message);
+					}
+					if (running != null)
+					{
+						yield return running;
+					}
 				}
-				ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-				Debug.Log("[Start] clicked: " + name);
+				else
+				{
+					yield return null;
+				}
 			}
-			else if (command.StartsWith("js "))
+		}
+
+		static IEnumerator Run(string line)
+		{
+			int space = line.IndexOf(' ');
+			string verb = space < 0 ? line : line.Substring(0, space);
+			string args = space < 0 ? "" : line.Substring(space + 1).Trim();
+			if (!commands.TryGetValue(verb, out MethodInfo command))
 			{
-				TopBar.Instance.WebViewManager.EvaluatingJavaScript(command.Substring(3), false);
+				Debug.Log("[Start] unknown command: " + verb + " (help lists them)");
+				return null;
 			}
-			else if (command.StartsWith("capture "))
+			return command.Invoke(null, new object[] { args }) as IEnumerator;
+		}
+
+		[Command("help", "help: lists the commands")]
+		static void Help(string args)
+		{
+			foreach (MethodInfo command in commands.Values.OrderBy(m => m.GetCustomAttribute<CommandAttribute>().Verb))
 			{
-				ICaptureManager camera = CaptureToolPane.Instance.CurrentCaptureManager;
-				string media = PersisterUtilities.GetMediaStorageLocation();
-				string action = command.Substring(8);
-				bool done = action == "on" ? camera.StartCaptureSession()
-					: action == "off" ? camera.StopCaptureSession()
-					: action == "photo" ? camera.CaptureImage(media)
-					: action == "video" ? camera.StartRecording(media)
-					: action == "stop" && camera.StopRecording(media);
-				Debug.Log("[Start] capture " + action + ": " + done + " in " + media);
+				Debug.Log("[Start] " + command.GetCustomAttribute<CommandAttribute>().Usage);
 			}
-			else if (command == "state")
-			{
-				var lobby = LobbyManager.Instance;
-				var web = TopBar.Instance.WebViewManager;
-				WebViewInsets insets = web.WebView.GetInsets();
-				string projects = lobby && lobby.ProjectsLoaded
-					? string.Join("|", UnityEngine.Object.FindObjectsOfType<LobbyProject>().Select(p => p.Name).OrderBy(n => n))
-					: "";
-				Debug.Log("[Start] state mode=" + AppManager.Instance.ApplicationMode + " startup=" + (StartupManager.Instance ? "running" : "done")
-					+ " lobby=" + (lobby && lobby.ProjectsLoaded ? "loaded" : "none") + " web=" + (web.WebView.Loaded() ? "loaded" : "loading")
-					+ " shown=" + web.IsShowing + " insets=" + insets.Top + "," + insets.Left + "," + insets.Width + "x" + insets.Height + " projects=" + projects);
-			}
+		}
+
+		[Command("js", "js <script>: runs what the page's own script would run in the web view")]
+		static void RunPageScript(string script)
+		{
+			TopBar.Instance.WebViewManager.EvaluatingJavaScript(script, false);
+		}
+
+		[Command("capture", "capture on|off|photo|video|stop: the capture manager's calls, into the media folder")]
+		static void Capture(string action)
+		{
+			ICaptureManager camera = CaptureToolPane.Instance.CurrentCaptureManager;
+			string media = PersisterUtilities.GetMediaStorageLocation();
+			bool done = action == "on" ? camera.StartCaptureSession()
+				: action == "off" ? camera.StopCaptureSession()
+				: action == "photo" ? camera.CaptureImage(media)
+				: action == "video" ? camera.StartRecording(media)
+				: action == "stop" && camera.StopRecording(media);
+			Debug.Log("[Start] capture " + action + ": " + done + " in " + media);
+		}
+
+		[Command("state", "state: the app's mode, startup, lobby projects and web view in one line")]
+		static void State(string args)
+		{
+			var lobby = LobbyManager.Instance;
+			var web = TopBar.Instance.WebViewManager;
+			WebViewInsets insets = web.WebView.GetInsets();
+			string projects = lobby && lobby.ProjectsLoaded
+				? string.Join("|", UnityEngine.Object.FindObjectsOfType<LobbyProject>().Select(p => p.Name).OrderBy(n => n))
+				: "";
+			Debug.Log("[Start] state mode=" + AppManager.Instance.ApplicationMode + " startup=" + (StartupManager.Instance ? "running" : "done")
+				+ " lobby=" + (lobby && lobby.ProjectsLoaded ? "loaded" : "none") + " web=" + (web.WebView.Loaded() ? "loaded" : "loading")
+				+ " shown=" + web.IsShowing + " insets=" + insets.Top + "," + insets.Left + "," + insets.Width + "x" + insets.Height + " projects=" + projects);
 		}
 	}
 }

@@ -5,7 +5,7 @@
 //
 // Settings: the project folder and the preferences live under the user's home (HOME); the
 // environment variable APP_PERSISTENT_DATA points the preferences (persistentDataPath) elsewhere.
-// Lines on standard input act as a user would (Console.cs): "click <object name>", "state", ...
+// Lines on standard input act as a user would (Console.cs, Pointer.cs, Screen.cs): "help" lists them.
 using System;
 using System.IO;
 using Managers;
@@ -32,7 +32,7 @@ namespace Start
 
 			AppManager.Instance.Initialize();
 			StartupManager.Instance.Initialize();
-			ConsoleInput.Start();
+			ConsoleInput.Listen(new GameObject("StartInput"));
 
 			FrameLoop.Run(45);
 			Debug.Log("[Start] Quit");
