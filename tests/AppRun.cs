@@ -58,13 +58,33 @@ namespace Tests
             for (int i = 0; i < 40; i++)
             {
                 Send("click " + name);
-                if (WaitFor("[Start] clicked: ", "[Start] not found: ").Contains("clicked")) return;
+                if (WaitFor("[Start] clicked: ", "[Start] failed: click").Contains("clicked")) return;
                 System.Threading.Thread.Sleep(250);
             }
             throw new TimeoutException(name + " never shown");
         }
 
         public void Send(string command) { Process.StandardInput.WriteLine(command); Process.StandardInput.Flush(); }
+
+        /// <summary>Sends a command and waits for the line it ends with (e.g. "[Start] dragged: ").</summary>
+        public string Do(string command, string done)
+        {
+            Send(command);
+            return WaitFor(done, "[Start] failed: ");
+        }
+
+        /// <summary>What the screen shows under an object (the whole scene without one): the listing's lines.</summary>
+        public List<string> Screen(string address = "")
+        {
+            Send(("screen " + address).Trim());
+            var listing = new List<string>();
+            for (string line = WaitFor("[Start] screen", "[Start] strip", "[Start] failed: "); !line.StartsWith("[Start] screen end"); line = WaitFor("[Start] "))
+            {
+                if (line.Contains("[Start] failed: ")) throw new InvalidOperationException(line);
+                if (line.StartsWith("[Start] ")) listing.Add(line);
+            }
+            return listing;
+        }
 
         /// <summary>Asks for the state until it contains <paramref name="text"/>.</summary>
         public string WaitForState(string text)

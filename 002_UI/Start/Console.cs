@@ -65,25 +65,29 @@ namespace Start
 		{
 			while (true)
 			{
-				if (lines.TryTake(out string line) && line.Length > 0)
+				if (!lines.TryTake(out string line) || line.Length == 0)
 				{
-					IEnumerator running = null;
+					yield return null;
+					continue;
+				}
+				IEnumerator running = null;
+				bool more = true;
+				while (more)
+				{
 					try
 					{
-						running = Run(line);
+						running = running ?? Run(line);
+						more = running != null && running.MoveNext();
 					}
 					catch (Exception e)
 					{
-						Debug.Log("[Start] failed: " + line + ": " + (e.InnerException ?? e).Message);
+						Debug.Log("[Start] failed: " + line + ": " + (e is TargetInvocationException ? e.InnerException : e).Message);
+						more = false;
 					}
-					if (running != null)
+					if (more)
 					{
-						yield return running;
+						yield return running.Current;
 					}
-				}
-				else
-				{
-					yield return null;
 				}
 			}
 		}

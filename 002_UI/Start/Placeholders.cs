@@ -91,10 +91,10 @@ namespace Start
 			FrameLoop.RegisterResource("Onboarding/TeacherResources", Tour("TeacherResources", typeof(TeacherResourcesManager)));
 		}
 
-		static Sprite BlankSprite(string name)
+		static Sprite BlankSprite(string name, int size = 64)
 		{
-			var texture = new Texture2D(64, 64) { name = name };
-			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f));
+			var texture = new Texture2D(size, size) { name = name };
+			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, size, size), new Vector2(0.5f, 0.5f));
 			sprite.name = name;
 			return sprite;
 		}
@@ -110,7 +110,10 @@ namespace Start
 			var parameters = from colour in new[] { "ParameterBlue", "ParameterBlueWhite", "ParameterOrange", "Parameter" }
 				from state in new[] { "", "HighLight", "Liftup", "Ghost" }
 				select colour + state;
-			prefab.GetComponent<SpriteManager>().sprites = spriteNames.Concat(blocks).Concat(parameters).Distinct().Select(n => BlankSprite(n + postfix)).ToList();
+			// A block's art is as large as the block: 200 pixels square at double resolution.
+			int blockSize = postfix == "" ? 100 : 200;
+			prefab.GetComponent<SpriteManager>().sprites = spriteNames.Except(blocks).Except(parameters).Select(n => BlankSprite(n + postfix))
+				.Concat(blocks.Concat(parameters).Distinct().Select(n => BlankSprite(n + postfix, blockSize))).ToList();
 			return prefab;
 		}
 

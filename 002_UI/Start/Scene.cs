@@ -18,7 +18,9 @@ using UI;
 using UI.CanvasInput;
 using UI.Lobby;
 using UnityEngine;
+using UnityEditor.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using ZenvaRio;
 
@@ -65,7 +67,7 @@ namespace Start
 			BuildAppManager(Add<AppManager>(root, "AppManager"));
 			Add<ConfigurationManager>(root, "ConfigurationManager");
 
-			// The canvas the app's panels live in.
+			// The canvas the app's panels live in, drawn by the main camera (Screen Space - Camera).
 			var canvas = Child(root, "Canvas", typeof(Canvas), typeof(ScreenResolutionManager));
 			canvas.tag = TagManager.PaletteCanvas;
 			((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
@@ -73,31 +75,40 @@ namespace Start
 			Add<MicrophoneController>(canvas, "MicrophoneController");
 			Add<VideoPlayerController>(canvas, "VideoPlayerController");
 
-			Child(root, "Main Camera", typeof(Camera)).tag = "MainCamera";
+			GameObject mainCamera = Child(root, "Main Camera", typeof(Camera));
+			mainCamera.tag = "MainCamera";
+			canvas.GetComponent<Canvas>().worldCamera = mainCamera.GetComponent<Camera>();
 			Child(root, "ProgrammingCamera", typeof(Camera), typeof(ProgrammingCamera));
 			var programming = Add<ProgrammingCanvas>(canvas, "ProgrammingCanvas");
 			programming.tag = TagManager.ProgrammingCanvas;
+			// Behind the blocks, the area that pans the canvas's content when dragged.
+			var pan = Child(programming.gameObject, "CanvasScrollRect", typeof(Image), typeof(CanvasScrollRect)).GetComponent<CanvasScrollRect>();
+			Place(pan.gameObject, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
 			programming.Content = Child(programming.gameObject, "Content", typeof(CanvasContentSizeManager));
+			pan.content = (RectTransform)programming.Content.transform;
+			programming.Content.GetComponent<CanvasContentSizeManager>().CanvasScrollRect = pan;
 			programming.Content.tag = TagManager.ProgrammingCanvasContent;
 			programming.GhostContainer = Child(programming.Content, "GhostContainer");
 			programming.GhostContainer.tag = TagManager.ProgrammingCanvasGhostContainer;
 			programming.canvasRectTransform = (RectTransform)programming.transform;
-			Add<DeletionCanvas>(canvas, "DeletionCanvas").tag = TagManager.DeletionCanvas;
+			Place(programming.gameObject, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
+			var deletion = Add<DeletionCanvas>(canvas, "DeletionCanvas");
+			deletion.tag = TagManager.DeletionCanvas;
+			Place(deletion.gameObject, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
 			Add<SelectionHighlighter>(canvas, "SelectionHighlighter");
 			var adorners = Add<AdornerManager>(canvas, "AdornerManager");
 			adorners.PicturePalettePrefab = Prefab("PicturePalette", typeof(PictureAdornerPanel));
 			adorners.ColorPalettePrefab = Prefab("ColorPalette", typeof(ColorKeyboardPanel));
-			var panels = Add<PanelContainer>(canvas, "PanelContainer");
-			var palette = Child(panels.gameObject, "PalettePanel", typeof(CustomScrollRect), typeof(PalettePanel));
-			palette.GetComponent<CustomScrollRect>().content = (RectTransform)Child(palette, "PaletteContent", typeof(HorizontalLayoutGroup)).transform;
-			panels.PalettePanel = palette;
+			BuildPalette(Add<PanelContainer>(canvas, "PanelContainer"));
 			var capture = Add<CaptureToolPane>(canvas, "CaptureToolPane");
 			capture.LivePreviewRawImage = Child(capture.gameObject, "LivePreviewRawImage", typeof(RawImage), typeof(AspectRatioFitter)).GetComponent<RawImage>();
 			Add<CaptureToolPluginCallbackReceiver>(canvas, "CaptureToolPluginCallbackReceiver");
 			Add<StopExecutionButton>(canvas, "StopExecutionButton");
 			Add<SensorPanelsController>(canvas, "SensorPanelsController");
 
-			BuildTopBar(Child(canvas, "TopBar", typeof(TopBar), typeof(WebViewManager)));
+			GameObject topBar = Child(canvas, "TopBar", typeof(TopBar), typeof(WebViewManager));
+			Place(topBar, new Vector2(0f, 1f), Vector2.one, new Vector2(0.5f, 1f), new Vector2(0f, 86f));
+			BuildTopBar(topBar);
 			BuildLobby(Add<LobbyManager>(canvas, "Lobby"));
 			Add<LobbyLanguageButtonManager>(canvas, "LobbyLanguageButtonManager");
 			var dialogs = Add<DialogManager>(canvas, "DialogManager");
@@ -176,6 +187,46 @@ namespace Start
 			lobby.ImageExitButton = Child(lobby.gameObject, "LobbyExitButton", typeof(Button)).GetComponent<Image>();
 			lobby.ImageExitButton.GetComponent<Button>().onClick.AddListener(lobby.OnLobbyExitButtonPressed);
 			lobby.LobbyProjectPrefab = Prefab("LobbyProject", typeof(LobbyProject));
+			LobbyProjectTitle title = lobby.LobbyProjectPrefab.GetComponentInChildren<LobbyProjectTitle>(true);
+			title.TitleInput.onEndEdit.AddListener(title.EndEdit);
+			title.TitleInput.onValueChanged.AddListener(title.OnChangeValue);
+		}
+
+		/// <summary>The palette along the bottom of the screen, in the panel container (a prefab
+		/// that the container makes its own copy of): a row of entries scrolled sideways, which
+		/// tells the palette where it is pressed and released.</summary>
+		static void BuildPalette(PanelContainer panels)
+		{
+			Place(panels.gameObject, Vector2.zero, Vector2.right, new Vector2(0.5f, 0f), new Vector2(0f, 180f));
+			GameObject palette = Prefab("PalettePanel", typeof(CustomScrollRect), typeof(PalettePanel), typeof(EventTrigger));
+			Place(palette, Vector2.zero, Vector2.one, new Vector2(0f, 0.5f), Vector2.zero);
+			var scroll = palette.GetComponent<CustomScrollRect>();
+			scroll.content = (RectTransform)Child(palette, "PaletteContent", typeof(HorizontalLayoutGroup)).transform;
+			scroll.content.sizeDelta = new Vector2(0f, 180f);
+			scroll.vertical = false;
+			var panel = palette.GetComponent<PalettePanel>();
+			var trigger = palette.GetComponent<EventTrigger>();
+			AddTrigger(trigger, EventTriggerType.PointerDown, panel.OnPointerDown);
+			AddTrigger(trigger, EventTriggerType.PointerUp, panel.OnPointerUp);
+			panels.PalettePanel = palette;
+		}
+
+		static void AddTrigger(EventTrigger trigger, EventTriggerType type, UnityAction call)
+		{
+			var entry = new EventTrigger.Entry { eventID = type };
+			UnityEventTools.AddVoidPersistentListener(entry.callback, call);
+			trigger.triggers.Add(entry);
+		}
+
+		/// <summary>Sets a UI object's anchors, pivot and size as the editor would have saved them.</summary>
+		static void Place(GameObject go, Vector2 anchorMin, Vector2 anchorMax, Vector2 pivot, Vector2 sizeDelta)
+		{
+			var rect = (RectTransform)go.transform;
+			rect.anchorMin = anchorMin;
+			rect.anchorMax = anchorMax;
+			rect.pivot = pivot;
+			rect.sizeDelta = sizeDelta;
+			rect.anchoredPosition = Vector2.zero;
 		}
 
 		static void BuildStartupManager(StartupManager startup)
@@ -195,6 +246,8 @@ namespace Start
 		static GameObject Block(string name, Type view, ColliderType? staticType)
 		{
 			GameObject prefab = FrameLoop.NewPrefab(name, typeof(RectTransform));
+			// A block is placed by its top left corner.
+			((RectTransform)prefab.transform).pivot = new Vector2(0f, 1f);
 			AddComponents(prefab, new[] { typeof(DragAndDrop), typeof(Snap), view });
 			var block = (BlockView)prefab.GetComponent(view);
 			block.BackgroundImage = Child(prefab, "Background", typeof(Image)).GetComponent<Image>();
@@ -215,7 +268,17 @@ namespace Start
 			{
 				block.TopCollider = Collider(prefab, "TopCollider", typeof(TopCollider));
 			}
-			return FillPrefab(prefab, 1);
+			FillPrefab(prefab, 1);
+			// A text parameter's and a comment's text field hand the text on when the edit ends.
+			if (block is ParameterBlockView parameter)
+			{
+				block.InputField.onEndEdit.AddListener(parameter.OnInputTextEndEdit);
+			}
+			else if (block is CommentBlockView comment)
+			{
+				block.InputField.onEndEdit.AddListener(comment.EndEdit);
+			}
+			return prefab;
 		}
 
 		static BoxCollider2D Collider(GameObject block, string name, Type script, ColliderType type = ColliderType.None)

@@ -6,6 +6,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keysPressed = new HashSet<KeyCode>();
         static readonly bool[] buttons = new bool[3];
         static readonly int[] buttonUpFrame = { -1, -1, -1 };
 
@@ -18,12 +19,28 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => keysDown.Contains(key);
 
+        // A key press: held down until its OnGUI events (KeyDown with the character, then KeyUp)
+        // have been sent in the next frame.
+        public static void PressKey(KeyCode key, char character)
+        {
+            keysDown.Add(key);
+            keysPressed.Add(key);
+            FrameLoop.PostEvent(new Event { type = EventType.KeyDown, keyCode = key, character = character });
+            FrameLoop.PostEvent(new Event { type = EventType.KeyUp, keyCode = key });
+        }
+
         public static void SetKey(KeyCode key, bool down)
         {
             if (down)
                 keysDown.Add(key);
             else
                 keysDown.Remove(key);
+        }
+
+        internal static void ReleasePressedKeys()
+        {
+            keysDown.ExceptWith(keysPressed);
+            keysPressed.Clear();
         }
 
         public static bool GetMouseButtonUp(int button) => buttonUpFrame[button] == Time.frameCount;
@@ -81,7 +98,7 @@ namespace UnityEngine
         Layout = 8
     }
 
-    // An OnGUI event; FrameLoop.PostEvent queues one for the next OnGUI pass.
+    // An OnGUI event; Input.PressKey queues them for the next OnGUI pass.
     public class Event
     {
         public static Event current { get; internal set; }

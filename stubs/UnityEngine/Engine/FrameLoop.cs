@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
+        static readonly List<Event> pendingEvents = new List<Event>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly object sync = new object();
         internal static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -96,7 +97,8 @@ namespace UnityEngine
         }
 
         /// <summary>Runs one frame: Start, FixedUpdate, 2D triggers, Update, Invoke timers, coroutines,
-        /// LateUpdate, OnGUI (Repaint), end-of-frame coroutines, due Destroy calls.</summary>
+        /// LateUpdate, the canvases' layout, OnGUI (input events, Repaint), end-of-frame coroutines, due
+        /// Destroy calls.</summary>
         public static void RunFrame()
         {
             Time.Advance();
@@ -117,6 +119,7 @@ namespace UnityEngine
             RunTimers();
             RunCoroutines(false);
             Phase("LateUpdate");
+            UI.Layout.Rebuild();
             RunGui();
             RunCoroutines(true);
             RunDestroys();
@@ -297,12 +300,29 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + name + " has no receiver!");
         }
 
-        // No input device is read, so the only OnGUI event is Repaint.
+        internal static void PostEvent(Event e)
+        {
+            lock (sync)
+                pendingEvents.Add(e);
+        }
+
+        // An OnGUI pass for each queued input event, then Repaint; keys pressed for those events are released.
         static void RunGui()
         {
-            Event.current = new Event { type = EventType.Repaint };
-            Phase("OnGUI");
+            Event[] events;
+            lock (sync)
+            {
+                events = pendingEvents.ToArray();
+                pendingEvents.Clear();
+            }
+            foreach (Event e in events.Append(new Event { type = EventType.Repaint }))
+            {
+                Event.current = e;
+                Phase("OnGUI");
+            }
             Event.current = null;
+            if (events.Length > 0)
+                Input.ReleasePressedKeys();
         }
 
         // ---- coroutines and timers ----

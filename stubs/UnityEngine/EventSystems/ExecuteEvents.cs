@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine API: ExecuteEvents (an event sent to every enabled handler on a target) and EventTrigger.
+// Stand-in for the Unity engine API: ExecuteEvents (an event sent to every enabled handler on a target, the handler
+// an event bubbles up to) and EventTrigger.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
@@ -13,7 +15,17 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, d) => h.OnPointerUp((PointerEventData)d);
         public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick((PointerEventData)d);
         public static EventFunction<IBeginDragHandler> beginDragHandler => (h, d) => h.OnBeginDrag((PointerEventData)d);
+        public static EventFunction<IDragHandler> dragHandler => (h, d) => h.OnDrag((PointerEventData)d);
         public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag((PointerEventData)d);
+
+        // The object that would receive the event: the first, from the root up its parents, with an enabled handler.
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+                if (t.gameObject.activeInHierarchy && t.gameObject.components.Any(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)))
+                    return t.gameObject;
+            return null;
+        }
 
         // Calls the handler on every component of the target that implements it and is enabled on an active object.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine API: UnityEngine.Events (UnityAction, UnityEvent).
+// Stand-in for the Unity engine API: UnityEngine.Events (UnityAction, UnityEvent), and the editor's
+// UnityEventTools, with which a scene saves a call to a method without arguments on an event that has one.
 using System;
 using System.Collections.Generic;
 
@@ -45,8 +46,19 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> a in listeners.ToArray())
-                a(arg0);
+            foreach (Delegate d in listeners.ToArray())
+                if (d is UnityAction<T0> a)
+                    a(arg0);
+                else
+                    ((UnityAction)d)();
         }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    public static class UnityEventTools
+    {
+        public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.listeners.Add(call);
     }
 }

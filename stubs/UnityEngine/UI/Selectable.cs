@@ -89,12 +89,26 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    // A text field: a pointer press or ActivateInputField focuses it (the event system's selected object);
+    // setting its text reports the change; DeactivateInputField ends the edit of a focused field.
+    public class InputField : Selectable, IPointerDownHandler
     {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string> { }
+
         [SerializeField] string m_Text = "";
         [SerializeField] int m_CharacterLimit;
+        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
+        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        bool focused;
 
         public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
+        public SubmitEvent onEndEdit => m_OnEndEdit;
+        public OnChangeEvent onValueChanged => m_OnValueChanged;
+        public bool isFocused => focused;
 
         public string text
         {
@@ -102,13 +116,37 @@ namespace UnityEngine.UI
             set
             {
                 string v = value ?? "";
-                m_Text = m_CharacterLimit > 0 && v.Length > m_CharacterLimit ? v.Substring(0, m_CharacterLimit) : v;
+                v = m_CharacterLimit > 0 && v.Length > m_CharacterLimit ? v.Substring(0, m_CharacterLimit) : v;
+                if (v == m_Text)
+                    return;
+                m_Text = v;
+                m_OnValueChanged.Invoke(v);
             }
         }
 
-        // No keyboard is read: focus and the caret change nothing.
-        public void ActivateInputField() { }
-        public void DeactivateInputField() { }
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+                ActivateInputField();
+        }
+
+        public void ActivateInputField()
+        {
+            focused = true;
+            Select();
+        }
+
+        public void DeactivateInputField()
+        {
+            if (!focused)
+                return;
+            focused = false;
+            if (EventSystem.current?.currentSelectedGameObject == gameObject)
+                EventSystem.current.SetSelectedGameObject(null);
+            m_OnEndEdit.Invoke(m_Text);
+        }
+
+        // The caret is not drawn.
         public void MoveTextEnd(bool shift) { }
     }
 
@@ -123,18 +161,20 @@ namespace UnityEngine.UI
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
         public float scrollSensitivity { get; set; } = 1f;
         public ScrollRectEvent onValueChanged => m_OnValueChanged;
 
-        // A drag moves the content by the pointer's delta and reports the new position.
+        // A drag moves the content by the pointer's delta along the axes it scrolls and reports the new position.
         public virtual void OnBeginDrag(PointerEventData eventData) { }
 
         public virtual void OnDrag(PointerEventData eventData)
         {
             if (m_Content == null)
                 return;
-            m_Content.anchoredPosition += eventData.delta;
+            m_Content.anchoredPosition += new Vector2(horizontal ? eventData.delta.x : 0f, vertical ? eventData.delta.y : 0f);
             m_OnValueChanged.Invoke(m_Content.anchoredPosition);
         }
 
