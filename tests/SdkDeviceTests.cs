@@ -7,8 +7,8 @@ namespace Tests
 {
     /// <summary>
     /// Device jobs through the real SDK host and its remote API, called as the app calls it,
-    /// against the simulated hub (connect IDs: 1 motor, 2 tilt, 3 motion, 4 voltage, 5 piezo,
-    /// 6 RGB light, 7 current).
+    /// against the simulated hub (connect IDs: 1 motor and 2 motion sensor on the two ports, 4 voltage,
+    /// 5 piezo, 6 RGB light, 7 current).
     /// </summary>
     [Collection("SdkHost")]
     public class SdkDeviceTests
@@ -38,9 +38,9 @@ namespace Tests
             {
                 host.Sdk.DeviceManagerWrapper.ConnectToDevice(HubId);
                 host.Events.Next("LEDeviceManagerDidFinishInterrogatingDevice", HubId);
-                for (int service = 1; service <= 7; service++) host.Events.Next("LEDeviceDidAddService", "\"ConnectID\":" + service + ",");
+                foreach (var service in new[] { 1, 2, 4, 5, 6, 7 }) host.Events.Next("LEDeviceDidAddService", "\"ConnectID\":" + service + ",");
                 // The hub confirms the default input format of each IO but the piezo.
-                foreach (var service in new[] { 1, 2, 3, 4, 6, 7 }) host.Events.Next("LEServiceDidUpdateInputFormat", "\"ConnectID\":" + service + ",");
+                foreach (var service in new[] { 1, 2, 4, 6, 7 }) host.Events.Next("LEServiceDidUpdateInputFormat", "\"ConnectID\":" + service + ",");
                 return host;
             }
             catch (Exception)
@@ -76,17 +76,17 @@ namespace Tests
                 var info = JObject.Parse(host.Events.Next("LEDeviceDidUpdateDeviceInfo", HubId));
                 Assert.Equal("1.0.0.224", (string)info["DeviceInfo"]["FirmwareRevision"]);
                 host.Events.Next("LEDeviceManagerDidFinishInterrogatingDevice", HubId, "\"ConnectedState\":4");
-                Assert.Equal(7, host.Events.Count("LEDeviceDidAddService"));
-                var types = Enumerable.Range(1, 7).Select(id => (int)JObject.Parse(host.Events.Next("LEDeviceDidAddService", "\"ConnectID\":" + id + ","))["ConnectInfo"]["Type"]).ToArray();
-                Assert.Equal(new[] { 0x01, 0x22, 0x23, 0x14, 0x16, 0x17, 0x15 }, types);
+                Assert.Equal(6, host.Events.Count("LEDeviceDidAddService"));
+                var types = new[] { 1, 2, 4, 5, 6, 7 }.Select(id => (int)JObject.Parse(host.Events.Next("LEDeviceDidAddService", "\"ConnectID\":" + id + ","))["ConnectInfo"]["Type"]).ToArray();
+                Assert.Equal(new[] { 0x01, 0x23, 0x14, 0x16, 0x17, 0x15 }, types);
                 Assert.True(host.Hub.IsConnected);
                 Assert.Equal(0, host.Events.Count("LEDeviceManagerDidFailToConnectToDevice"));
 
                 host.Sdk.DeviceManagerWrapper.DisconnectDevice(HubId);
                 host.Events.Next("LEDeviceManagerDidDisconnectFromDevice", HubId, "\"ConnectedState\":0");
-                Assert.Equal(7, host.Events.Count("LEDeviceDidRemoveService"));
+                Assert.Equal(6, host.Events.Count("LEDeviceDidRemoveService"));
                 // The app reads the removed service's ConnectID at the top level.
-                Assert.Equal(3, (int)JObject.Parse(host.Events.Next("LEDeviceDidRemoveService", "\"ConnectID\":3"))["ConnectID"]);
+                Assert.Equal(2, (int)JObject.Parse(host.Events.Next("LEDeviceDidRemoveService", "\"ConnectID\":2"))["ConnectID"]);
                 Assert.False(host.Hub.IsConnected);
             }
         }
@@ -182,28 +182,54 @@ namespace Tests
         }
 
         [Fact]
-        public void TiltAndMotionSensorsFollowModesAndValues()
+        public void PortsTakePluggedIoAndSensorsFollowTiltDistanceAndModes()
         {
             using (var host = ConnectedHub())
             {
                 var services = host.Sdk.ServiceWrapper;
-                host.Hub.SetSensorValues(2, 0, new float[] { 10, -20 });
-                var angle = JObject.Parse(host.Events.Next("LETiltSensorDidUpdateAngle", "\"ConnectID\":2,", "\"X\":10"));
-                Assert.Equal(-20.0, (double)angle["NewAngle"]["Y"]);
-                services.SetTiltSensorMode(HubId, "2", "1" /* Tilt */);
-                host.Events.Next("LEServiceDidUpdateInputFormat", "\"ConnectID\":2,", "\"Mode\":1");
-                host.Hub.SetSensorValues(2, 1, new float[] { 4 });
-                Assert.Equal(4, (int)JObject.Parse(host.Events.Next("LETiltSensorDidUpdateDirection", "\"ConnectID\":2,", "\"NewDirection\":4"))["NewDirection"]);
+                // A tilt sensor plugged in place of the motor on port 1 (hub index 0).
+                host.Hub.Plug(1, SimulatedHub.Hub.TiltSensor);
+                host.Events.Next("LEDeviceDidRemoveService", "\"ConnectID\":1");
+                Assert.Equal(0, (int)JObject.Parse(host.Events.Next("LEDeviceDidAddService", "\"ConnectID\":1,", "\"Type\":34"))["ConnectInfo"]["HubIndex"]);
+                host.Hub.SetTilt(2 /* Right */);
+                var angle = JObject.Parse(host.Events.Next("LETiltSensorDidUpdateAngle", "\"ConnectID\":1,", "\"X\":45"));
+                Assert.Equal(0.0, (double)angle["NewAngle"]["Y"]);
+                services.SetTiltSensorMode(HubId, "1", "1" /* Tilt */);
+                host.Events.Next("LETiltSensorDidUpdateDirection", "\"ConnectID\":1,", "\"NewDirection\":2");
+                host.Hub.SetTilt(4 /* Forward */);
+                host.Events.Next("LETiltSensorDidUpdateDirection", "\"ConnectID\":1,", "\"NewDirection\":4");
 
-                host.Hub.SetSensorValues(3, 0, new float[] { 25 });
-                host.Events.Next("LEMotionSensorDidUpdateDistance", "\"ConnectID\":3,", "\"NewDistance\":25");
-                services.SetMotionSensorMode(HubId, "3", "1" /* Count */);
-                host.Events.Next("LEServiceDidUpdateInputFormat", "\"ConnectID\":3,", "\"Mode\":1");
-                host.Hub.SetSensorValues(3, 1, new float[] { 7 });
-                host.Events.Next("LEMotionSensorDidUpdateCount", "\"ConnectID\":3,", "\"Count\":7");
-                services.UpdateInputFormat(HubId, "3", "0", "2", "5", true);
-                host.Events.Next("LEServiceDidUpdateInputFormat", "\"ConnectID\":3,", "\"Mode\":0", "\"DeltaInterval\":5");
-                Assert.Equal(0, host.Hub.PortMode(3));
+                host.Hub.SetDistance(25);
+                host.Events.Next("LEMotionSensorDidUpdateDistance", "\"ConnectID\":2,", "\"NewDistance\":25");
+                services.SetMotionSensorMode(HubId, "2", "1" /* Count */);
+                host.Events.Next("LEServiceDidUpdateInputFormat", "\"ConnectID\":2,", "\"Mode\":1");
+                host.Hub.SetSensorValues(2, 1, new float[] { 7 });
+                host.Events.Next("LEMotionSensorDidUpdateCount", "\"ConnectID\":2,", "\"Count\":7");
+                services.UpdateInputFormat(HubId, "2", "0", "2", "5", true);
+                host.Events.Next("LEServiceDidUpdateInputFormat", "\"ConnectID\":2,", "\"Mode\":0", "\"DeltaInterval\":5");
+                Assert.Equal(0, host.Hub.PortMode(2));
+
+                host.Hub.Unplug(2);
+                host.Events.Next("LEDeviceDidRemoveService", "\"ConnectID\":2");
+                Assert.Equal(0, host.Events.Count("LEDeviceDidAddService"));
+            }
+        }
+
+        [Fact]
+        public void EachOfTwoHubsIsFound()
+        {
+            Environment.SetEnvironmentVariable("SIMULATED_HUBS", "2");
+            try
+            {
+                using (var host = ScanForHub())
+                {
+                    host.Events.Next("LEDeviceManagerDeviceDidAppear", "9057a1b2c3d5", "Sim Hub 2");
+                    Assert.Equal(2, JArray.Parse(host.Sdk.DeviceManagerWrapper.AllDevices()).Count);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SIMULATED_HUBS", null);
             }
         }
 

@@ -10,7 +10,10 @@
 // It notifies attached IO as [connectId, 1, hubIndex, typeId, hardware x4, firmware x4] when that
 // notification is switched on, input formats as [0x01, connectId, typeId, mode, delta x4, unit,
 // notify], values as [0x01, connectId, values...] (one sbyte per value for units 0-1, one float32
-// LE for units 2-3). Sensor values, button, battery and low-voltage state are set from outside.
+// LE for units 2-3), and a detached IO as [connectId, 0]. Its two ports (connect IDs 1 and 2, hub
+// index 0 and 1) hold at most one external IO each, a motor and a motion sensor at first; from
+// outside a motor, tilt sensor or motion sensor is plugged or unplugged, the hub tilted, the motion
+// sensor's distance, the button, battery and low-voltage state set, and what it was told read.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,23 +70,31 @@ namespace SimulatedHub
         {
             Address = address;
             Name = name;
-            // The two ports are hub index 0 and 1; the third external IO has no port left and
-            // takes 3, since 2 is where the app addresses the hub itself (internal).
-            AddPort(1, 0, 0x01);
-            AddPort(2, 1, 0x22, new float[] { 0, 0 }, new float[] { 0 }, new float[] { 0, 0, 0 });
-            AddPort(3, 3, 0x23, new float[] { 10 }, new float[] { 0 });
+            Plug(1, Motor);
+            Plug(2, MotionSensor);
             AddPort(6, 50, 0x17);
             AddPort(5, 51, 0x16);
             AddPort(4, 52, 0x14, new float[] { 7200 });
             AddPort(7, 53, 0x15, new float[] { 150 });
         }
 
-        private void AddPort(int connectId, int hubIndex, int typeId, params float[][] valuesByMode)
+        private Port AddPort(int connectId, int hubIndex, int typeId, params float[][] valuesByMode)
         {
             var port = new Port { ConnectId = connectId, HubIndex = hubIndex, TypeId = typeId };
             for (int mode = 0; mode < valuesByMode.Length; mode++) port.Values[mode] = valuesByMode[mode];
-            ports[connectId] = port;
+            return ports[connectId] = port;
         }
+
+        private static byte[] Attached(Port port) => new byte[] { (byte)port.ConnectId, 1, (byte)port.HubIndex, (byte)port.TypeId, 1, 0, 0, 0, 0, 0, 0, 1 };
+
+        public const int Motor = 0x01, TiltSensor = 0x22, MotionSensor = 0x23;
+
+        // A tilt direction in the order of TiltSensorDirection (neutral, backward, right, left,
+        // forward, unknown): the code the sensor reports in its tilt mode, its angle (X, Y) in mode 0.
+        private static readonly int[] DirectionCodes = { 0, 3, 5, 7, 9, 10 };
+        private static readonly float[][] DirectionAngles = { new float[] { 0, 0 }, new float[] { 0, -45 }, new float[] { 45, 0 }, new float[] { -45, 0 }, new float[] { 0, 45 }, new float[] { 0, 0 } };
+        private int tiltDirection;
+        private float distance = 10;
 
         public override object InitializeLifetimeService() => null;
 
@@ -95,6 +106,7 @@ namespace SimulatedHub
         public bool BondLost { get; internal set; }
         public bool IsConnected { get; private set; }
 
+        public int PortType(int connectId) { lock (this) return ports.TryGetValue(connectId, out var port) ? port.TypeId : 0; }
         public int MotorPower(int connectId) { lock (this) return ports[connectId].Power; }
         public bool MotorBraking(int connectId) { lock (this) return ports[connectId].Braking; }
         public int PortMode(int connectId) { lock (this) return ports[connectId].Mode; }
@@ -107,11 +119,64 @@ namespace SimulatedHub
 
         public void SetSensorValues(int connectId, int mode, float[] values)
         {
+            lock (this) SetValues(ports[connectId], mode, values);
+        }
+
+        private void SetValues(Port port, int mode, float[] values)
+        {
+            port.Values[mode] = values;
+            if (port.Mode == mode) SendValue(port, false);
+        }
+
+        /// <summary>
+        /// Plugs a motor, tilt sensor or motion sensor into port 1 or 2, in place of what was there.
+        /// </summary>
+        public void Plug(int port, int typeId)
+        {
             lock (this)
             {
-                var port = ports[connectId];
-                port.Values[mode] = values;
-                if (port.Mode == mode) SendValue(port, false);
+                Unplug(port);
+                var plugged = typeId == TiltSensor ? AddPort(port, port - 1, typeId, DirectionAngles[tiltDirection], new float[] { DirectionCodes[tiltDirection] }, new float[] { 0, 0, 0 })
+                    : typeId == MotionSensor ? AddPort(port, port - 1, typeId, new[] { distance }, new float[] { 0 })
+                    : AddPort(port, port - 1, typeId);
+                Notify(AttachedIoUuid, Attached(plugged));
+            }
+        }
+
+        public void Unplug(int port)
+        {
+            lock (this)
+            {
+                if (port != 1 && port != 2) throw new ArgumentOutOfRangeException(nameof(port), port, "The hub's ports are 1 and 2");
+                if (ports.Remove(port)) Notify(AttachedIoUuid, new byte[] { (byte)port, 0 });
+            }
+        }
+
+        /// <summary>
+        /// Tilts the hub (a direction in the order of TiltSensorDirection), as each tilt sensor on it reports.
+        /// </summary>
+        public void SetTilt(int direction)
+        {
+            lock (this)
+            {
+                tiltDirection = direction;
+                foreach (var port in ports.Values.Where(p => p.TypeId == TiltSensor).ToList())
+                {
+                    SetValues(port, 0, DirectionAngles[direction]);
+                    SetValues(port, 1, new float[] { DirectionCodes[direction] });
+                }
+            }
+        }
+
+        /// <summary>
+        /// Holds something at this distance before each motion sensor.
+        /// </summary>
+        public void SetDistance(float centimetres)
+        {
+            lock (this)
+            {
+                distance = centimetres;
+                foreach (var port in ports.Values.Where(p => p.TypeId == MotionSensor).ToList()) SetValues(port, 0, new[] { centimetres });
             }
         }
 
@@ -217,10 +282,7 @@ namespace SimulatedHub
                     subscribers.Add(characteristic);
                     if (characteristic.Uuid == AttachedIoUuid)
                     {
-                        foreach (var port in ports.Values.OrderBy(p => p.ConnectId))
-                        {
-                            Notify(AttachedIoUuid, new byte[] { (byte)port.ConnectId, 1, (byte)port.HubIndex, (byte)port.TypeId, 1, 0, 0, 0, 0, 0, 0, 1 });
-                        }
+                        foreach (var port in ports.Values.OrderBy(p => p.ConnectId)) Notify(AttachedIoUuid, Attached(port));
                     }
                 }
                 return true;

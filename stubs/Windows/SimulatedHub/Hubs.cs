@@ -1,7 +1,9 @@
 // Stand-in for the world the Bluetooth LE API sees: this machine's adapter and the hubs in range.
-// Not a Windows API. One hub is in range; SIMULATED_HUB_PAIRING says whether Windows holds a
-// pairing for it ("paired"), holds one the hub has forgotten ("stale"), or none (default). The hub
-// is published over .NET Remoting as "SimulatedHub" in the process that uses it, so its sensors
+// Not a Windows API. SIMULATED_HUBS hubs are in range (default 1: "Sim Hub", then "Sim Hub 2", ...);
+// SIMULATED_HUB_FACTORY_NAME=1 brings the first under the name a hub has from the factory.
+// SIMULATED_HUB_PAIRING says whether Windows holds a pairing for them ("paired"), holds one the hub
+// has forgotten ("stale"), or none (default). Each hub is published over .NET Remoting in the
+// process that uses it, the first as "SimulatedHub", the n-th as "SimulatedHub<n>", so its sensors
 // can be changed and its state read from outside. Events of the simulation run in order on one
 // thread of their own, as radio events would.
 using System;
@@ -28,9 +30,14 @@ namespace SimulatedHub
         static Hubs()
         {
             var pairing = Environment.GetEnvironmentVariable("SIMULATED_HUB_PAIRING") ?? "none";
-            var hub = new Hub(0x9057A1B2C3D4, "Sim Hub") { IsPaired = pairing != "none", BondLost = pairing == "stale" };
-            all.Add(hub);
-            RemotingServices.Marshal(hub, "SimulatedHub");
+            var count = int.TryParse(Environment.GetEnvironmentVariable("SIMULATED_HUBS"), out var parsed) ? parsed : 1;
+            for (int n = 1; n <= count; n++)
+            {
+                var name = n == 1 && Environment.GetEnvironmentVariable("SIMULATED_HUB_FACTORY_NAME") == "1" ? "LPF2 Smart Hub 2 I/O" : n == 1 ? "Sim Hub" : "Sim Hub " + n;
+                var hub = new Hub(0x9057A1B2C3D3 + (ulong)n, name) { IsPaired = pairing != "none", BondLost = pairing == "stale" };
+                all.Add(hub);
+                RemotingServices.Marshal(hub, n == 1 ? "SimulatedHub" : "SimulatedHub" + n);
+            }
             var thread = new Thread(() => { foreach (var action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true, Name = "SimulatedHub" };
             thread.Start();
         }

@@ -193,7 +193,9 @@ namespace QuareNex.Bluetooth
             else if (TiltSensorMode == TiltSensorMode.Tilt && values.Length >= 1)
             {
                 var oldDirection = Direction;
-                Direction = Enum.IsDefined(typeof(TiltSensorDirection), (int)values[0]) ? (TiltSensorDirection)(int)values[0] : TiltSensorDirection.Unknown;
+                // The sensor reports 0, 3, 5, 7, 9 for the directions in their order, anything else when unknown.
+                var index = Array.IndexOf(new[] { 0, 3, 5, 7, 9 }, (int)values[0]);
+                Direction = index < 0 ? TiltSensorDirection.Unknown : (TiltSensorDirection)index;
                 if (Direction != oldDirection) NotifyDelegates<ITiltSensorDelegate>(d => d.DidUpdateDirection(this, oldDirection, Direction));
             }
             else if (TiltSensorMode == TiltSensorMode.Crash && values.Length >= 3)

@@ -1,4 +1,5 @@
-// Stand-in for Windows.Devices.Radios (WinRT): this machine has one Bluetooth radio, switched on.
+// Stand-in for Windows.Devices.Radios (WinRT): this machine has one Bluetooth radio, switched on;
+// SIMULATED_BLUETOOTH=off switches it off, SIMULATED_BLUETOOTH=none takes it away.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -16,7 +17,9 @@ namespace Windows.Devices.Radios
 
         public static Task<IReadOnlyList<Radio>> GetRadiosAsync()
         {
-            IReadOnlyList<Radio> radios = new List<Radio> { new Radio { Kind = RadioKind.Bluetooth, Name = "Bluetooth", State = RadioState.On } };
+            var setting = System.Environment.GetEnvironmentVariable("SIMULATED_BLUETOOTH");
+            IReadOnlyList<Radio> radios = setting == "none" ? new List<Radio>()
+                : new List<Radio> { new Radio { Kind = RadioKind.Bluetooth, Name = "Bluetooth", State = setting == "off" ? RadioState.Off : RadioState.On } };
             return Task.FromResult(radios);
         }
     }
