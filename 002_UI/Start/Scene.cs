@@ -26,7 +26,7 @@ using ZenvaRio;
 
 namespace Start
 {
-	public static class Scene
+	public static partial class Scene
 	{
 		static readonly Assembly appAssembly = typeof(AppManager).Assembly;
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -121,8 +121,24 @@ namespace Start
 			dialogs.NewSmartHubRenameDialog = Prefab("NewSmartHubRenameDialog", typeof(NewHubRenameDialog));
 			BuildStartupManager(Add<StartupManager>(canvas, "StartupManager"));
 
+			// The objects of each area of the app, each built in a file of its own (Scene.<Area>.cs).
+			BuildLobbyArea(canvas);
+			BuildCanvasArea(canvas);
+			BuildHubArea(canvas);
+			BuildRunArea(canvas);
+			BuildMediaArea(canvas);
+			BuildWebArea(canvas);
+			BuildStartupArea(canvas);
 			return FillAll(root);
 		}
+
+		static partial void BuildLobbyArea(GameObject canvas);
+		static partial void BuildCanvasArea(GameObject canvas);
+		static partial void BuildHubArea(GameObject canvas);
+		static partial void BuildRunArea(GameObject canvas);
+		static partial void BuildMediaArea(GameObject canvas);
+		static partial void BuildWebArea(GameObject canvas);
+		static partial void BuildStartupArea(GameObject canvas);
 
 		/// <summary>Fills the fields left unset of every behaviour under <paramref name="root"/>.</summary>
 		public static GameObject FillAll(GameObject root)
