@@ -20,7 +20,7 @@ namespace Start
 	{
 		const int DragSteps = 10;
 		// The pointer press that down/up commands leave open between lines.
-		static PointerEventData pressed;
+		internal static PointerEventData pressed;
 
 		/// <summary>The active objects, depth first from each root in the scene's order.</summary>
 		public static List<GameObject> Shown()
@@ -85,7 +85,7 @@ namespace Start
 			return camera != null ? (Vector2)camera.WorldToScreenPoint(world) : (Vector2)world;
 		}
 
-		static Vector2 ParsePoint(string text)
+		internal static Vector2 ParsePoint(string text)
 		{
 			string[] xy = text.Split(',');
 			return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
@@ -99,7 +99,7 @@ namespace Start
 			return m.Groups[1].Value;
 		}
 
-		static void MovePointer(PointerEventData data, Vector2 position)
+		internal static void MovePointer(PointerEventData data, Vector2 position)
 		{
 			data.delta = position - data.position;
 			data.position = position;
@@ -152,15 +152,18 @@ namespace Start
 			Debug.Log("[Start] down: " + address);
 		}
 
-		[Command("up", "up [<object>]: releases the pointer held by down (over the object, default where it was pressed)")]
+		[Command("up", "up [<object>]: releases the pointer held by down (over the object, default where it is)")]
 		static void PointerUp(string address)
 		{
 			if (pressed == null)
 			{
 				throw new InvalidOperationException("the pointer is not down");
 			}
-			GameObject target = address.Length > 0 ? Find(address) : pressed.pointerEnter;
-			MovePointer(pressed, ScreenPoint(target));
+			GameObject target = address.Length > 0 ? Find(address) : pressed.pointerDrag ?? pressed.pointerEnter;
+			if (address.Length > 0 || !pressed.dragging)
+			{
+				MovePointer(pressed, ScreenPoint(target));
+			}
 			Up(pressed, target);
 			pressed = null;
 			Debug.Log("[Start] up: " + target.name);

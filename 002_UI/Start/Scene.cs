@@ -97,8 +97,6 @@ namespace Start
 			Place(deletion.gameObject, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
 			Add<SelectionHighlighter>(canvas, "SelectionHighlighter");
 			var adorners = Add<AdornerManager>(canvas, "AdornerManager");
-			adorners.PicturePalettePrefab = Prefab("PicturePalette", typeof(PictureAdornerPanel));
-			adorners.ColorPalettePrefab = Prefab("ColorPalette", typeof(ColorKeyboardPanel));
 			BuildPalette(Add<PanelContainer>(canvas, "PanelContainer"));
 			var capture = Add<CaptureToolPane>(canvas, "CaptureToolPane");
 			capture.LivePreviewRawImage = Child(capture.gameObject, "LivePreviewRawImage", typeof(RawImage), typeof(AspectRatioFitter)).GetComponent<RawImage>();
@@ -273,6 +271,11 @@ namespace Start
 				block.LeftCollider = Collider(prefab, "LeftCollider", typeof(LeftCollider));
 				block.RightCollider = Collider(prefab, "RightCollider", typeof(RightCollider));
 				block.StaticColliders2D = new Collider2D[] { Collider(prefab, "StaticCollider", null, staticType.Value) };
+				if (!(block is LoopBlockView))
+				{
+					// The sprocket that a parameter dropped on the block snaps below (a loop's right static collider serves for it).
+					block.StaticColliders2D = block.StaticColliders2D.Append(Collider(prefab, "SprocketCollider", null, ColliderType.SprocketTopStatic)).ToArray();
+				}
 				if (block is LoopBlockView loop)
 				{
 					Collider(prefab, "LoopInnerCollider", typeof(LoopInnerCollider));
@@ -285,14 +288,22 @@ namespace Start
 				block.TopCollider = Collider(prefab, "TopCollider", typeof(TopCollider));
 			}
 			FillPrefab(prefab, 1);
-			// A text parameter's and a comment's text field hand the text on when the edit ends.
+			// A text parameter's, a comment's and the start-on-key block's text field hand the text
+			// on while it is typed and when the edit ends.
 			if (block is ParameterBlockView parameter)
 			{
+				block.InputField.onValueChanged.AddListener(parameter.OnChangeValue);
 				block.InputField.onEndEdit.AddListener(parameter.OnInputTextEndEdit);
 			}
 			else if (block is CommentBlockView comment)
 			{
+				block.InputField.onValueChanged.AddListener(comment.OnChangeValue);
 				block.InputField.onEndEdit.AddListener(comment.EndEdit);
+			}
+			else if (block is InstructionBlockView keyBlock)
+			{
+				block.InputField.onValueChanged.AddListener(keyBlock.OnInputFieldChange);
+				block.InputField.onEndEdit.AddListener(keyBlock.OnInputFieldEnd);
 			}
 			return prefab;
 		}

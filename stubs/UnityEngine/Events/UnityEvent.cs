@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine API: UnityEngine.Events (UnityAction, UnityEvent), and the editor's
-// UnityEventTools, with which a scene saves a call to a method without arguments on an event that has one.
+// UnityEventTools, with which a scene saves a call to a method without arguments (or with a string argument) on an event.
 using System;
 using System.Collections.Generic;
 
@@ -20,7 +20,9 @@ namespace UnityEngine.Events
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
             foreach (Delegate d in listeners)
-                copy.listeners.Add(d.Target != null && map.TryGetValue(d.Target, out object target)
+                copy.listeners.Add(d.Target is UnityEditor.Events.StringCall s && map.TryGetValue(s.Call.Target, out object owner)
+                    ? new UnityAction(new UnityEditor.Events.StringCall { Call = (UnityAction<string>)Delegate.CreateDelegate(s.Call.GetType(), owner, s.Call.Method), Argument = s.Argument }.Invoke)
+                    : d.Target != null && map.TryGetValue(d.Target, out object target)
                     ? Delegate.CreateDelegate(d.GetType(), target, d.Method)
                     : d);
             return copy;
@@ -60,5 +62,14 @@ namespace UnityEditor.Events
     public static class UnityEventTools
     {
         public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.listeners.Add(call);
+        public static void AddStringPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction<string> call, string argument) => unityEvent.listeners.Add(new UnityEngine.Events.UnityAction(new StringCall { Call = call, Argument = argument }.Invoke));
+    }
+
+    // A saved call with a string argument.
+    internal sealed class StringCall
+    {
+        public UnityEngine.Events.UnityAction<string> Call;
+        public string Argument;
+        public void Invoke() => Call(Argument);
     }
 }
