@@ -61,7 +61,8 @@ namespace Start
 			connectionCenterTipHub connectionCenterTipThumbsUpHand connectionCenterbuttonConnectedIcon
 			connectionCenterbuttonNotConnectedIcon connectionHubDialogConnectedFrame connectionHubDialogFeatherFrame
 			connectionHubDialogFrameHubIcon connectionHubDialogHighligthedFrame connectionHubDialogRenameHubButton
-			detectedDeviceInputBackground en-US en-USSm genericDialogAcceptButton genericDialogBackground
+			detectedDeviceInputBackground en-US en-USSm ja-JP ja-JPSm ar-SA ar-SASm GuideTeacher GuideTeacherScience
+			GuideTeacherComputationalThinking GuideIntroduction GuideToolbox genericDialogAcceptButton genericDialogBackground
 			genericDialogCancelButton genericDialogGreenAcceptButton hubPlus hub_index_ hub_index_11
 			hub_index_11_highlight hub_index_12 hub_index_12_highlight hub_index_21 hub_index_21_highlight hub_index_22
 			hub_index_22_highlight hub_index_31 hub_index_31_highlight hub_index_32 hub_index_32_highlight hw_adr_
@@ -116,7 +117,7 @@ namespace Start
 
 		/// <summary>A paged tour: its pages under the manager, and beside them the title, the arrows
 		/// and the close and get-started buttons, which are clicked through their EventTriggers.</summary>
-		static GameObject Tour(string name, Type manager)
+		internal static GameObject Tour(string name, Type manager)
 		{
 			GameObject prefab = Scene.Prefab(name);
 			var tour = (OnboardingManager)Scene.Child(prefab, name + "Pages", manager).GetComponent(manager);

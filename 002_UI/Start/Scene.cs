@@ -24,11 +24,13 @@ using ZenvaRio;
 
 namespace Start
 {
-	public static class Scene
+	public static partial class Scene
 	{
 		static readonly Assembly appAssembly = typeof(AppManager).Assembly;
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		const int SnapLayer = 8;
+		// Where the languages' teacher guides are published (the configuration can name others).
+		const string GuideURL = "https://education.vendor.example/downloads/teacher-guides/";
 
 		public static GameObject Build()
 		{
@@ -56,7 +58,12 @@ namespace Start
 			var language = Add<LanguageManager>(root, "LanguageManager");
 			language.Languages = new[]
 			{
-				new LanguageNameCodePair { LanguageName = "English", LanguageCode = "ENUS", ISOLanguageCode = "en-US", ConfigurationLanguageCode = "en-us", SupportedByWebGL = true }
+				new LanguageNameCodePair { LanguageName = "English", LanguageCode = "ENUS", ISOLanguageCode = "en-US", ConfigurationLanguageCode = "en-us", SupportedByWebGL = true, SupportsComputationalThinking = true,
+					DefaultTeacherGuideComputationalURL = GuideURL + "en-us/computational-thinking.pdf", DefaultTeacherGuideIntroductionURL = GuideURL + "en-us/introduction.pdf", DefaultTeacherGuideToolboxURL = GuideURL + "en-us/toolbox.pdf" },
+				new LanguageNameCodePair { LanguageName = "日本語", LanguageCode = "japanese", ISOLanguageCode = "ja-JP", ConfigurationLanguageCode = "ja-jp", SupportedByWebGL = true, UIDiplayPriority = 1,
+					DefaultTeacherGuideURL = GuideURL + "ja-jp/teacher-guide.pdf", DefaultTeacherGuideScienceURL = GuideURL + "ja-jp/science.pdf" },
+				new LanguageNameCodePair { LanguageName = "العربية", LanguageCode = "arabic", ISOLanguageCode = "ar-SA", ConfigurationLanguageCode = "ar-sa", SupportedByWebGL = true, UIDiplayPriority = 2, LeftToRightAsDefault = false,
+					DefaultTeacherGuideURL = GuideURL + "ar-sa/teacher-guide.pdf", DefaultTeacherGuideScienceURL = GuideURL + "ar-sa/science.pdf" }
 			};
 			Add<ExecuteOnMainThread>(root, "MainThreadQueue");
 			var sprites = Add<ApplicationSpriteManager>(root, "ApplicationSpriteManager");
@@ -99,7 +106,6 @@ namespace Start
 
 			BuildTopBar(Child(canvas, "TopBar", typeof(TopBar), typeof(WebViewManager)));
 			BuildLobby(Add<LobbyManager>(canvas, "Lobby"));
-			Add<LobbyLanguageButtonManager>(canvas, "LobbyLanguageButtonManager");
 			var dialogs = Add<DialogManager>(canvas, "DialogManager");
 			dialogs.DialogCanvas = dialogs.gameObject.AddComponent<Canvas>();
 			dialogs.tag = TagManager.DialogCanvas;
@@ -175,7 +181,7 @@ namespace Start
 			lobby.ProjectPanels.GridLayoutGroup = lobby.ProjectPanelContent.AddComponent<GridLayoutGroup>();
 			lobby.ImageExitButton = Child(lobby.gameObject, "LobbyExitButton", typeof(Button)).GetComponent<Image>();
 			lobby.ImageExitButton.GetComponent<Button>().onClick.AddListener(lobby.OnLobbyExitButtonPressed);
-			lobby.LobbyProjectPrefab = Prefab("LobbyProject", typeof(LobbyProject));
+			BuildLobbyParts(lobby);
 		}
 
 		static void BuildStartupManager(StartupManager startup)

@@ -50,9 +50,26 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [SerializeField] bool m_IsOn;
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
 
-        public bool isOn { get => m_IsOn; set => m_IsOn = value; }
+        [SerializeField] bool m_IsOn;
+        [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
+
+        public ToggleEvent onValueChanged => m_OnValueChanged;
+
+        // Like the engine's, a change of isOn (a click or a set from code) raises onValueChanged.
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value)
+                    return;
+                m_IsOn = value;
+                m_OnValueChanged.Invoke(value);
+            }
+        }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -91,8 +108,18 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
         [SerializeField] string m_Text = "";
         [SerializeField] int m_CharacterLimit;
+        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
+
+        public OnChangeEvent onValueChanged => m_OnValueChanged;
+        public SubmitEvent onEndEdit => m_OnEndEdit;
 
         public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
 
