@@ -365,7 +365,9 @@ namespace UI
 
         public void OpenURLInBrowser(string url)
         {
-            System.Diagnostics.Process.Start(url);
+            // Mono 6.8 looks up the desktop's opener for a URL but does not run it (Process.Start
+            // fails), so the URL is handed to the opener as a document is.
+            OpenInFileBrowser.Open(url);
         }
     }
 

@@ -1,0 +1,178 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>One started app in its lobby, with the desktop opener stand-in on its PATH.</summary>
+    public sealed class LobbyApp : IDisposable
+    {
+        public static readonly string Opener = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(LobbyApp).Assembly.CodeBase).LocalPath), "../../../stubs/desktop"));
+        public readonly AppRun App;
+
+        public LobbyApp()
+        {
+            App = Start();
+            App.ReachLobby();
+        }
+
+        public static AppRun Start(string home = null, string locale = null)
+        {
+            return new AppRun(a =>
+            {
+                a.Environment["PATH"] = Opener + ":" + Environment.GetEnvironmentVariable("PATH");
+                if (locale != null) a.Environment["LANG"] = locale;
+            }, home);
+        }
+
+        /// <summary>Clicks the lobby's exit and waits for the app to end.</summary>
+        public static void Exit(AppRun app)
+        {
+            app.Click("LobbyExitButton");
+            app.WaitFor("[Start] Quit");
+            Assert.True(app.Process.WaitForExit(20000));
+        }
+
+        public void Dispose() => App.Dispose();
+    }
+
+    [Collection("SdkHost")]
+    public class LobbyTests : IClassFixture<LobbyApp>
+    {
+        readonly AppRun app;
+
+        public LobbyTests(LobbyApp lobby) { app = lobby.App; }
+
+        void NotShown(string name)
+        {
+            app.Send("click " + name);
+            Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] not found: "));
+        }
+
+        [Fact]
+        public void SettingsMenuShowsOnePageAtATimeAndTheTooltipClosesForGood()
+        {
+            app.Click("SettingsTooltipClose");
+            app.Click("InfoButton");
+            app.Click("SettingsGuidesButton");
+            NotShown("English");
+            app.Click("SettingsLanguageButton");
+            app.Click("English");
+            app.Click("InfoButton");
+            System.Threading.Thread.Sleep(1000);
+            NotShown("SettingsTooltipClose");
+        }
+
+        [Fact]
+        public void PolicyAndGuideLinksGoToTheDesktopOpener()
+        {
+            app.Click("SettingsAboutButton");
+            app.Click("PrivacyPolicyButton");
+            app.WaitFor("[xdg-open] https://www.vendor.example/en-us/legal/notices-and-policies/privacy-policy");
+            app.Click("CookiePolicyButton");
+            app.WaitFor("[xdg-open] https://www.vendor.example/en-us/legal/cookies/cookie-policy");
+            // English has the computational thinking guides, not the science ones.
+            app.Click("SettingsGuidesButton");
+            NotShown("GuideTeacherScience");
+            app.Click("GuideToolbox");
+            app.WaitFor("[xdg-open] https://education.vendor.example/downloads/teacher-guides/en-us/toolbox.pdf");
+            app.Click("SettingsLanguageButton");
+        }
+
+        [Fact]
+        public void TeacherResourcesOpenTheirLinksAndTipsAndClose()
+        {
+            app.Click("ButtonTeacherResources");
+            app.Click("LinkLessonPlans");
+            app.WaitFor("[xdg-open] https://education.vendor.example/lessons");
+            app.Click("LinkTeacherTips");
+            app.Click("TeacherResourcesSlidesClose");
+            app.Click("TeacherResourcesClose");
+            System.Threading.Thread.Sleep(1000);
+            NotShown("LinkSupport");
+        }
+
+        [Fact]
+        public void TourReplaysFromTheSettingsAndCloses()
+        {
+            app.Click("SettingsSettingsButton");
+            app.Click("ReplayIntroductionButton");
+            app.Click("OnboardingRight");
+            app.Click("OnboardingLeft");
+            app.Click("OnboardingClose");
+            System.Threading.Thread.Sleep(1000);
+            NotShown("OnboardingClose");
+            app.Click("SettingsLanguageButton");
+        }
+
+        [Fact]
+        public void QuickStartAndClassroomProjectsOpenTheLibrary()
+        {
+            app.Click("QuickStartButton");
+            app.WaitFor("window.goto('index.html#library/50073bec-7b47-4014-b7f3-1c6fd174c113')");
+            app.WaitForState("mode=Programming");
+            app.Click("HomeTopbarGroup");
+            app.WaitForState("mode=Lobby startup=done lobby=loaded");
+            app.Click("ButtonClassroomProjects");
+            app.WaitFor("window.goto('index.html#library')");
+            app.WaitForState("mode=Programming");
+            app.Click("HomeTopbarGroup");
+            app.WaitForState("mode=Lobby startup=done lobby=loaded");
+        }
+    }
+
+    /// <summary>Jobs whose result shows at the next start.</summary>
+    [Collection("SdkHost")]
+    public class LobbyNextStartTests
+    {
+        static string NewHome() => Path.Combine(Path.GetTempPath(), "apphome-" + Guid.NewGuid().ToString("N"));
+
+        [Fact]
+        public void LanguageComesFromTheLocaleThenTheChoiceIsKept()
+        {
+            string home = NewHome();
+            using (var app = LobbyApp.Start(home, "ar_EG.UTF-8"))
+            {
+                Assert.EndsWith(" arabic", app.WaitFor("Setting Application Language Based on System: "));
+                app.ReachLobby();
+                app.Click("English");
+                LobbyApp.Exit(app);
+                Assert.Contains(app.Output, l => l.EndsWith("Application Language selectedLanguageName=English"));
+                Assert.DoesNotContain(app.Output, l => l.Contains("Failed to load"));
+            }
+            using (var app = LobbyApp.Start(home, "ar_EG.UTF-8"))
+            {
+                try
+                {
+                    app.WaitFor("Application Language selectedLanguageName=English");
+                    Assert.DoesNotContain(app.Output, l => l.Contains("Based on System"));
+                }
+                finally { Directory.Delete(home, true); }
+            }
+        }
+
+        [Fact]
+        public void IntroductionToggleOffSkipsTheTourAtTheNextStart()
+        {
+            string home = NewHome();
+            using (var app = LobbyApp.Start(home))
+            {
+                app.ReachLobby();
+                app.Click("InfoButton");
+                app.Click("SettingsSettingsButton");
+                app.Click("IntroductionToggle");
+                LobbyApp.Exit(app);
+            }
+            using (var app = LobbyApp.Start(home))
+            {
+                try
+                {
+                    app.WaitForState("mode=Lobby startup=done lobby=loaded");
+                    Assert.Contains(app.Output, l => l.Contains("Screen ScreenOnboarding should not be shown"));
+                }
+                finally { Directory.Delete(home, true); }
+            }
+        }
+    }
+}
