@@ -17,12 +17,22 @@ namespace Tests
             App.ReachLobby();
         }
 
-        public static AppRun Start(string home = null, string locale = null)
+        /// <summary>A saved project with a file in its data folder.</summary>
+        public static void Seed(AppRun app, string name, DateTime opened)
+        {
+            var id = Guid.NewGuid();
+            Directory.CreateDirectory(Path.Combine(app.ProjectsDir, id.ToString()));
+            File.WriteAllText(Path.Combine(app.ProjectsDir, id + "/notes.txt"), name);
+            File.WriteAllText(Path.Combine(app.ProjectsDir, id + ".proj"), "{\"Name\":\"" + name + "\",\"Id\":\"" + id + "\",\"CreationDate\":\"" + opened.ToString("s") + "\",\"LastOpenDate\":\"" + opened.ToString("s") + "\"}");
+        }
+
+        public static AppRun Start(string home = null, string locale = null, Action<AppRun> prepare = null)
         {
             return new AppRun(a =>
             {
                 a.Environment["PATH"] = Opener + ":" + Environment.GetEnvironmentVariable("PATH");
                 if (locale != null) a.Environment["LANG"] = locale;
+                prepare?.Invoke(a);
             }, home);
         }
 
@@ -51,17 +61,14 @@ namespace Tests
         }
 
         [Fact]
-        public void SettingsMenuShowsOnePageAtATimeAndTheTooltipClosesForGood()
+        public void SettingsMenuShowsOnePageAtATime()
         {
-            app.Click("SettingsTooltipClose");
             app.Click("InfoButton");
             app.Click("SettingsGuidesButton");
             NotShown("English");
             app.Click("SettingsLanguageButton");
             app.Click("English");
             app.Click("InfoButton");
-            System.Threading.Thread.Sleep(1000);
-            NotShown("SettingsTooltipClose");
         }
 
         [Fact]
@@ -122,9 +129,9 @@ namespace Tests
         }
     }
 
-    /// <summary>Jobs whose result shows at the next start.</summary>
+    /// <summary>Jobs that need a start of their own: their result shows at the next start, or they change the lobby's projects or language.</summary>
     [Collection("SdkHost")]
-    public class LobbyNextStartTests
+    public class LobbyOwnStartTests
     {
         static string NewHome() => Path.Combine(Path.GetTempPath(), "apphome-" + Guid.NewGuid().ToString("N"));
 
@@ -153,12 +160,34 @@ namespace Tests
         }
 
         [Fact]
-        public void IntroductionToggleOffSkipsTheTourAtTheNextStart()
+        public void ExportWritesTheArchiveWhereTheUserSaysAndImportAddsItAsATile()
+        {
+            string archive = null;
+            using (var app = LobbyApp.Start(locale: "ja_JP.UTF-8", prepare: a =>
+            {
+                LobbyApp.Seed(a, "Car", DateTime.Now);
+                a.Environment["FILE_DIALOG_ANSWER"] = archive = Path.Combine(a.Home, "Car.wedo");
+            }))
+            {
+                app.ReachLobby();
+                app.Click("ProjectEditButton");
+                app.Click("ProjectExport");
+                app.Click("ImportProject");
+                app.WaitForState("projects=Car|Car-1");
+                Assert.True(File.Exists(archive));
+                string imported = Directory.GetFiles(app.ProjectsDir, "*.proj").Single(f => File.ReadAllText(f).Contains("Car-1"));
+                Assert.Equal("Car", File.ReadAllText(Path.Combine(Path.ChangeExtension(imported, null), "notes.txt")));
+            }
+        }
+
+        [Fact]
+        public void IntroductionToggleAndTooltipAreObeyedAtTheNextStart()
         {
             string home = NewHome();
             using (var app = LobbyApp.Start(home))
             {
                 app.ReachLobby();
+                app.Click("SettingsTooltipClose");
                 app.Click("InfoButton");
                 app.Click("SettingsSettingsButton");
                 app.Click("IntroductionToggle");
@@ -170,6 +199,8 @@ namespace Tests
                 {
                     app.WaitForState("mode=Lobby startup=done lobby=loaded");
                     Assert.Contains(app.Output, l => l.Contains("Screen ScreenOnboarding should not be shown"));
+                    app.Send("click SettingsTooltipClose");
+                    Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] not found: "));
                 }
                 finally { Directory.Delete(home, true); }
             }
