@@ -71,14 +71,20 @@ namespace Start
 			about.PrivacyIcon = Clickable(about.gameObject, "PrivacyPolicyButton", lobby.OnShowPrivacyPolicy).image;
 			about.CookieIcon = Clickable(about.gameObject, "CookiePolicyButton", lobby.OnShowCookiePolicy).image;
 
-			// The teacher resources tour holds its links beside its pages; the tips link opens the slides.
+			// The tours' page dots; the teacher resources tour holds its links beside its pages, and
+			// the tips link opens the slides.
 			var resources = (GameObject)Resources.Load("Onboarding/TeacherResources");
 			foreach (System.Type link in new[] { typeof(LinkTeacherGuides), typeof(LinkLessonPlans), typeof(LinkSupport), typeof(LinkTeacherTips) })
 			{
 				Child(resources, link.Name, typeof(Image), link);
 			}
-			FillAll(resources);
 			FrameLoop.RegisterResource("Onboarding/TeacherResourcesSlides", Placeholders.Tour("TeacherResourcesSlides", typeof(TeacherResourcesManager)));
+			foreach (string tour in new[] { "Onboarding", "TeacherResources", "TeacherResourcesSlides" })
+			{
+				var prefab = (GameObject)Resources.Load("Onboarding/" + tour);
+				Child(prefab, tour + "PageDots", typeof(GridLayoutGroup), typeof(PagePositionIndicator));
+				FillAll(prefab);
+			}
 		}
 
 		/// <summary>A menu button under the panel's buttons and its page, shown while it is selected; the language page is selected at start.</summary>
