@@ -128,7 +128,7 @@ namespace Start
 			title.LobbyProject = project;
 			title.Title = Child(title.gameObject, "TitleText", typeof(Text)).GetComponent<Text>();
 			title.InputFieldBackground = Child(title.gameObject, "TitleInputBackground", typeof(Image)).GetComponent<Image>();
-			title.TitleInput = Add<InputField>(title.InputFieldBackground.gameObject, "ProjectTitleInput");
+			title.TitleInput = Add<InputField>(title.gameObject, "TitleInput");
 			title.TitleInput.onValueChanged.AddListener(title.OnChangeValue);
 			title.TitleInput.onEndEdit.AddListener(title.EndEdit);
 			project.EditButton = Add<Button>(tile, "ProjectEditButton");
