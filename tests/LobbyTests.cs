@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -57,7 +58,7 @@ namespace Tests
         void NotShown(string name)
         {
             app.Send("click " + name);
-            Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] not found: "));
+            Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] failed: click"));
         }
 
         [Fact]
@@ -160,6 +161,58 @@ namespace Tests
         }
 
         [Fact]
+        public void ProjectsOpenRenameDuplicateAndDeleteOnDisk()
+        {
+            using (var app = LobbyApp.Start(prepare: a =>
+            {
+                LobbyApp.Seed(a, "Seeded A", DateTime.Now.AddDays(-3));
+                LobbyApp.Seed(a, "Seeded B", DateTime.Now.AddHours(-2));
+            }))
+            {
+                Func<string[]> names = () => Directory.GetFiles(app.ProjectsDir, "*.proj").Select(f => Regex.Match(File.ReadAllText(f), "\"Name\":\"([^\"]*)\"").Groups[1].Value).OrderBy(n => n).ToArray();
+                app.ReachLobby();
+                var tiles = app.Screen("ProjectPanelContent");
+                Assert.Contains(tiles, l => l.EndsWith("text=\"3 days ago\""));
+                Assert.Contains(tiles, l => l.EndsWith("text=\"2 hours ago\""));
+                app.Click("LobbyProject(Clone)[1]");
+                app.WaitForState("mode=Programming");
+                app.Click("HomeTopbarGroup");
+                app.WaitForState("mode=Lobby startup=done lobby=loaded");
+
+                // Tile 0 is the one opened longest ago, A. A taken name gets an index; an empty one keeps the name.
+                app.Click("ProjectEditButton[0]");
+                app.Do("type @TitleInput[0] Seeded B", "[Start] typed: ");
+                app.Click("ProjectEditButton[0]");
+                app.Do("type @TitleInput[0] ", "[Start] typed: ");
+                app.WaitForState("projects=Seeded B|Seeded B-1");
+                Assert.Equal(new[] { "Seeded B", "Seeded B-1" }, names());
+
+                app.Click("ProjectEditButton[0]");
+                app.Click("ProjectDuplicate");
+                app.WaitForState("projects=Seeded B|Seeded B-1|Seeded B-1-1");
+                string copy = Directory.GetFiles(app.ProjectsDir, "*.proj").Single(f => File.ReadAllText(f).Contains("Seeded B-1-1"));
+                Assert.Equal("Seeded A", File.ReadAllText(Path.Combine(Path.ChangeExtension(copy, null), "notes.txt")));
+
+                app.Click("ProjectEditButton[0]");
+                app.Click("ProjectDelete");
+                app.Click("CancelButton");
+                app.Click("ProjectEditButton[0]");
+                app.Click("ProjectDelete");
+                app.Click("AcceptButton");
+                app.WaitForState("projects=Seeded B|Seeded B-1-1");
+                Assert.Equal(new[] { "Seeded B", "Seeded B-1-1" }, names());
+                Assert.Equal(2, Directory.GetDirectories(app.ProjectsDir).Length);
+
+                app.Click("InfoButton");
+                app.Click("SettingsSettingsButton");
+                app.Click("DeleteAllProjectsButton");
+                app.Click("AcceptButton");
+                for (int i = 0; i < 20 && !app.WaitForState("projects=").EndsWith("projects="); i++) System.Threading.Thread.Sleep(250);
+                Assert.Empty(Directory.GetFileSystemEntries(app.ProjectsDir));
+            }
+        }
+
+        [Fact]
         public void ExportWritesTheArchiveWhereTheUserSaysAndImportAddsItAsATile()
         {
             string archive = null;
@@ -200,7 +253,7 @@ namespace Tests
                     app.WaitForState("mode=Lobby startup=done lobby=loaded");
                     Assert.Contains(app.Output, l => l.Contains("Screen ScreenOnboarding should not be shown"));
                     app.Send("click SettingsTooltipClose");
-                    Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] not found: "));
+                    Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] failed: click"));
                 }
                 finally { Directory.Delete(home, true); }
             }

@@ -14,7 +14,9 @@ namespace UnityEngine.UI
         public Sprite disabledSprite { get; set; }
     }
 
-    public class Selectable : UIBehaviour
+    // As the engine's, a control takes a pointer's press (selecting it) and release, so they don't
+    // reach the objects it sits in.
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
@@ -30,6 +32,14 @@ namespace UnityEngine.UI
         public virtual bool IsInteractable() => m_Interactable;
 
         public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+                Select();
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -141,7 +151,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData)
+        public override void OnPointerDown(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable())
                 ActivateInputField();

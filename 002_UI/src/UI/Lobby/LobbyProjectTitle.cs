@@ -35,11 +35,12 @@ namespace UI.Lobby
 
         public void EndEdit(string value)
         {
-            // A blank or whitespace-only entry falls back to the saved project name. A null value
-            // would throw at Trim.
+            // A blank or whitespace-only entry falls back to the saved project name, in the field
+            // too, which the unchanged name below keeps. A null value would throw at Trim.
             if (string.IsNullOrEmpty(value.Trim()))
             {
                 value = LobbyProject.Name;
+                TitleInput.text = value;
             }
 
             // If the name is unchanged and the edit did not come from the lobby, validation is
