@@ -106,8 +106,10 @@ namespace Tests
         {
             app.Click("SettingsSettingsButton");
             app.Click("ReplayIntroductionButton");
+            app.Click("Toggle#3");
+            Assert.EndsWith("text=\"Build a program\"", app.Screen("OnboardingTitle")[0]);
             app.Click("OnboardingRight");
-            app.Click("OnboardingLeft");
+            Assert.EndsWith("text=\"Press play\"", app.Screen("OnboardingTitle")[0]);
             app.Click("OnboardingClose");
             System.Threading.Thread.Sleep(1000);
             NotShown("OnboardingClose");
@@ -144,7 +146,9 @@ namespace Tests
             {
                 Assert.EndsWith(" arabic", app.WaitFor("Setting Application Language Based on System: "));
                 app.ReachLobby();
+                Assert.DoesNotContain(app.Screen("SettingsTooltipClose"), l => l.EndsWith("text=\"Close\""));
                 app.Click("English");
+                Assert.Contains(app.Screen("SettingsTooltipClose"), l => l.EndsWith("text=\"Close\""));
                 LobbyApp.Exit(app);
                 Assert.Contains(app.Output, l => l.EndsWith("Application Language selectedLanguageName=English"));
                 Assert.DoesNotContain(app.Output, l => l.Contains("Failed to load"));
