@@ -140,7 +140,7 @@ namespace Start
 				}
 				if (instruction.Port != null)
 				{
-					details.Add("port=" + instruction.Port);
+					details.Add("port=" + Port(instruction.Port));
 				}
 				if (instruction is LoopInstruction loop && !loop.IsEmpty())
 				{
@@ -155,6 +155,12 @@ namespace Start
 			return string.Join(" > ", blocks);
 		}
 
+		/// <summary>A port as hub and side, e.g. One/Left.</summary>
+		static string Port(Hardware.HardwarePort port)
+		{
+			return port.Hub + "/" + port.ConnectorSide;
+		}
+
 		static string Parameter(Model.Parameter parameter)
 		{
 			string text = parameter.Type + "=" + parameter.Value;
@@ -162,7 +168,7 @@ namespace Start
 			{
 				text += " mode=" + parameter.Mode;
 			}
-			return parameter.Port != null ? text + " port=" + parameter.Port : text;
+			return parameter.Port != null ? text + " port=" + Port(parameter.Port) : text;
 		}
 	}
 }
