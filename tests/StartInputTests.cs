@@ -40,6 +40,7 @@ namespace Tests
                 string saved = File.ReadAllText(Directory.GetFiles(app.ProjectsDir, "*.proj").Single());
                 Assert.Matches(@"\\""Strips\\"":\[\{\\""Strip\\"":\{[^\]]*\\""Strip Instructions\\"":\[\{\\""Instruction\\"":\{\\""InstructionType\\"":2,[^\]]*\\""InstructionType\\"":7,[^\]]*\]\}\}\]", saved);
 
+                app.Click("ProjectEditButton");
                 app.Do("type @TitleInput My robot", "[Start] typed: ");
                 app.WaitForState("projects=My robot");
                 Assert.Contains("\"Name\":\"My robot\"", File.ReadAllText(Directory.GetFiles(app.ProjectsDir, "*.proj").Single()));
