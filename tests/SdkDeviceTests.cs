@@ -76,7 +76,6 @@ namespace Tests
                 var info = JObject.Parse(host.Events.Next("LEDeviceDidUpdateDeviceInfo", HubId));
                 Assert.Equal("1.0.0.224", (string)info["DeviceInfo"]["FirmwareRevision"]);
                 host.Events.Next("LEDeviceManagerDidFinishInterrogatingDevice", HubId, "\"ConnectedState\":4");
-                Assert.Equal(6, host.Events.Count("LEDeviceDidAddService"));
                 var types = new[] { 1, 2, 4, 5, 6, 7 }.Select(id => (int)JObject.Parse(host.Events.Next("LEDeviceDidAddService", "\"ConnectID\":" + id + ","))["ConnectInfo"]["Type"]).ToArray();
                 Assert.Equal(new[] { 0x01, 0x23, 0x14, 0x16, 0x17, 0x15 }, types);
                 Assert.True(host.Hub.IsConnected);
@@ -191,13 +190,12 @@ namespace Tests
                 host.Hub.Plug(1, SimulatedHub.Hub.TiltSensor);
                 host.Events.Next("LEDeviceDidRemoveService", "\"ConnectID\":1");
                 Assert.Equal(0, (int)JObject.Parse(host.Events.Next("LEDeviceDidAddService", "\"ConnectID\":1,", "\"Type\":34"))["ConnectInfo"]["HubIndex"]);
+                // It starts in its tilt mode, which reports a direction.
                 host.Hub.SetTilt(2 /* Right */);
+                host.Events.Next("LETiltSensorDidUpdateDirection", "\"ConnectID\":1,", "\"NewDirection\":2");
+                services.SetTiltSensorMode(HubId, "1", "0" /* Angle */);
                 var angle = JObject.Parse(host.Events.Next("LETiltSensorDidUpdateAngle", "\"ConnectID\":1,", "\"X\":45"));
                 Assert.Equal(0.0, (double)angle["NewAngle"]["Y"]);
-                services.SetTiltSensorMode(HubId, "1", "1" /* Tilt */);
-                host.Events.Next("LETiltSensorDidUpdateDirection", "\"ConnectID\":1,", "\"NewDirection\":2");
-                host.Hub.SetTilt(4 /* Forward */);
-                host.Events.Next("LETiltSensorDidUpdateDirection", "\"ConnectID\":1,", "\"NewDirection\":4");
 
                 host.Hub.SetDistance(25);
                 host.Events.Next("LEMotionSensorDidUpdateDistance", "\"ConnectID\":2,", "\"NewDistance\":25");

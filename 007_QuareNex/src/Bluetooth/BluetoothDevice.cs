@@ -34,7 +34,6 @@ namespace QuareNex.Bluetooth
         private readonly List<IDeviceDelegate> delegates = new List<IDeviceDelegate>();
         private readonly List<IService> services = new List<IService>();
         private readonly Dictionary<Guid, Wrapper.GattCharacteristic> characteristics = new Dictionary<Guid, Wrapper.GattCharacteristic>();
-        private readonly SemaphoreSlim attachedIoAnnounced = new SemaphoreSlim(0);
         private string name;
         private DeviceConnectingState connectingState;
 
@@ -140,8 +139,8 @@ namespace QuareNex.Bluetooth
         /// <summary>
         /// Runs once the service definitions are loaded: finds their characteristics (a missing
         /// mandatory one fails the connection), reads the hub's info and state and switches its
-        /// notifications on. The attached IO notification comes last: each IO the hub announces
-        /// becomes a service before interrogation is reported finished.
+        /// notifications on. The attached IO notification comes last, after interrogation, so each
+        /// IO the hub announces becomes a service of a connected hub, as the app's hub panel takes it.
         /// </summary>
         protected async Task FinishConnectingAsync(CancellationToken cancellationToken)
         {
@@ -198,14 +197,11 @@ namespace QuareNex.Bluetooth
             await SubscribeAsync(BatteryLevelUuid, OnBatteryLevel);
             await SubscribeAsync(IoServiceDefinition.InputFormat.Uuid, OnInputFormat);
             await SubscribeAsync(IoServiceDefinition.InputValue.Uuid, OnInputValue);
-            // The hub announces each attached IO in a notification of its own, with no end mark:
-            // they count as all there once none has come for half a second.
-            await SubscribeAsync(AttachedIoUuid, OnAttachedIo);
-            while (await attachedIoAnnounced.WaitAsync(500, cancellationToken)) { }
             cancellationToken.ThrowIfCancellationRequested();
 
             ConnectState = DeviceState.InterrogationFinished;
             deviceManager.NotifyDelegates(d => d.DidFinishInterrogatingDevice(deviceManager, this));
+            await SubscribeAsync(AttachedIoUuid, OnAttachedIo);
         }
 
         /// <summary>
@@ -341,7 +337,6 @@ namespace QuareNex.Bluetooth
             {
                 service.UpdateInputFormat(service.DefaultInputFormat);
             }
-            attachedIoAnnounced.Release();
         }
 
         private void OnInputFormat(byte[] data)

@@ -14,7 +14,8 @@ namespace UnityEngine.UI
         public Sprite disabledSprite { get; set; }
     }
 
-    public class Selectable : UIBehaviour
+    // As in Unity, a control takes the pointer's press itself, so a press on it goes to no parent's handler.
+    public class Selectable : UIBehaviour, IPointerDownHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
@@ -30,6 +31,8 @@ namespace UnityEngine.UI
         public virtual bool IsInteractable() => m_Interactable;
 
         public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+
+        public virtual void OnPointerDown(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -124,7 +127,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData)
+        public override void OnPointerDown(PointerEventData eventData)
         {
             if (IsActive() && IsInteractable())
                 ActivateInputField();

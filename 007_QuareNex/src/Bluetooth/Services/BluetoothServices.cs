@@ -170,7 +170,7 @@ namespace QuareNex.Bluetooth
         }
 
         public override string ServiceName => "Tilt Sensor";
-        public override InputFormat DefaultInputFormat => InputFormat.InputFormatWithConnectId(ConnectInfo.ConnectId, ConnectInfo.Type, (int)TiltSensorMode.Angle, 1, InputFormatUnit.SI, true);
+        public override InputFormat DefaultInputFormat => InputFormat.InputFormatWithConnectId(ConnectInfo.ConnectId, ConnectInfo.Type, (int)TiltSensorMode.Tilt, 1, InputFormatUnit.SI, true);
 
         public TiltSensorMode TiltSensorMode
         {
