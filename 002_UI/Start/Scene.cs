@@ -24,7 +24,7 @@ using ZenvaRio;
 
 namespace Start
 {
-	public static class Scene
+	public static partial class Scene
 	{
 		static readonly Assembly appAssembly = typeof(AppManager).Assembly;
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -176,6 +176,7 @@ namespace Start
 			lobby.ImageExitButton = Child(lobby.gameObject, "LobbyExitButton", typeof(Button)).GetComponent<Image>();
 			lobby.ImageExitButton.GetComponent<Button>().onClick.AddListener(lobby.OnLobbyExitButtonPressed);
 			lobby.LobbyProjectPrefab = Prefab("LobbyProject", typeof(LobbyProject));
+			BuildLobbyInfo(lobby);
 		}
 
 		static void BuildStartupManager(StartupManager startup)

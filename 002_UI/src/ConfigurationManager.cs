@@ -103,8 +103,8 @@ public class ConfigurationManager : MonoBehaviour
         public string updateText;
 
         /// <summary>
-        /// Setting this during deserialization immediately runs the standalone update check with
-        /// the received version string.
+        /// Once the whole response is read, ParseKillswitchResult runs the standalone update check
+        /// with the received version string and update URL.
         /// </summary>
         [JsonProperty("availableAppVersion")]
         public string AvailableAppVersion
@@ -112,7 +112,6 @@ public class ConfigurationManager : MonoBehaviour
             get { return availableApVersion; }
             set {
                 availableApVersion = value;
-                ConfigurationManager.SetAvailableAppVersionForStandalone(value);
             }
         }
 
@@ -859,7 +858,12 @@ public class ConfigurationManager : MonoBehaviour
             try
             {
                 //We cache the configuration response on playlist prefs, we need to load it here
-                Configuration = JsonConvert.DeserializeObject<Config>(text);
+                Config configuration = JsonConvert.DeserializeObject<Config>(text);
+                if (configuration.AppSpecifics.AvailableAppVersion != null)
+                {
+                    SetAvailableAppVersionForStandalone(configuration.AppSpecifics.AvailableAppVersion, configuration.AppSpecifics.AppUpdateURL);
+                }
+                Configuration = configuration;
             }
             catch (Exception e)
             {
@@ -889,10 +893,10 @@ public class ConfigurationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs only in standalone, non-editor builds. A malformed version string throws out of the
-    /// property setter and therefore out of deserialization.
+    /// Runs only in standalone, non-editor builds. A malformed version string throws, and the
+    /// response then counts as failed.
     /// </summary>
-    private static void SetAvailableAppVersionForStandalone(string version)
+    private static void SetAvailableAppVersionForStandalone(string version, string appUpdateURL)
     {
         if (!Utils.PlatformDefines.IsStandalone())
         {
@@ -910,7 +914,7 @@ public class ConfigurationManager : MonoBehaviour
         if (availableAppVersion.CompareTo(appVerison) > 0)
         {
             Debug.Log ("Found new Version: " + version + " newer than " + AppManager.Instance.Version);
-            DialogManager.Instance.DisplayUpdateAppDialog(Instance.Configuration.AppSpecifics.AppUpdateURL);
+            DialogManager.Instance.DisplayUpdateAppDialog(appUpdateURL);
         }
         else
         {

@@ -36,8 +36,19 @@ namespace UnityEngine
         // Called from OnApplicationQuit, it keeps the app running.
         public static void CancelQuit() => cancelled = true;
 
-        // No browser is started here; the URL is logged.
-        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+        // As the engine does on a Linux desktop: the URL is handed to the desktop's opener, xdg-open.
+        public static void OpenURL(string url)
+        {
+            Debug.Log("Application.OpenURL: " + url);
+            try
+            {
+                System.Diagnostics.Process.Start("xdg-open", "\"" + url + "\"");
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Application.OpenURL: could not start xdg-open: " + e.Message);
+            }
+        }
     }
 
     // The engine's built-in layers; the app's start names no others.

@@ -1,6 +1,7 @@
 // Stand-in for Windows.Foundation.Metadata.ApiInformation (WinRT). A type is present when this
-// stand-in holds it; the OS's API contract version is 5 (a Creators Update system) unless the
-// environment variable WINDOWS_API_CONTRACT_VERSION names another, e.g. 3 for an older system.
+// stand-in holds it and the system has the Universal API contract that brought it (version 1); the
+// OS's API contract version is 5 (a Creators Update system) unless the environment variable
+// WINDOWS_API_CONTRACT_VERSION names another, e.g. 3 for an older system, 0 for one without it.
 using System;
 
 namespace Windows.Foundation.Metadata
@@ -9,7 +10,7 @@ namespace Windows.Foundation.Metadata
     {
         public static bool IsTypePresent(string typeName)
         {
-            return typeof(ApiInformation).Assembly.GetType(typeName) != null;
+            return typeof(ApiInformation).Assembly.GetType(typeName) != null && IsApiContractPresent("Windows.Foundation.UniversalApiContract", 1);
         }
 
         public static bool IsApiContractPresent(string contractName, ushort majorVersion)

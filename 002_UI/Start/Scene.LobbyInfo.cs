@@ -1,0 +1,32 @@
+// The lobby's info panel as the scene holds it: the teacher guide buttons, each wired to its
+// LobbyManager handler (which opens the guide URL from the configuration), and the settings toggle
+// for the intro tour, wired to OnboardingSettingsPanelManager.
+using UI.Lobby;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Start
+{
+	public static partial class Scene
+	{
+		static void BuildLobbyInfo(LobbyManager lobby)
+		{
+			GameObject panel = Child(lobby.gameObject, "InfoPanel");
+			lobby.InfoPanelRectTransform = (RectTransform)panel.transform;
+			var guides = new (string, UnityAction)[]
+			{
+				("GuideTeacher", lobby.OnShowGuideTeacher), ("GuideIntroduction", lobby.OnShowGuideIntroducation),
+				("GuideScience", lobby.OnShowGuideTeacherScience), ("GuideComputationalThinking", lobby.OnShowGuideTeacherComputationalThinking),
+				("GuideToolbox", lobby.OnShowGuideToolbox)
+			};
+			foreach (var (name, handler) in guides)
+			{
+				Child(panel, name, typeof(Button)).GetComponent<Button>().onClick.AddListener(handler);
+			}
+			var intro = Child(panel, "IntroductionSetting", typeof(OnboardingSettingsPanelManager)).GetComponent<OnboardingSettingsPanelManager>();
+			intro.Toggle = Child(intro.gameObject, "IntroductionToggle", typeof(Toggle)).GetComponent<Toggle>();
+			intro.Toggle.onValueChanged.AddListener(intro.OnToggleIntroduction);
+		}
+	}
+}
