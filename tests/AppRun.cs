@@ -22,6 +22,8 @@ namespace Tests
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         public readonly List<string> Output = new List<string>();
         public readonly List<Process> Children = new List<Process>();
+        /// <summary>Settings (environment variables) for the start, set by <c>prepare</c>.</summary>
+        public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
 
         public string ProjectsDir => Path.Combine(Home, "WeDo", "Projects");
 
@@ -35,6 +37,7 @@ namespace Tests
             info.EnvironmentVariables["HOME"] = Home;
             info.EnvironmentVariables.Remove("XDG_DATA_HOME");
             info.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+            foreach (var setting in Settings) info.EnvironmentVariables[setting.Key] = setting.Value;
             Process = Process.Start(info);
             Process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); else lines.CompleteAdding(); };
             Process.BeginOutputReadLine();

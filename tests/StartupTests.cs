@@ -1,0 +1,155 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The startup screens and the remote configuration, each through the app's start, with the
+    /// configuration service stand-in (stubs/ConfigService) on a free port where a start uses it.
+    /// Starts that share a home folder follow one another, as a user's starts do.
+    /// </summary>
+    [Collection("SdkHost")]
+    public class StartupTests : IDisposable
+    {
+        static readonly string ServiceExe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(StartupTests).Assembly.CodeBase).LocalPath), "../../../stubs/ConfigService/bin/Debug/ConfigService.exe"));
+
+        readonly string home = Path.Combine(Path.GetTempPath(), "apphome-" + Guid.NewGuid().ToString("N"));
+        readonly string configFile;
+        Process service;
+        string serviceUrl;
+
+        public StartupTests()
+        {
+            configFile = Path.Combine(home, "config.json");
+            // The desktop's opener: it tells what it was asked to open.
+            Directory.CreateDirectory(Path.Combine(home, "bin"));
+            File.WriteAllText(Path.Combine(home, "bin", "xdg-open"), "#!/bin/sh\necho \"xdg-open: $*\"\n");
+            Process.Start("chmod", "+x \"" + Path.Combine(home, "bin", "xdg-open") + "\"").WaitForExit();
+        }
+
+        /// <summary>Writes the service's file: the shipped one with <paramref name="fields"/> (name, value) changed.</summary>
+        void Configure(params string[] fields)
+        {
+            string text = File.ReadAllText(Path.Combine(Path.GetDirectoryName(ServiceExe), "config.json"));
+            for (int i = 0; i < fields.Length; i += 2)
+            {
+                int at = text.IndexOf("\"" + fields[i] + "\": ");
+                int end = text.IndexOf('\n', at);
+                text = text.Substring(0, at) + "\"" + fields[i] + "\": \"" + fields[i + 1] + "\"" + (text[end - 1] == ',' ? "," : "") + text.Substring(end);
+            }
+            File.WriteAllText(configFile, text);
+            if (service == null)
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                service = Process.Start(new ProcessStartInfo("mono", "\"" + ServiceExe + "\" " + port + " \"" + configFile + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+                Assert.Contains("serving", service.StandardOutput.ReadLine());
+                serviceUrl = "http://127.0.0.1:" + port;
+            }
+        }
+
+        AppRun Start(bool withService)
+        {
+            return new AppRun(a =>
+            {
+                a.Settings["PATH"] = Path.Combine(home, "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
+                if (withService) a.Settings["CONFIGURATION_SERVICE_URL"] = serviceUrl;
+            }, home);
+        }
+
+        static string Seen(AppRun app, string text)
+        {
+            return app.Output.FirstOrDefault(l => l.Contains(text)) ?? app.WaitFor(text);
+        }
+
+        [Fact]
+        public void ServiceUrlsAreUsedAndCachedForAStartWithoutItAndANewerVersionIsOffered()
+        {
+            Configure("contentURL", "https://content.example/c/", "teacherGuide", "https://guide.example/t.pdf",
+                "availableAppVersion", "9.0", "appUpdateURL", "https://update.example/app");
+            using (var app = Start(true))
+            {
+                app.ReachLobby();
+                Seen(app, "Updating ProjectFolder URL to https://content.example/c/");
+                app.Click("GuideTeacher");
+                app.WaitFor("xdg-open: https://guide.example/t.pdf");
+            }
+            // The licence accepted, the lobby is reached at once and the answer offers the update.
+            using (var app = Start(true))
+            {
+                app.Click("AcceptButton");
+                app.WaitFor("xdg-open: https://update.example/app");
+            }
+            using (var app = Start(false))
+            {
+                Assert.Contains("Cannot resolve destination host", app.WaitFor("ConfigurationManager Endpoint Error"));
+                app.WaitFor("Using Cached Content URL");
+                app.WaitFor("Updating ProjectFolder URL to https://content.example/c/");
+                app.Click("OnboardingClose");
+                app.WaitForState("startup=done");
+                app.Click("GuideTeacher");
+                app.WaitFor("xdg-open: https://guide.example/t.pdf");
+            }
+        }
+
+        [Fact]
+        public void KillSwitchStopsAtItsScreenAndAMinimumVersionAboveTheAppsOpensTheUpdate()
+        {
+            Configure("killSwitch", "1", "warning", "Notice", "killSwitchText", "Switched off");
+            using (var app = Start(true))
+            {
+                app.WaitFor("Setting Screen to ScreenEULA");
+                app.Click("StartupButton(Clone)");
+                app.Click("OnboardingClose");
+                app.WaitFor("Setting Screen to ScreenConfigurationEndpoint");
+                System.Threading.Thread.Sleep(2000);
+                app.WaitForState("startup=running");
+                // The kill-switch screen has no button.
+                app.Send("click StartupButton(Clone)");
+                app.WaitFor("[Start] not found: StartupButton(Clone)");
+            }
+            Configure("killSwitch", "0", "minimumVersion", "9.0", "minimumVersionText", "Update the app", "appUpdateURL", "https://update.example/app");
+            using (var app = Start(true))
+            {
+                app.Click("OnboardingClose");
+                app.WaitFor("Setting Screen to ScreenConfigurationEndpoint");
+                app.Click("StartupButton(Clone)");
+                app.WaitFor("xdg-open: https://update.example/app");
+                app.WaitForState("startup=running");
+            }
+        }
+
+        [Fact]
+        public void TourFollowsTheIntroSettingAndAnOldSystemShowsTheUnsupportedScreen()
+        {
+            using (var app = Start(false))
+            {
+                app.ReachLobby();
+                Seen(app, "Screen ScreenWindowsDesktopUnsupported should not be shown");
+                app.Click("IntroductionToggle");
+            }
+            using (var app = new AppRun(a => a.Settings["WINDOWS_API_CONTRACT_VERSION"] = "0", home))
+            {
+                app.WaitFor("Screen ScreenOnboarding should not be shown");
+                // The SDK host finds OS features missing; the app then has no SDK at all.
+                app.WaitFor("Screen ScreenWindows10Outdated should not be shown");
+                app.WaitFor("Setting Screen to ScreenWindowsDesktopUnsupported");
+                app.Click("StartupButton(Clone)");
+                app.WaitForState("mode=Lobby startup=done");
+            }
+        }
+
+        public void Dispose()
+        {
+            try { service?.Kill(); } catch (Exception) { }
+            try { Directory.Delete(home, true); } catch (Exception) { }
+        }
+    }
+}
