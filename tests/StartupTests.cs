@@ -113,7 +113,7 @@ namespace Tests
                 app.WaitForState("startup=running");
                 // The kill-switch screen has no button.
                 app.Send("click StartupButton(Clone)");
-                app.WaitFor("[Start] not found: StartupButton(Clone)");
+                app.WaitFor("[Start] failed: click StartupButton(Clone): not found");
             }
             Configure("killSwitch", "0", "minimumVersion", "9.0", "minimumVersionText", "Update the app", "appUpdateURL", "https://update.example/app");
             using (var app = Start(true))
@@ -123,6 +123,18 @@ namespace Tests
                 app.Click("StartupButton(Clone)");
                 app.WaitFor("xdg-open: https://update.example/app");
                 app.WaitForState("startup=running");
+            }
+        }
+
+        [Fact]
+        public void DecliningTheLicenceQuitsTheApp()
+        {
+            using (var app = Start(false))
+            {
+                app.WaitFor("Setting Screen to ScreenEULA");
+                app.Click("StartupButton(Clone)[1]");
+                app.WaitFor("[Start] Quit");
+                Assert.True(app.Process.WaitForExit(20000));
             }
         }
 

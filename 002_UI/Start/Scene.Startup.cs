@@ -1,6 +1,7 @@
-// The lobby's info panel as the scene holds it: the teacher guide buttons, each wired to its
-// LobbyManager handler (which opens the guide URL from the configuration), and the settings toggle
-// for the intro tour, wired to OnboardingSettingsPanelManager.
+// What the startup screens and the remote configuration reach in the scene: the lobby's info panel
+// with the teacher guide buttons, each wired to its LobbyManager handler (which opens the guide URL
+// from the configuration), and the settings toggle for the intro tour, wired to
+// OnboardingSettingsPanelManager.
 using UI.Lobby;
 using UnityEngine;
 using UnityEngine.Events;
@@ -10,8 +11,9 @@ namespace Start
 {
 	public static partial class Scene
 	{
-		static void BuildLobbyInfo(LobbyManager lobby)
+		static partial void BuildStartupArea(GameObject canvas)
 		{
+			var lobby = canvas.GetComponentInChildren<LobbyManager>(true);
 			GameObject panel = Child(lobby.gameObject, "InfoPanel");
 			lobby.InfoPanelRectTransform = (RectTransform)panel.transform;
 			var guides = new (string, UnityAction)[]
