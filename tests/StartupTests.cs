@@ -69,6 +69,21 @@ namespace Tests
             return app.Output.FirstOrDefault(l => l.Contains(text)) ?? app.WaitFor(text);
         }
 
+        /// <summary>Lists the startup screen until it shows <paramref name="text"/>.</summary>
+        static void ShownOnScreen(AppRun app, string text)
+        {
+            for (int i = 0; i < 40; i++)
+            {
+                app.Send("screen StartupManager");
+                bool shown = false;
+                string line;
+                while (!(line = app.WaitFor("[Start] screen")).Contains("[Start] screen end")) shown |= line.Contains(text);
+                if (shown) return;
+                System.Threading.Thread.Sleep(250);
+            }
+            throw new TimeoutException(text + " never shown");
+        }
+
         [Fact]
         public void ServiceUrlsAreUsedAndCachedForAStartWithoutItAndANewerVersionIsOffered()
         {
@@ -111,6 +126,7 @@ namespace Tests
                 app.WaitFor("Setting Screen to ScreenConfigurationEndpoint");
                 System.Threading.Thread.Sleep(2000);
                 app.WaitForState("startup=running");
+                ShownOnScreen(app, "Switched off");
                 // The kill-switch screen has no button.
                 app.Send("click StartupButton(Clone)");
                 app.WaitFor("[Start] failed: click StartupButton(Clone): not found");
@@ -120,6 +136,7 @@ namespace Tests
             {
                 app.Click("OnboardingClose");
                 app.WaitFor("Setting Screen to ScreenConfigurationEndpoint");
+                ShownOnScreen(app, "Update the app");
                 app.Click("StartupButton(Clone)");
                 app.WaitFor("xdg-open: https://update.example/app");
                 app.WaitForState("startup=running");
