@@ -62,14 +62,21 @@ namespace Tests
         }
 
         [Fact]
-        public void SettingsMenuShowsOnePageAtATime()
+        public void InfoPanelSlidesInAndOutAndItsMenuShowsOnePageAtATime()
         {
+            string panelShut = app.Screen("InfoPanel")[0];
             app.Click("InfoButton");
+            System.Threading.Thread.Sleep(500);
+            Assert.NotEqual(panelShut, app.Screen("InfoPanel")[0]);
+            Assert.EndsWith("sprite=LobbyInfoButtonSelected@2x", app.Screen("InfoButton")[0]);
             app.Click("SettingsGuidesButton");
             NotShown("English");
             app.Click("SettingsLanguageButton");
             app.Click("English");
             app.Click("InfoButton");
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(panelShut, app.Screen("InfoPanel")[0]);
+            Assert.EndsWith("sprite=LobbyInfoButton@2x", app.Screen("InfoButton")[0]);
         }
 
         [Fact]
