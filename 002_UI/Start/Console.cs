@@ -140,7 +140,7 @@ namespace Start
 			var web = TopBar.Instance.WebViewManager;
 			WebViewInsets insets = web.WebView.GetInsets();
 			string projects = lobby && lobby.ProjectsLoaded
-				? string.Join("|", UnityEngine.Object.FindObjectsOfType<LobbyProject>().Select(p => p.Name).OrderBy(n => n))
+				? string.Join("|", UnityEngine.Object.FindObjectsOfType<LobbyProject>().Select(p => PersisterUtilities.LoadProjectFile(p.ProjectID)).Where(p => p != null).Select(p => p.Name).OrderBy(n => n))
 				: "";
 			Debug.Log("[Start] state mode=" + AppManager.Instance.ApplicationMode + " startup=" + (StartupManager.Instance ? "running" : "done")
 				+ " lobby=" + (lobby && lobby.ProjectsLoaded ? "loaded" : "none") + " web=" + (web.WebView.Loaded() ? "loaded" : "loading")
