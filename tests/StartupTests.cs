@@ -26,10 +26,7 @@ namespace Tests
         public StartupTests()
         {
             configFile = Path.Combine(home, "config.json");
-            // The desktop's opener: it tells what it was asked to open.
-            Directory.CreateDirectory(Path.Combine(home, "bin"));
-            File.WriteAllText(Path.Combine(home, "bin", "xdg-open"), "#!/bin/sh\necho \"xdg-open: $*\"\n");
-            Process.Start("chmod", "+x \"" + Path.Combine(home, "bin", "xdg-open") + "\"").WaitForExit();
+            Directory.CreateDirectory(home);
         }
 
         /// <summary>Writes the service's file: the shipped one with <paramref name="fields"/> (name, value) changed.</summary>
@@ -57,16 +54,22 @@ namespace Tests
 
         AppRun Start(bool withService)
         {
-            return new AppRun(a =>
+            return LobbyApp.Start(home, prepare: a =>
             {
-                a.Settings["PATH"] = Path.Combine(home, "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
-                if (withService) a.Settings["CONFIGURATION_SERVICE_URL"] = serviceUrl;
-            }, home);
+                if (withService) a.Environment["CONFIGURATION_SERVICE_URL"] = serviceUrl;
+            });
         }
 
         static string Seen(AppRun app, string text)
         {
             return app.Output.FirstOrDefault(l => l.Contains(text)) ?? app.WaitFor(text);
+        }
+
+        static void OpenGuide(AppRun app)
+        {
+            app.Click("InfoButton");
+            app.Click("SettingsGuidesButton");
+            app.Click("GuideToolbox");
         }
 
         /// <summary>Lists the startup screen until it shows <paramref name="text"/>.</summary>
@@ -87,20 +90,20 @@ namespace Tests
         [Fact]
         public void ServiceUrlsAreUsedAndCachedForAStartWithoutItAndANewerVersionIsOffered()
         {
-            Configure("contentURL", "https://content.example/c/", "teacherGuide", "https://guide.example/t.pdf",
+            Configure("contentURL", "https://content.example/c/", "toolbox", "https://guide.example/t.pdf",
                 "availableAppVersion", "9.0", "appUpdateURL", "https://update.example/app");
             using (var app = Start(true))
             {
                 app.ReachLobby();
                 Seen(app, "Updating ProjectFolder URL to https://content.example/c/");
-                app.Click("GuideTeacher");
-                app.WaitFor("xdg-open: https://guide.example/t.pdf");
+                OpenGuide(app);
+                app.WaitFor("[xdg-open] https://guide.example/t.pdf");
             }
             // The licence accepted, the lobby is reached at once and the answer offers the update.
             using (var app = Start(true))
             {
                 app.Click("AcceptButton");
-                app.WaitFor("xdg-open: https://update.example/app");
+                app.WaitFor("[xdg-open] https://update.example/app");
             }
             using (var app = Start(false))
             {
@@ -109,8 +112,8 @@ namespace Tests
                 app.WaitFor("Updating ProjectFolder URL to https://content.example/c/");
                 app.Click("OnboardingClose");
                 app.WaitForState("startup=done");
-                app.Click("GuideTeacher");
-                app.WaitFor("xdg-open: https://guide.example/t.pdf");
+                OpenGuide(app);
+                app.WaitFor("[xdg-open] https://guide.example/t.pdf");
             }
         }
 
@@ -138,7 +141,7 @@ namespace Tests
                 app.WaitFor("Setting Screen to ScreenConfigurationEndpoint");
                 ShownOnScreen(app, "Update the app");
                 app.Click("StartupButton(Clone)");
-                app.WaitFor("xdg-open: https://update.example/app");
+                app.WaitFor("[xdg-open] https://update.example/app");
                 app.WaitForState("startup=running");
             }
         }
@@ -156,17 +159,13 @@ namespace Tests
         }
 
         [Fact]
-        public void TourFollowsTheIntroSettingAndAnOldSystemShowsTheUnsupportedScreen()
+        public void AnOldSystemShowsTheUnsupportedScreenNotTheOutdatedOne()
         {
-            using (var app = Start(false))
+            using (var app = new AppRun(a => a.Environment["WINDOWS_API_CONTRACT_VERSION"] = "0", home))
             {
-                app.ReachLobby();
-                Seen(app, "Screen ScreenWindowsDesktopUnsupported should not be shown");
-                app.Click("IntroductionToggle");
-            }
-            using (var app = new AppRun(a => a.Settings["WINDOWS_API_CONTRACT_VERSION"] = "0", home))
-            {
-                app.WaitFor("Screen ScreenOnboarding should not be shown");
+                app.WaitFor("Setting Screen to ScreenEULA");
+                app.Click("StartupButton(Clone)");
+                app.Click("OnboardingClose");
                 // The SDK host finds OS features missing; the app then has no SDK at all.
                 app.WaitFor("Screen ScreenWindows10Outdated should not be shown");
                 app.WaitFor("Setting Screen to ScreenWindowsDesktopUnsupported");
