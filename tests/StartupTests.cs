@@ -54,22 +54,16 @@ namespace Tests
 
         AppRun Start(bool withService)
         {
-            return LobbyApp.Start(home, prepare: a =>
+            return new AppRun(a =>
             {
+                a.Environment["PATH"] = LobbyApp.Opener + ":" + Environment.GetEnvironmentVariable("PATH");
                 if (withService) a.Environment["CONFIGURATION_SERVICE_URL"] = serviceUrl;
-            });
+            }, home);
         }
 
         static string Seen(AppRun app, string text)
         {
             return app.Output.FirstOrDefault(l => l.Contains(text)) ?? app.WaitFor(text);
-        }
-
-        static void OpenGuide(AppRun app)
-        {
-            app.Click("InfoButton");
-            app.Click("SettingsGuidesButton");
-            app.Click("GuideToolbox");
         }
 
         /// <summary>Lists the startup screen until it shows <paramref name="text"/>.</summary>
@@ -90,13 +84,15 @@ namespace Tests
         [Fact]
         public void ServiceUrlsAreUsedAndCachedForAStartWithoutItAndANewerVersionIsOffered()
         {
-            Configure("contentURL", "https://content.example/c/", "toolbox", "https://guide.example/t.pdf",
+            Configure("contentURL", "https://content.example/c/", "introduction", "https://guide.example/t.pdf",
                 "availableAppVersion", "9.0", "appUpdateURL", "https://update.example/app");
             using (var app = Start(true))
             {
                 app.ReachLobby();
                 Seen(app, "Updating ProjectFolder URL to https://content.example/c/");
-                OpenGuide(app);
+                app.Click("InfoButton");
+                app.Click("SettingsGuidesButton");
+                app.Click("GuideIntroduction");
                 app.WaitFor("[xdg-open] https://guide.example/t.pdf");
             }
             // The licence accepted, the lobby is reached at once and the answer offers the update.
@@ -112,7 +108,9 @@ namespace Tests
                 app.WaitFor("Updating ProjectFolder URL to https://content.example/c/");
                 app.Click("OnboardingClose");
                 app.WaitForState("startup=done");
-                OpenGuide(app);
+                app.Click("InfoButton");
+                app.Click("SettingsGuidesButton");
+                app.Click("GuideIntroduction");
                 app.WaitFor("[xdg-open] https://guide.example/t.pdf");
             }
         }
