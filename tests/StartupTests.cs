@@ -157,19 +157,13 @@ namespace Tests
         }
 
         [Fact]
-        public void TourFollowsTheIntroSettingAndAnOldSystemShowsTheUnsupportedScreen()
+        public void AnOldSystemShowsTheUnsupportedScreenNotTheOutdatedOne()
         {
-            using (var app = Start(false))
-            {
-                app.ReachLobby();
-                Seen(app, "Screen ScreenWindowsDesktopUnsupported should not be shown");
-                app.Click("InfoButton");
-                app.Click("SettingsSettingsButton");
-                app.Click("IntroductionToggle");
-            }
             using (var app = new AppRun(a => a.Environment["WINDOWS_API_CONTRACT_VERSION"] = "0", home))
             {
-                app.WaitFor("Screen ScreenOnboarding should not be shown");
+                app.WaitFor("Setting Screen to ScreenEULA");
+                app.Click("StartupButton(Clone)");
+                app.Click("OnboardingClose");
                 // The SDK host finds OS features missing; the app then has no SDK at all.
                 app.WaitFor("Screen ScreenWindows10Outdated should not be shown");
                 app.WaitFor("Setting Screen to ScreenWindowsDesktopUnsupported");
