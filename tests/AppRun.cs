@@ -69,6 +69,15 @@ namespace Tests
 
         public void Send(string command) { Process.StandardInput.WriteLine(command); Process.StandardInput.Flush(); }
 
+        /// <summary>Clicks the object and waits until the desktop's opener (stubs/desktop, a process of its
+        /// own, whose line may come before the click's) was asked to open <paramref name="what"/>.</summary>
+        public void ClickToOpen(string name, string what)
+        {
+            int from = Output.Count;
+            Click(name);
+            if (!Output.Skip(from).Any(l => l.Contains("[xdg-open] " + what))) WaitFor("[xdg-open] " + what);
+        }
+
         /// <summary>Sends a command and waits for the line it ends with (e.g. "[Start] dragged: ").</summary>
         public string Do(string command, string done)
         {

@@ -83,15 +83,12 @@ namespace Tests
         public void PolicyAndGuideLinksGoToTheDesktopOpener()
         {
             app.Click("SettingsAboutButton");
-            app.Click("PrivacyPolicyButton");
-            app.WaitFor("[xdg-open] https://www.vendor.example/en-us/legal/notices-and-policies/privacy-policy");
-            app.Click("CookiePolicyButton");
-            app.WaitFor("[xdg-open] https://www.vendor.example/en-us/legal/cookies/cookie-policy");
+            app.ClickToOpen("PrivacyPolicyButton", "https://www.vendor.example/en-us/legal/notices-and-policies/privacy-policy");
+            app.ClickToOpen("CookiePolicyButton", "https://www.vendor.example/en-us/legal/cookies/cookie-policy");
             // English has the computational thinking guides, not the science ones.
             app.Click("SettingsGuidesButton");
             NotShown("GuideTeacherScience");
-            app.Click("GuideToolbox");
-            app.WaitFor("[xdg-open] https://education.vendor.example/downloads/teacher-guides/en-us/toolbox.pdf");
+            app.ClickToOpen("GuideToolbox", "https://education.vendor.example/downloads/teacher-guides/en-us/toolbox.pdf");
             app.Click("SettingsLanguageButton");
         }
 
@@ -99,8 +96,7 @@ namespace Tests
         public void TeacherResourcesOpenTheirLinksAndTipsAndClose()
         {
             app.Click("ButtonTeacherResources");
-            app.Click("LinkLessonPlans");
-            app.WaitFor("[xdg-open] https://education.vendor.example/lessons");
+            app.ClickToOpen("LinkLessonPlans", "https://education.vendor.example/lessons");
             app.Click("LinkTeacherTips");
             app.Click("TeacherResourcesSlidesClose");
             app.Click("TeacherResourcesClose");

@@ -92,14 +92,12 @@ namespace Tests
                 Seen(app, "Updating ProjectFolder URL to https://content.example/c/");
                 app.Click("InfoButton");
                 app.Click("SettingsGuidesButton");
-                app.Click("GuideIntroduction");
-                app.WaitFor("[xdg-open] https://guide.example/t.pdf");
+                app.ClickToOpen("GuideIntroduction", "https://guide.example/t.pdf");
             }
             // The licence accepted, the lobby is reached at once and the answer offers the update.
             using (var app = Start(true))
             {
-                app.Click("AcceptButton");
-                app.WaitFor("[xdg-open] https://update.example/app");
+                app.ClickToOpen("AcceptButton", "https://update.example/app");
             }
             using (var app = Start(false))
             {
@@ -110,8 +108,7 @@ namespace Tests
                 app.WaitForState("startup=done");
                 app.Click("InfoButton");
                 app.Click("SettingsGuidesButton");
-                app.Click("GuideIntroduction");
-                app.WaitFor("[xdg-open] https://guide.example/t.pdf");
+                app.ClickToOpen("GuideIntroduction", "https://guide.example/t.pdf");
             }
         }
 
@@ -138,8 +135,7 @@ namespace Tests
                 app.Click("OnboardingClose");
                 app.WaitFor("Setting Screen to ScreenConfigurationEndpoint");
                 ShownOnScreen(app, "Update the app");
-                app.Click("StartupButton(Clone)");
-                app.WaitFor("[xdg-open] https://update.example/app");
+                app.ClickToOpen("StartupButton(Clone)", "https://update.example/app");
                 app.WaitForState("startup=running");
             }
         }
