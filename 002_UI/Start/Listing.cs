@@ -138,6 +138,10 @@ namespace Start
 				{
 					details.Add("mode=" + instruction.Mode);
 				}
+				if (instruction.InstructionTypeDefinition.InstructionType == InstructionType.StartOnKeyPress)
+				{
+					details.Add("key=" + instruction.OnKeyCharacter);
+				}
 				if (instruction.Port != null)
 				{
 					details.Add("port=" + Port(instruction.Port));
