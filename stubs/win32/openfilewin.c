@@ -1,6 +1,6 @@
 /* Stand-in for the app's native file dialog library (OpenFileWin.dll): the open and save dialogs of a
- * project archive. No dialog is shown: the user's answer is the path that the setting
- * FILE_DIALOG_ANSWER names (UTF-8); unset or empty, the dialog is cancelled. The answer is a BSTR
+ * project archive and the media picker's image and video dialogs. No dialog is shown: the user's
+ * answer is the path that the setting FILE_DIALOG_ANSWER names (UTF-8); unset or empty, the dialog is cancelled. The answer is a BSTR
  * (UTF-16 after its length in bytes), as Marshal.PtrToStringBSTR reads it. */
 #include <stdint.h>
 #include <stdlib.h>
@@ -30,3 +30,5 @@ static uint16_t *Answer(void)
 
 uint16_t *SelectProjectToImport(const uint16_t *projectDirectory) { return Answer(); }
 uint16_t *SelectProjectToExport(const uint16_t *projectDirectory, const uint16_t *projectName) { return Answer(); }
+uint16_t *GetImageURL(const char *projectDirectory) { return Answer(); }
+uint16_t *GetVideoURLWinDesktop(const char *projectDirectory) { return Answer(); }

@@ -78,10 +78,44 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    // Pressed and dragged, the value follows the pointer along the slider's width (from its handle's
+    // place where the handle is pressed); the handle stands at the value.
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
+        public enum Direction { LeftToRight, RightToLeft }
+
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
+
+        float pressOffset;
+        public RectTransform handleRect { get; set; }
+        public Direction direction { get; set; }
+
+        float ScreenX(RectTransform rect, float at)
+        {
+            var corners = new Vector3[4];
+            rect.GetWorldCorners(corners);
+            Vector3 world = Vector3.Lerp(corners[0], corners[3], at);
+            return Camera.main ? Camera.main.WorldToScreenPoint(world).x : world.x;
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            bool onHandle = false;
+            for (Transform t = eventData.pointerEnter ? eventData.pointerEnter.transform : null; t != null; t = t.parent)
+                onHandle |= t == handleRect;
+            pressOffset = onHandle ? eventData.position.x - ScreenX(handleRect, 0.5f) : 0f;
+            OnDrag(eventData);
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable())
+                return;
+            float left = ScreenX((RectTransform)transform, 0f), right = ScreenX((RectTransform)transform, 1f);
+            float t = Mathf.Clamp01((eventData.position.x - pressOffset - left) / (right - left));
+            value = Mathf.Lerp(m_MinValue, m_MaxValue, direction == Direction.RightToLeft ? 1f - t : t);
+        }
 
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
@@ -101,6 +135,13 @@ namespace UnityEngine.UI
                 if (v == m_Value)
                     return;
                 m_Value = v;
+                if (handleRect)
+                {
+                    float n = m_MaxValue > m_MinValue ? (v - m_MinValue) / (m_MaxValue - m_MinValue) : 0f;
+                    n = direction == Direction.RightToLeft ? 1f - n : n;
+                    handleRect.anchorMin = new Vector2(n, handleRect.anchorMin.y);
+                    handleRect.anchorMax = new Vector2(n, handleRect.anchorMax.y);
+                }
                 m_OnValueChanged.Invoke(v);
             }
         }
