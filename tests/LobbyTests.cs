@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -57,33 +58,37 @@ namespace Tests
         void NotShown(string name)
         {
             app.Send("click " + name);
-            Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] not found: "));
+            Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] failed: click"));
         }
 
         [Fact]
-        public void SettingsMenuShowsOnePageAtATime()
+        public void InfoPanelSlidesInAndOutAndItsMenuShowsOnePageAtATime()
         {
+            string panelShut = app.Screen("InfoPanel")[0];
             app.Click("InfoButton");
+            System.Threading.Thread.Sleep(500);
+            Assert.NotEqual(panelShut, app.Screen("InfoPanel")[0]);
+            Assert.EndsWith("sprite=LobbyInfoButtonSelected@2x", app.Screen("InfoButton")[0]);
             app.Click("SettingsGuidesButton");
             NotShown("English");
             app.Click("SettingsLanguageButton");
             app.Click("English");
             app.Click("InfoButton");
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(panelShut, app.Screen("InfoPanel")[0]);
+            Assert.EndsWith("sprite=LobbyInfoButton@2x", app.Screen("InfoButton")[0]);
         }
 
         [Fact]
         public void PolicyAndGuideLinksGoToTheDesktopOpener()
         {
             app.Click("SettingsAboutButton");
-            app.Click("PrivacyPolicyButton");
-            app.WaitFor("[xdg-open] https://www.vendor.example/en-us/legal/notices-and-policies/privacy-policy");
-            app.Click("CookiePolicyButton");
-            app.WaitFor("[xdg-open] https://www.vendor.example/en-us/legal/cookies/cookie-policy");
+            app.ClickToOpen("PrivacyPolicyButton", "https://www.vendor.example/en-us/legal/notices-and-policies/privacy-policy");
+            app.ClickToOpen("CookiePolicyButton", "https://www.vendor.example/en-us/legal/cookies/cookie-policy");
             // English has the computational thinking guides, not the science ones.
             app.Click("SettingsGuidesButton");
             NotShown("GuideTeacherScience");
-            app.Click("GuideToolbox");
-            app.WaitFor("[xdg-open] https://education.vendor.example/downloads/teacher-guides/en-us/toolbox.pdf");
+            app.ClickToOpen("GuideToolbox", "https://education.vendor.example/downloads/teacher-guides/en-us/toolbox.pdf");
             app.Click("SettingsLanguageButton");
         }
 
@@ -91,8 +96,7 @@ namespace Tests
         public void TeacherResourcesOpenTheirLinksAndTipsAndClose()
         {
             app.Click("ButtonTeacherResources");
-            app.Click("LinkLessonPlans");
-            app.WaitFor("[xdg-open] https://education.vendor.example/lessons");
+            app.ClickToOpen("LinkLessonPlans", "https://education.vendor.example/lessons");
             app.Click("LinkTeacherTips");
             app.Click("TeacherResourcesSlidesClose");
             app.Click("TeacherResourcesClose");
@@ -105,8 +109,10 @@ namespace Tests
         {
             app.Click("SettingsSettingsButton");
             app.Click("ReplayIntroductionButton");
+            app.Click("Toggle#3");
+            Assert.EndsWith("text=\"Build a program\"", app.Screen("OnboardingTitle")[0]);
             app.Click("OnboardingRight");
-            app.Click("OnboardingLeft");
+            Assert.EndsWith("text=\"Press play\"", app.Screen("OnboardingTitle")[0]);
             app.Click("OnboardingClose");
             System.Threading.Thread.Sleep(1000);
             NotShown("OnboardingClose");
@@ -143,7 +149,9 @@ namespace Tests
             {
                 Assert.EndsWith(" arabic", app.WaitFor("Setting Application Language Based on System: "));
                 app.ReachLobby();
+                Assert.DoesNotContain(app.Screen("SettingsTooltipClose"), l => l.EndsWith("text=\"Close\""));
                 app.Click("English");
+                Assert.Contains(app.Screen("SettingsTooltipClose"), l => l.EndsWith("text=\"Close\""));
                 LobbyApp.Exit(app);
                 Assert.Contains(app.Output, l => l.EndsWith("Application Language selectedLanguageName=English"));
                 Assert.DoesNotContain(app.Output, l => l.Contains("Failed to load"));
@@ -156,6 +164,58 @@ namespace Tests
                     Assert.DoesNotContain(app.Output, l => l.Contains("Based on System"));
                 }
                 finally { Directory.Delete(home, true); }
+            }
+        }
+
+        [Fact]
+        public void ProjectsOpenRenameDuplicateAndDeleteOnDisk()
+        {
+            using (var app = LobbyApp.Start(prepare: a =>
+            {
+                LobbyApp.Seed(a, "Seeded A", DateTime.Now.AddDays(-3));
+                LobbyApp.Seed(a, "Seeded B", DateTime.Now.AddHours(-2));
+            }))
+            {
+                Func<string[]> names = () => Directory.GetFiles(app.ProjectsDir, "*.proj").Select(f => Regex.Match(File.ReadAllText(f), "\"Name\":\"([^\"]*)\"").Groups[1].Value).OrderBy(n => n).ToArray();
+                app.ReachLobby();
+                var tiles = app.Screen("ProjectPanelContent");
+                Assert.Contains(tiles, l => l.EndsWith("text=\"3 days ago\""));
+                Assert.Contains(tiles, l => l.EndsWith("text=\"2 hours ago\""));
+                app.Click("LobbyProject(Clone)[1]");
+                app.WaitForState("mode=Programming");
+                app.Click("HomeTopbarGroup");
+                app.WaitForState("mode=Lobby startup=done lobby=loaded");
+
+                // Tile 0 is the one opened longest ago, A. A taken name gets an index; an empty one keeps the name.
+                app.Click("ProjectEditButton[0]");
+                app.Do("type @TitleInput[0] Seeded B", "[Start] typed: ");
+                app.Click("ProjectEditButton[0]");
+                app.Do("type @TitleInput[0] ", "[Start] typed: ");
+                app.WaitForState("projects=Seeded B|Seeded B-1");
+                Assert.Equal(new[] { "Seeded B", "Seeded B-1" }, names());
+
+                app.Click("ProjectEditButton[0]");
+                app.Click("ProjectDuplicate");
+                app.WaitForState("projects=Seeded B|Seeded B-1|Seeded B-1-1");
+                string copy = Directory.GetFiles(app.ProjectsDir, "*.proj").Single(f => File.ReadAllText(f).Contains("Seeded B-1-1"));
+                Assert.Equal("Seeded A", File.ReadAllText(Path.Combine(Path.ChangeExtension(copy, null), "notes.txt")));
+
+                app.Click("ProjectEditButton[0]");
+                app.Click("ProjectDelete");
+                app.Click("CancelButton");
+                app.Click("ProjectEditButton[0]");
+                app.Click("ProjectDelete");
+                app.Click("AcceptButton");
+                app.WaitForState("projects=Seeded B|Seeded B-1-1");
+                Assert.Equal(new[] { "Seeded B", "Seeded B-1-1" }, names());
+                Assert.Equal(2, Directory.GetDirectories(app.ProjectsDir).Length);
+
+                app.Click("InfoButton");
+                app.Click("SettingsSettingsButton");
+                app.Click("DeleteAllProjectsButton");
+                app.Click("AcceptButton");
+                for (int i = 0; i < 20 && !app.WaitForState("projects=").EndsWith("projects="); i++) System.Threading.Thread.Sleep(250);
+                Assert.Empty(Directory.GetFileSystemEntries(app.ProjectsDir));
             }
         }
 
@@ -200,7 +260,7 @@ namespace Tests
                     app.WaitForState("mode=Lobby startup=done lobby=loaded");
                     Assert.Contains(app.Output, l => l.Contains("Screen ScreenOnboarding should not be shown"));
                     app.Send("click SettingsTooltipClose");
-                    Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] not found: "));
+                    Assert.Contains("not found", app.WaitFor("[Start] clicked: ", "[Start] failed: click"));
                 }
                 finally { Directory.Delete(home, true); }
             }
