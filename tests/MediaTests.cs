@@ -152,6 +152,11 @@ namespace Tests
         {
             app.Click("LibraryTopBarGroup");
             app.WaitForState("shown=True");
+            // A video that fails to play gives the page back.
+            app.Send("js window.external.notify('UnityMessage:PlayVideo?Path=" + Path.Combine(app.Home, "missing.mp4") + "')");
+            app.WaitFor("errorReceived");
+            app.WaitForState("shown=True");
+            Thread.Sleep(2000);
             app.Send("js window.external.notify('UnityMessage:PlayVideo?Path=" + Path.Combine(app.Home, "clip.mp4") + "')");
             app.WaitFor("Unity Native VideoPlayer Loading");
             app.WaitForState("shown=False");

@@ -148,6 +148,11 @@ public class VideoPlayerController : MonoBehaviour, IPointerClickHandler
 		// next player adds its own.
 		CleanupAllVideoPlugins();
 		AttemptPlaybackWithNextPlayer();
+		// With no player left that plays it, the caller is told as after completion.
+		if (!IsPlayingVideo())
+		{
+			DoAfterCompletion();
+		}
 	}
 
 	public void OnVideoPlaybackComplete()
