@@ -184,7 +184,16 @@ namespace Start
 				groups[i].GetType().GetField("GroupToRight")?.SetValue(groups[i], groups[Math.Min(i + 1, groups.Length - 1)]);
 			}
 			var sdt = topBar.GetComponentInChildren<SDTTopBarGroup>(true);
-			GameObject[] sdtButtons = Enumerable.Range(0, 5).Select(i => Child(sdt.gameObject, "SDTButton" + i, typeof(Image), typeof(LayoutElement), typeof(ButtonSpriteSwapper))).ToArray();
+			// The lock toggle first, then the buttons whose names the page receives, shown while the tool is open.
+			sdt.SDTSubButtonGroup = Child(sdt.gameObject, "SDTSubButtonGroup");
+			GameObject[] sdtButtons = new[] { "lock", "add", "tabs", "remove", "export" }.Select((name, i) => Child(sdt.SDTSubButtonGroup, name,
+				i == 0 ? new[] { typeof(Image), typeof(LayoutElement), typeof(Toggle) } : new[] { typeof(Image), typeof(LayoutElement), typeof(ButtonSpriteSwapper), typeof(Button) })).ToArray();
+			sdt.SDTLockToggle = sdtButtons[0].GetComponent<Toggle>();
+			sdt.SDTLockToggle.onValueChanged.AddListener(on => sdt.OnSDTLock(sdt.SDTLockToggle));
+			foreach (GameObject button in sdtButtons.Skip(1))
+			{
+				button.GetComponent<Button>().onClick.AddListener(() => sdt.OnSDTButton(button));
+			}
 			sdt.SDTButtonImages = sdtButtons.Select(b => b.GetComponent<Image>()).ToArray();
 			sdt.SDTButtonLayoutElements = sdtButtons.Select(b => b.GetComponent<LayoutElement>()).ToArray();
 			var capture = topBar.GetComponentInChildren<CaptureTopBarGroup>(true);

@@ -1,6 +1,7 @@
 // Stand-in for the outside usage-analytics library (TrackMan and its wrappers) that the app's
 // LEGORestWrapper builds its tracker from. Analytics is an outside service: this tracker takes
-// every call the app makes and records nothing, so nothing leaves the machine. File wrappers are
+// every call the app makes and sends nothing, so nothing leaves the machine; the page's usage
+// events (states, help, teacher assistant, videos, custom events) are written to standard output. File wrappers are
 // taken as object: their interface (003's IFileWrapper) is compiled into the app's own assembly.
 using System.Collections.Generic;
 using LEGO.Tracking.Interfaces;
@@ -10,6 +11,17 @@ namespace LEGO.Tracking.Interfaces
     public enum Language { DK, DE, EN, EN_AU, EN_GB, ES, FR, JA, Kr, No, PT, RU, SV, ZH, NL, AR }
 
     public enum Hardware { GYRO, MOTOR, INPUT }
+
+    /// <summary>Writes a usage event and its data, as the tracker would record it.</summary>
+    static class Tracked
+    {
+        public static void Log<T>(string usageEvent, Dictionary<string, T> data = null)
+        {
+            System.Console.WriteLine("[Tracking] " + usageEvent + (data == null ? "" : " " + string.Join(",", data)));
+        }
+
+        public static void Log(string usageEvent) { Log<object>(usageEvent); }
+    }
 
     /// <summary>The usage events the app reports.</summary>
     public interface ITracker
@@ -26,8 +38,8 @@ namespace LEGO.Tracking.Interfaces
 
     public class NavigationEvents
     {
-        public void TrackState(string state) { }
-        public void TrackState(string state, Dictionary<string, int> data) { }
+        public void TrackState(string state) { Tracked.Log("state " + state); }
+        public void TrackState(string state, Dictionary<string, int> data) { Tracked.Log("state " + state, data); }
     }
 
     public class ProgrammingNavigationEvents
@@ -47,13 +59,13 @@ namespace LEGO.Tracking.Interfaces
         public void BlockModeChange(string block, string mode) { }
         public void BlockParameterChange(string block, string value) { }
         public void ChangeLanguage(Language language) { }
-        public void HelpPressed(string section) { }
+        public void HelpPressed(string section) { Tracked.Log("help " + section); }
         public void MicrophonePlayRecording() { }
         public void MicrophoneStartRecording() { }
         public void MicrophoneStopRecording() { }
         public void NewProject() { }
         public void OpenExistingUserProject() { }
-        public void OpenTeacherAssistant() { }
+        public void OpenTeacherAssistant() { Tracked.Log("teacher assistant"); }
         public void ProgramExecute(int blockCount) { }
         public void ProgramStop() { }
         public void RenameProject() { }
@@ -62,7 +74,7 @@ namespace LEGO.Tracking.Interfaces
         public void RobotConnectionFailed() { }
         public void RobotConnectionSearch() { }
         public void RobotRename() { }
-        public void VideoPlay(string videoId) { }
+        public void VideoPlay(string videoId) { Tracked.Log("video " + videoId); }
     }
 }
 
@@ -83,7 +95,7 @@ namespace LEGO.Tracking
     {
     }
 
-    /// <summary>The tracker; it records nothing.</summary>
+    /// <summary>The tracker; it sends nothing.</summary>
     public class TrackMan : ITracker
     {
         public TrackMan(LifecycleRunner runner, IAdobeWrapper adobeWrapper, Domain.ApplicationConfiguration configuration, string version, object fileWrapper, bool logging)
@@ -92,7 +104,7 @@ namespace LEGO.Tracking
 
         public ProgrammingEvents Programming { get; } = new ProgrammingEvents();
         public NavigationEvents Navigation { get; } = new NavigationEvents();
-        public void TrackCustom(string name, Dictionary<string, object> data) { }
+        public void TrackCustom(string name, Dictionary<string, object> data) { Tracked.Log("custom " + name, data); }
     }
 }
 

@@ -52,7 +52,7 @@ namespace UnityEngine
         public string text => data == null ? "" : Encoding.UTF8.GetString(data);
         public Dictionary<string, string> responseHeaders => new Dictionary<string, string>();
 
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
+        public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' '));
 
         public void Dispose() { }
     }

@@ -2,8 +2,10 @@
 // browser), which does not run here. It joins the app through ClientInterprocessHandle like the
 // real child and serves IRemoteWebView as "RemoteWebView", keeping the state the app sets (url,
 // insets, dimensions, shown, loaded). It renders nothing and runs no script: a load fetches the
-// document and reports load complete; a script's only effect is a page message it sends through
-// window.external.notify, and a script with a result reports an empty one. A close request
+// document and reports load complete; a script's effects are a page message it sends through
+// window.external.notify and a function of the page it defines that returns a string
+// (window.f = function (...) { return '...'; }): a call of it with a result reports that string,
+// any other script with a result an empty one. A close request
 // (SIGINT) asks the app as the real window's Closing does, and ends the process only if it agrees.
 using System;
 using System.Collections.Generic;
@@ -51,6 +53,7 @@ namespace WebViewProcess
         private bool transparent;
         private volatile bool loaded;
         private List<string> urlSchemes = new List<string>();
+        private Dictionary<string, string> pageFunctions = new Dictionary<string, string>();
         private RemoteWebViewInsets insets = new RemoteWebViewInsets(0, 0, 0, 0);
         private int unityWidth = 1024, unityHeight = 768;
 
@@ -189,8 +192,14 @@ namespace WebViewProcess
                     Message(message.Substring(13));
             }
 
+            foreach (Match match in Regex.Matches(javaScript, @"window\.(\w+)\s*=\s*function\s*\([^)]*\)\s*\{\s*return\s*(['""])(.*?)\2"))
+                pageFunctions[match.Groups[1].Value] = match.Groups[3].Value;
+
             if (requiresCallback && callbackObject != null)
-                callbackObject.EvalJavaScriptFinishedProxyDelegate("");
+            {
+                Match call = Regex.Match(javaScript, @"^\s*window\.(\w+)\(");
+                callbackObject.EvalJavaScriptFinishedProxyDelegate(call.Success && pageFunctions.TryGetValue(call.Groups[1].Value, out string result) ? result : "");
+            }
         }
 
         private void Message(string message)

@@ -50,9 +50,16 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [SerializeField] bool m_IsOn;
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
 
-        public bool isOn { get => m_IsOn; set => m_IsOn = value; }
+        [SerializeField] bool m_IsOn;
+        [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
+
+        public ToggleEvent onValueChanged => m_OnValueChanged;
+
+        // As Unity's: a change of the value is reported to onValueChanged.
+        public bool isOn { get => m_IsOn; set { if (m_IsOn == value) return; m_IsOn = value; m_OnValueChanged.Invoke(value); } }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
