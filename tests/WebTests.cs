@@ -91,7 +91,7 @@ namespace Tests
             app.Send("js window.getExportImage = function () { return 'data:image/jpeg;base64,/9j/2Q=='; }");
             Page("Export?Type=Image");
             app.WaitFor("window.ExportDone()");
-            Assert.Single(Directory.GetFiles(Path.Combine(app.Home, "Pictures", "WeDo"), "*.jpg"));
+            Assert.Contains(Directory.GetFiles(Path.Combine(app.Home, "Pictures", "WeDo"), "*.jpg"), f => File.ReadAllBytes(f).Length == 4);
             app.Click("ModelsTopBarGroup");
             app.WaitForState("shown=False");
             Page("ViewLoadingComplete?ViewId=models");
