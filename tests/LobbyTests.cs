@@ -62,29 +62,33 @@ namespace Tests
         }
 
         [Fact]
-        public void SettingsMenuShowsOnePageAtATime()
+        public void InfoPanelSlidesInAndOutAndItsMenuShowsOnePageAtATime()
         {
+            string panelShut = app.Screen("InfoPanel")[0];
             app.Click("InfoButton");
+            System.Threading.Thread.Sleep(500);
+            Assert.NotEqual(panelShut, app.Screen("InfoPanel")[0]);
+            Assert.EndsWith("sprite=LobbyInfoButtonSelected@2x", app.Screen("InfoButton")[0]);
             app.Click("SettingsGuidesButton");
             NotShown("English");
             app.Click("SettingsLanguageButton");
             app.Click("English");
             app.Click("InfoButton");
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(panelShut, app.Screen("InfoPanel")[0]);
+            Assert.EndsWith("sprite=LobbyInfoButton@2x", app.Screen("InfoButton")[0]);
         }
 
         [Fact]
         public void PolicyAndGuideLinksGoToTheDesktopOpener()
         {
             app.Click("SettingsAboutButton");
-            app.Click("PrivacyPolicyButton");
-            app.WaitFor("[xdg-open] https://www.vendor.example/en-us/legal/notices-and-policies/privacy-policy");
-            app.Click("CookiePolicyButton");
-            app.WaitFor("[xdg-open] https://www.vendor.example/en-us/legal/cookies/cookie-policy");
+            app.ClickToOpen("PrivacyPolicyButton", "https://www.vendor.example/en-us/legal/notices-and-policies/privacy-policy");
+            app.ClickToOpen("CookiePolicyButton", "https://www.vendor.example/en-us/legal/cookies/cookie-policy");
             // English has the computational thinking guides, not the science ones.
             app.Click("SettingsGuidesButton");
             NotShown("GuideTeacherScience");
-            app.Click("GuideToolbox");
-            app.WaitFor("[xdg-open] https://education.vendor.example/downloads/teacher-guides/en-us/toolbox.pdf");
+            app.ClickToOpen("GuideToolbox", "https://education.vendor.example/downloads/teacher-guides/en-us/toolbox.pdf");
             app.Click("SettingsLanguageButton");
         }
 
@@ -92,8 +96,7 @@ namespace Tests
         public void TeacherResourcesOpenTheirLinksAndTipsAndClose()
         {
             app.Click("ButtonTeacherResources");
-            app.Click("LinkLessonPlans");
-            app.WaitFor("[xdg-open] https://education.vendor.example/lessons");
+            app.ClickToOpen("LinkLessonPlans", "https://education.vendor.example/lessons");
             app.Click("LinkTeacherTips");
             app.Click("TeacherResourcesSlidesClose");
             app.Click("TeacherResourcesClose");
@@ -106,8 +109,10 @@ namespace Tests
         {
             app.Click("SettingsSettingsButton");
             app.Click("ReplayIntroductionButton");
+            app.Click("Toggle#3");
+            Assert.EndsWith("text=\"Build a program\"", app.Screen("OnboardingTitle")[0]);
             app.Click("OnboardingRight");
-            app.Click("OnboardingLeft");
+            Assert.EndsWith("text=\"Press play\"", app.Screen("OnboardingTitle")[0]);
             app.Click("OnboardingClose");
             System.Threading.Thread.Sleep(1000);
             NotShown("OnboardingClose");
@@ -144,7 +149,9 @@ namespace Tests
             {
                 Assert.EndsWith(" arabic", app.WaitFor("Setting Application Language Based on System: "));
                 app.ReachLobby();
+                Assert.DoesNotContain(app.Screen("SettingsTooltipClose"), l => l.EndsWith("text=\"Close\""));
                 app.Click("English");
+                Assert.Contains(app.Screen("SettingsTooltipClose"), l => l.EndsWith("text=\"Close\""));
                 LobbyApp.Exit(app);
                 Assert.Contains(app.Output, l => l.EndsWith("Application Language selectedLanguageName=English"));
                 Assert.DoesNotContain(app.Output, l => l.Contains("Failed to load"));
