@@ -104,6 +104,18 @@ namespace UI
             pointerDown = true;
         }
 
+        /// <summary>
+        /// A press held past LongPressTimeout without a drag is a long press.
+        /// </summary>
+        void Update()
+        {
+            if (pointerDown && !isDragging && Time.realtimeSinceStartup - lastPress > LongPressTimeout)
+            {
+                pointerDown = false;
+                OnLongPress();
+            }
+        }
+
         public void PointerUp(BaseEventData eventData)
         {
             // A drag that ends over the row must not count as a tap. Taps on connected or
