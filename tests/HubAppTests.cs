@@ -240,5 +240,22 @@ namespace Tests
                 Assert.DoesNotContain(flow, l => l.Contains("DepairButton"));
             }
         }
+
+        [Fact]
+        public void OnAnOlderSystemAHubThatStaysAwayAfterPairingIsConnectedByItsButton()
+        {
+            using (var app = HubAppTests.Start("WINDOWS_API_CONTRACT_VERSION=3", "SIMULATED_HUB_PAIRING=button"))
+            {
+                HubAppTests.OpenProject(app);
+                HubAppTests.OpenCenter(app, 1);
+                app.Click(HubAppTests.Row(app, "Sim Hub"));
+                HubAppTests.ScreenUntil(app, "UWPConnectionFlow(Clone)", l => l.Any(s => s.Contains("Hub2Image") && s.Contains("sprite=")));
+                app.WaitFor("state of Sim Hub to PressButton");
+                HubAppTests.ScreenUntil(app, "UWPConnectionFlow(Clone)", l => l.Any(s => s.Contains("HandImage") && s.Contains("sprite=ConnectDialogBroadcastHand")));
+                app.Do("hub button down", "[Start] hub ");
+                app.WaitFor("window.setConnectedState('true')");
+                HubAppTests.ScreenUntil(app, "UWPConnectionFlow(Clone)", l => !l.Any(s => s.Contains("sprite=")));
+            }
+        }
     }
 }

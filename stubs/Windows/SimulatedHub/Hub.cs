@@ -105,6 +105,7 @@ namespace SimulatedHub
         public bool IsPaired { get; internal set; }
         public bool BondLost { get; internal set; }
         public bool IsConnected { get; private set; }
+        internal bool ConnectsOnButton { get; set; }
 
         public int PortType(int connectId) { lock (this) return ports.TryGetValue(connectId, out var port) ? port.TypeId : 0; }
         public int MotorPower(int connectId) { lock (this) return ports[connectId].Power; }
@@ -182,7 +183,12 @@ namespace SimulatedHub
 
         public void SetButton(bool pressed)
         {
-            lock (this) { buttonPressed = pressed; Notify(ButtonUuid, new[] { (byte)(pressed ? 1 : 0) }); }
+            lock (this)
+            {
+                buttonPressed = pressed;
+                Notify(ButtonUuid, new[] { (byte)(pressed ? 1 : 0) });
+                if (pressed && IsPaired && ConnectsOnButton) Connect();
+            }
         }
 
         public void SetBatteryLevel(int level)
@@ -237,7 +243,7 @@ namespace SimulatedHub
             {
                 IsPaired = true;
                 BondLost = false;
-                Connect();
+                if (!ConnectsOnButton) Connect();
                 Hubs.RaiseChanged();
             }
         }

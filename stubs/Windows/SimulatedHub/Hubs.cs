@@ -2,7 +2,8 @@
 // Not a Windows API. SIMULATED_HUBS hubs are in range (default 1: "Sim Hub", then "Sim Hub 2", ...);
 // SIMULATED_HUB_FACTORY_NAME=1 brings the first under the name a hub has from the factory.
 // SIMULATED_HUB_PAIRING says whether Windows holds a pairing for them ("paired"), holds one the hub
-// has forgotten ("stale"), or none (default). Each hub is published over .NET Remoting in the
+// has forgotten ("stale"), or none (default: "none", or "button" for a hub that, once paired, connects
+// only when its button is pressed). Each hub is published over .NET Remoting in the
 // process that uses it, the first as "SimulatedHub", the n-th as "SimulatedHub<n>", so its sensors
 // can be changed and its state read from outside. Events of the simulation run in order on one
 // thread of their own, as radio events would.
@@ -34,7 +35,7 @@ namespace SimulatedHub
             for (int n = 1; n <= count; n++)
             {
                 var name = n == 1 && Environment.GetEnvironmentVariable("SIMULATED_HUB_FACTORY_NAME") == "1" ? "LPF2 Smart Hub 2 I/O" : n == 1 ? "Sim Hub" : "Sim Hub " + n;
-                var hub = new Hub(0x9057A1B2C3D3 + (ulong)n, name) { IsPaired = pairing != "none", BondLost = pairing == "stale" };
+                var hub = new Hub(0x9057A1B2C3D3 + (ulong)n, name) { IsPaired = pairing == "paired" || pairing == "stale", BondLost = pairing == "stale", ConnectsOnButton = pairing == "button" };
                 all.Add(hub);
                 RemotingServices.Marshal(hub, n == 1 ? "SimulatedHub" : "SimulatedHub" + n);
             }
