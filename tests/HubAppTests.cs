@@ -222,14 +222,21 @@ namespace Tests
             }
         }
 
+        /// <summary>Starts the app on an older system (connections go through pairing) and taps the hub's row.</summary>
+        static AppRun ConnectOnAnOlderSystem(string pairing)
+        {
+            AppRun app = HubAppTests.Start("WINDOWS_API_CONTRACT_VERSION=3", "SIMULATED_HUB_PAIRING=" + pairing);
+            HubAppTests.OpenProject(app);
+            HubAppTests.OpenCenter(app, 1);
+            app.Click(HubAppTests.Row(app, "Sim Hub"));
+            return app;
+        }
+
         [Fact]
         public void OnAnOlderSystemAStalePairingFailsAndIsUnpairedWhenTheUserApproves()
         {
-            using (var app = HubAppTests.Start("WINDOWS_API_CONTRACT_VERSION=3", "SIMULATED_HUB_PAIRING=stale"))
+            using (var app = ConnectOnAnOlderSystem("stale"))
             {
-                HubAppTests.OpenProject(app);
-                HubAppTests.OpenCenter(app, 1);
-                app.Click(HubAppTests.Row(app, "Sim Hub"));
                 app.WaitFor("state of Sim Hub to Normal");
                 app.WaitFor("state of Sim Hub to FailedConnect");
                 List<string> flow = HubAppTests.ScreenUntil(app, "UWPConnectionFlow(Clone)", l => l.Any(s => s.Contains("DepairButton")));
@@ -244,11 +251,8 @@ namespace Tests
         [Fact]
         public void OnAnOlderSystemAHubThatStaysAwayAfterPairingIsConnectedByItsButton()
         {
-            using (var app = HubAppTests.Start("WINDOWS_API_CONTRACT_VERSION=3", "SIMULATED_HUB_PAIRING=button"))
+            using (var app = ConnectOnAnOlderSystem("button"))
             {
-                HubAppTests.OpenProject(app);
-                HubAppTests.OpenCenter(app, 1);
-                app.Click(HubAppTests.Row(app, "Sim Hub"));
                 HubAppTests.ScreenUntil(app, "UWPConnectionFlow(Clone)", l => l.Any(s => s.Contains("Hub2Image") && s.Contains("sprite=")));
                 app.WaitFor("state of Sim Hub to PressButton");
                 HubAppTests.ScreenUntil(app, "UWPConnectionFlow(Clone)", l => l.Any(s => s.Contains("HandImage") && s.Contains("sprite=ConnectDialogBroadcastHand")));
