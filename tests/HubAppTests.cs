@@ -25,12 +25,8 @@ namespace Tests
         public HubAppTests(HubApp hubApp) { app = hubApp.App; }
 
         /// <summary>Starts the app with settings ("NAME=value") in its environment.</summary>
-        public static AppRun Start(params string[] settings)
-        {
-            foreach (string setting in settings) Environment.SetEnvironmentVariable(setting.Split('=')[0], setting.Split('=')[1]);
-            try { return new AppRun(); }
-            finally { foreach (string setting in settings) Environment.SetEnvironmentVariable(setting.Split('=')[0], null); }
-        }
+        public static AppRun Start(params string[] settings) =>
+            new AppRun(run => { foreach (string setting in settings) run.Environment[setting.Split('=')[0]] = setting.Split('=')[1]; });
 
         public static void OpenProject(AppRun app)
         {
