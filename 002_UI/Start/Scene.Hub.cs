@@ -32,7 +32,8 @@ namespace Start
 			button.OpenConnectionCenterButton = Child(button.gameObject, "OpenConnectionCenterButton", typeof(Button)).GetComponent<Button>();
 			Place(button.OpenConnectionCenterButton.gameObject, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
 			button.OpenConnectionCenterButton.onClick.AddListener(button.DisplayConnectionDialog);
-			button.ConnectedStateStatusIcon = Child(button.gameObject, "ConnectedStateStatusIcon", typeof(Image)).GetComponent<Image>();
+			// The status icon sits on the button and hides with it outside a project.
+			button.ConnectedStateStatusIcon = Child(button.OpenConnectionCenterButton.gameObject, "ConnectedStateStatusIcon", typeof(Image)).GetComponent<Image>();
 			button.PositionOnProgrammingCanvas = Position(canvas, "PositionOnProgrammingCanvas", button.RectTransform);
 			button.PositionOnWebView = Position(canvas, "PositionOnWebView", button.RectTransform);
 
