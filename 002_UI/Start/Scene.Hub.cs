@@ -117,8 +117,6 @@ namespace Start
 			panel.ConnectingSpacer = Spacer(content, "ConnectingSpacer");
 			panel.DetectedSpacer = Spacer(content, "DetectedSpacer");
 			panel.MissingSpacer = Spacer(content, "MissingSpacer");
-			panel.ScrollAnimationCurve = new AnimationCurve();
-			panel.OverlayAnimationCurve = new AnimationCurve();
 			panel.DetectedDevicePrefab = HubRow();
 			return FillPrefab(list, 2);
 		}
