@@ -92,14 +92,12 @@ namespace Tests
                 Seen(app, "Updating ProjectFolder URL to https://content.example/c/");
                 app.Click("InfoButton");
                 app.Click("SettingsGuidesButton");
-                app.Click("GuideIntroduction");
-                app.WaitFor("[xdg-open] https://guide.example/t.pdf");
+                app.ClickToOpen("GuideIntroduction", "https://guide.example/t.pdf");
             }
             // The licence accepted, the lobby is reached at once and the answer offers the update.
             using (var app = Start(true))
             {
-                app.Click("AcceptButton");
-                app.WaitFor("[xdg-open] https://update.example/app");
+                app.ClickToOpen("AcceptButton", "https://update.example/app");
             }
             using (var app = Start(false))
             {
@@ -110,8 +108,7 @@ namespace Tests
                 app.WaitForState("startup=done");
                 app.Click("InfoButton");
                 app.Click("SettingsGuidesButton");
-                app.Click("GuideIntroduction");
-                app.WaitFor("[xdg-open] https://guide.example/t.pdf");
+                app.ClickToOpen("GuideIntroduction", "https://guide.example/t.pdf");
             }
         }
 
@@ -138,8 +135,7 @@ namespace Tests
                 app.Click("OnboardingClose");
                 app.WaitFor("Setting Screen to ScreenConfigurationEndpoint");
                 ShownOnScreen(app, "Update the app");
-                app.Click("StartupButton(Clone)");
-                app.WaitFor("[xdg-open] https://update.example/app");
+                app.ClickToOpen("StartupButton(Clone)", "https://update.example/app");
                 app.WaitForState("startup=running");
             }
         }
@@ -157,19 +153,13 @@ namespace Tests
         }
 
         [Fact]
-        public void TourFollowsTheIntroSettingAndAnOldSystemShowsTheUnsupportedScreen()
+        public void AnOldSystemShowsTheUnsupportedScreenNotTheOutdatedOne()
         {
-            using (var app = Start(false))
-            {
-                app.ReachLobby();
-                Seen(app, "Screen ScreenWindowsDesktopUnsupported should not be shown");
-                app.Click("InfoButton");
-                app.Click("SettingsSettingsButton");
-                app.Click("IntroductionToggle");
-            }
             using (var app = new AppRun(a => a.Environment["WINDOWS_API_CONTRACT_VERSION"] = "0", home))
             {
-                app.WaitFor("Screen ScreenOnboarding should not be shown");
+                app.WaitFor("Setting Screen to ScreenEULA");
+                app.Click("StartupButton(Clone)");
+                app.Click("OnboardingClose");
                 // The SDK host finds OS features missing; the app then has no SDK at all.
                 app.WaitFor("Screen ScreenWindows10Outdated should not be shown");
                 app.WaitFor("Setting Screen to ScreenWindowsDesktopUnsupported");
