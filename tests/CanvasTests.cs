@@ -229,6 +229,37 @@ namespace Tests
         }
 
         [Fact]
+        public void AWholeNumberTakesNoDecimalKeyAndDeleteTakesTheLastDigitBack()
+        {
+            NewProject();
+            Drag("MotorPower", "to 600,900");
+            app.Click("\"NumberInput PBV\"");
+            Assert.False(Shown("KeyboardDot"));
+            foreach (string key in new[] { "KeyboardOne", "KeyboardTwo", "KeyboardDelete", "KeyboardFive" }) app.Click(key);
+            app.Do("tap 1500,700", "[Start] tapped: ");
+            Assert.Equal(new[] { "strip MotorPower(NumberInput=15)" }, Program());
+        }
+
+        [Fact]
+        public void AHubAddressGoesRoundTheHubsThenToNoneAndALongPressBringsTheFirstBack()
+        {
+            NewProject();
+            Drag("Light", "to 600,600");
+            app.Do("press \"Light IBV\"", "[Start] pressed: ");
+            var ports = new List<string>();
+            for (int i = 0; i < 3; i++)
+            {
+                ports.Add(Regex.Match(Program().Single(), @"port=(\S+)\)").Groups[1].Value);
+                app.Click("HardwareAddressingView(Clone)");
+            }
+            Assert.Equal(new[] { "One/Internal", "Two/Internal", "Three/Internal" }, ports);
+            Assert.Equal(new[] { "strip Light(NumberInput=1)" }, Program());
+            Assert.False(Shown("HardwareAddressingView(Clone)"));
+            app.Do("press \"Light IBV\"", "[Start] pressed: ");
+            Assert.Equal(new[] { "strip Light(NumberInput=1 port=One/Internal)" }, Program());
+        }
+
+        [Fact]
         public void ZoomIsKeptPerProjectAndTheCanvasPans()
         {
             string name = NewProject();
