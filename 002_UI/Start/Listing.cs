@@ -94,6 +94,9 @@ namespace Start
 					case Selectable selectable when !selectable.interactable:
 						what.Append(" disabled");
 						break;
+					case AudioSource source when source.isPlaying:
+						what.Append(" playing=").Append(source.clip.name).Append(source.volume < 1f ? " volume=" + source.volume.ToString(CultureInfo.InvariantCulture) : "");
+						break;
 					case CanvasGroup group when group.alpha < 1f:
 						what.Append(" alpha=").Append(group.alpha.ToString("0.##", CultureInfo.InvariantCulture));
 						break;

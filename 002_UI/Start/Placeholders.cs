@@ -91,7 +91,7 @@ namespace Start
 			FrameLoop.RegisterResource("Onboarding/TeacherResources", Tour("TeacherResources", typeof(TeacherResourcesManager)));
 		}
 
-		static Sprite BlankSprite(string name, int size = 64)
+		internal static Sprite BlankSprite(string name, int size = 64)
 		{
 			var texture = new Texture2D(size, size) { name = name };
 			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, size, size), new Vector2(0.5f, 0.5f));

@@ -291,7 +291,14 @@ namespace UnityEngine
 
         public void Stop() => playing = false;
 
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
+        // As the engine does: a temporary object plays the clip once and goes when it ends.
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            var source = new GameObject("One shot audio").AddComponent<AudioSource>();
+            source.clip = clip;
+            source.Play();
+            Object.Destroy(source.gameObject, clip.length);
+        }
     }
 
     // One device; a recording is a clip of silence whose write position advances in real time.

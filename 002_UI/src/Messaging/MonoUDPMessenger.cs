@@ -48,7 +48,9 @@ namespace Messaging
 
         public void SendData(byte[] data)
         {
-            IPEndPoint endpoint = new IPEndPoint(IPAddress.Broadcast, receivePort);
+            // The setting LAN_BROADCAST_ADDRESS points the broadcast at another address (the start: this machine).
+            string address = Environment.GetEnvironmentVariable("LAN_BROADCAST_ADDRESS");
+            IPEndPoint endpoint = new IPEndPoint(string.IsNullOrEmpty(address) ? IPAddress.Broadcast : IPAddress.Parse(address), receivePort);
             SenderUdpClient.BeginSend(data, data.Length, endpoint, new AsyncCallback(SendDataCallback), null);
         }
 

@@ -1,0 +1,196 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>One started app with a new project open, shared by the tests of running programs.</summary>
+    public sealed class ProgramApp : IDisposable
+    {
+        public readonly AppRun App = new AppRun();
+
+        public ProgramApp()
+        {
+            App.ReachLobby();
+            App.Click("NewProject");
+            App.WaitForState("mode=Programming");
+        }
+
+        // Where each block of a strip is dropped so that it snaps right of the one before.
+        static readonly int[] Drops = { 400, 580, 980, 1180 };
+
+        /// <summary>Builds a strip from the palette at height y, each block snapped right of the one before.</summary>
+        public void Strip(int y, params string[] blocks)
+        {
+            for (int i = 0; i < blocks.Length; i++)
+            {
+                App.Do("drag " + blocks[i] + " to " + Drops[i] + "," + y, "[Start] dragged: ");
+                Thread.Sleep(600);
+            }
+        }
+
+        /// <summary>Deletes the strip that starts with the block named.</summary>
+        public void Remove(string first)
+        {
+            App.Do("drag \"" + first + " IBV\" to PalettePanel(Clone)", "[Start] dragged: ");
+            Thread.Sleep(600);
+        }
+
+        public string Program() => string.Join("\n", App.Screen("ProgrammingCanvas").Where(l => l.StartsWith("[Start] strip")));
+
+        public string Shown(string address) => string.Join("\n", App.Screen(address));
+
+        /// <summary>Asks for the screen under the object until it shows <paramref name="text"/>.</summary>
+        public string WaitForShown(string address, string text)
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                string shown = address == "ProgrammingCanvas" ? Program() : Shown(address);
+                if (shown.Contains(text)) return shown;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException(address + " never showed " + text);
+        }
+
+        public void Dispose() => App.Dispose();
+    }
+
+    [Collection("SdkHost")]
+    public class RunTests : IClassFixture<ProgramApp>
+    {
+        readonly ProgramApp run;
+        readonly AppRun app;
+
+        public RunTests(ProgramApp run)
+        {
+            this.run = run;
+            app = run.App;
+        }
+
+        [Fact]
+        public void ATapOnTheStartBlockRunsItsStripBlockByBlockAndReportsTheEnd()
+        {
+            run.Strip(600, "Start", "Display", "DisplayAdd");
+            var clock = Stopwatch.StartNew();
+            app.Click("\"Start IBV\"");
+            Assert.Contains("Start(running)", run.Program());
+            run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+            app.WaitFor("[Start] program stopped");
+            // Each block takes at least 300 ms before the next one runs.
+            Assert.InRange(clock.ElapsedMilliseconds, 900, 5000);
+            Assert.DoesNotContain("running", run.Program());
+            Assert.Contains("text=\"124\"", run.Shown("DisplayPane"));
+            run.Remove("Start");
+        }
+    
+        [Fact]
+        public void TheDisplayShowsTextPictureAndSizeAsTheBlocksSetThem()
+        {
+            run.Strip(600, "Start", "Display", "DisplayBackground", "DisplayResize");
+            app.Click("\"Start IBV\"");
+            app.WaitFor("[Start] program stopped");
+            string pane = run.Shown("DisplayPane");
+            Assert.Contains("DisplayLabel", pane);
+            Assert.Contains("text=\"123\"", pane);
+            Assert.Contains("DisplayPicture[2] @960,570 431x266 sprite=1", pane);
+            // DisplaySmaller keeps the small pane, with the button that enlarges it.
+            Assert.Contains("DisplayResizeButton @1160,688 40x40 sprite=DisplayLarger", pane);
+            app.Click("DisplayResizeButton");
+            run.WaitForShown("DisplayPane", "DisplayPane @960,570 882x551");
+            Assert.Contains("sprite=DisplaySmaller", run.Shown("DisplayResizeButton"));
+            run.Remove("Start");
+        }
+
+        [Fact]
+        public void ASoundPlaysItsLengthBeforeTheStripGoesOn()
+        {
+            run.Strip(600, "Start", "PlaySound", "Display");
+            app.Click("\"Start IBV\"");
+            Assert.Contains("One shot audio playing=1", run.WaitForShown("", "One shot audio"));
+            var clock = Stopwatch.StartNew();
+            run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+            Assert.InRange(clock.ElapsedMilliseconds, 300, 3000);
+            app.WaitFor("[Start] program stopped");
+            Assert.DoesNotContain("One shot audio", run.Shown(""));
+            run.Remove("Start");
+        }
+
+        [Fact]
+        public void AWaitForATimeHoldsTheStripThatLong()
+        {
+            run.Strip(600, "Start", "WaitFor", "Display");
+            var clock = Stopwatch.StartNew();
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "WaitFor(NumberInput=1 running)");
+            run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+            // One second, after the start block's 300 ms.
+            Assert.InRange(clock.ElapsedMilliseconds, 1300, 4000);
+            app.WaitFor("[Start] program stopped");
+            run.Remove("Start");
+        }
+
+        [Fact]
+        public void AKeyPressOrABluetoothKeyboardsCharacterStartsTheKeysStrip()
+        {
+            run.Strip(600, "StartOnKeyPress", "WaitFor");
+            app.Do("key b", "[Start] key: ");
+            Thread.Sleep(500);
+            Assert.DoesNotContain("running", run.Program());
+            app.Do("key A", "[Start] key: ");
+            run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(running)");
+            app.WaitFor("[Start] program stopped");
+            app.Do("btkey A", "[Start] btkey: ");
+            run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(running)");
+            app.WaitFor("[Start] program stopped");
+            run.Remove("StartOnKeyPress");
+        }
+
+        [Fact]
+        public void AMessageStartsItsStripHereAndGoesOutOnTheLanWhereAnotherAppsMessageStartsItToo()
+        {
+            run.Strip(400, "StartOnMessage", "DisplayAdd");
+            run.Strip(750, "Start", "SendMessage");
+            using (var lan = new UdpClient())
+            {
+                lan.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                lan.Client.Bind(new IPEndPoint(IPAddress.Any, 61557));
+                lan.Client.ReceiveTimeout = 10000;
+                app.Click("\"Start IBV\"");
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                byte[] sent = lan.Receive(ref from);
+                Assert.Contains("abc", Encoding.UTF8.GetString(sent));
+                run.WaitForShown("DisplayPane", "text=\"1\"");
+                app.WaitFor("[Start] program stopped");
+                // Another machine's app with this project sends the message again.
+                Thread.Sleep(1500);
+                lan.EnableBroadcast = true;
+                lan.Send(sent, sent.Length, new IPEndPoint(IPAddress.Parse("127.255.255.255"), 61557));
+                run.WaitForShown("DisplayPane", "text=\"2\"");
+            }
+            app.WaitFor("[Start] program stopped");
+            run.Remove("StartOnMessage");
+            run.Remove("Start");
+        }
+
+        [Fact]
+        public void TheStopButtonPulsesWhileAStripRunsAndStopsIt()
+        {
+            run.Strip(600, "Start", "WaitFor", "WaitFor", "Display");
+            app.Click("\"Start IBV\"");
+            Assert.Contains("sprite=stopbutton_highlight", run.WaitForShown("StopExecutionButton", "StopHighlight"));
+            run.WaitForShown("StopExecutionButton", "StopHighlight @1870,944 80x80 sprite=stopbutton_highlight");
+            app.Click("StopExecutionButton");
+            app.WaitFor("[Start] program stopped");
+            Assert.DoesNotContain("running", run.Program());
+            Assert.DoesNotContain("sprite=stopbutton_highlight", run.Shown("StopExecutionButton"));
+            Thread.Sleep(1500);
+            Assert.DoesNotContain("Display(TextInput=123 running)", run.Program());
+            run.Remove("Start");
+        }
+    }
+}
