@@ -34,11 +34,14 @@ namespace Tests
             }
         }
 
-        /// <summary>Deletes the strip that starts with the block named.</summary>
-        public void Remove(string first)
+        /// <summary>Deletes every strip, dropping its blocks on the palette.</summary>
+        public void Clear()
         {
-            App.Do("drag \"" + first + " IBV\" to PalettePanel(Clone)", "[Start] dragged: ");
-            Thread.Sleep(600);
+            for (string program = Program(); program.Length > 0; program = Program())
+            {
+                App.Do("drag \"" + program.Split(' ', '(')[2] + " IBV\" to PalettePanel(Clone)", "[Start] dragged: ");
+                Thread.Sleep(600);
+            }
         }
 
         public string Program() => string.Join("\n", App.Screen("ProgrammingCanvas").Where(l => l.StartsWith("[Start] strip")));
@@ -70,6 +73,7 @@ namespace Tests
         {
             this.run = run;
             app = run.App;
+            run.Clear();
         }
 
         [Fact]
@@ -85,7 +89,6 @@ namespace Tests
             Assert.InRange(clock.ElapsedMilliseconds, 900, 5000);
             Assert.DoesNotContain("running", run.Program());
             Assert.Contains("text=\"124\"", run.Shown("DisplayPane"));
-            run.Remove("Start");
         }
     
         [Fact]
@@ -97,13 +100,12 @@ namespace Tests
             string pane = run.Shown("DisplayPane");
             Assert.Contains("DisplayLabel", pane);
             Assert.Contains("text=\"123\"", pane);
-            Assert.Contains("DisplayPicture[2] @960,570 431x266 sprite=1", pane);
+            Assert.Matches(@"DisplayPicture\S* @960,570 431x266 sprite=1\n", pane);
             // DisplaySmaller keeps the small pane, with the button that enlarges it.
             Assert.Contains("DisplayResizeButton @1160,688 40x40 sprite=DisplayLarger", pane);
             app.Click("DisplayResizeButton");
             run.WaitForShown("DisplayPane", "DisplayPane @960,570 882x551");
             Assert.Contains("sprite=DisplaySmaller", run.Shown("DisplayResizeButton"));
-            run.Remove("Start");
         }
 
         [Fact]
@@ -111,13 +113,12 @@ namespace Tests
         {
             run.Strip(600, "Start", "PlaySound", "Display");
             app.Click("\"Start IBV\"");
-            Assert.Contains("One shot audio playing=1", run.WaitForShown("", "One shot audio"));
+            Assert.Contains("\"One shot audio\" playing=1", run.WaitForShown("", "One shot audio"));
             var clock = Stopwatch.StartNew();
             run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
             Assert.InRange(clock.ElapsedMilliseconds, 300, 3000);
             app.WaitFor("[Start] program stopped");
             Assert.DoesNotContain("One shot audio", run.Shown(""));
-            run.Remove("Start");
         }
 
         [Fact]
@@ -131,7 +132,6 @@ namespace Tests
             // One second, after the start block's 300 ms.
             Assert.InRange(clock.ElapsedMilliseconds, 1300, 4000);
             app.WaitFor("[Start] program stopped");
-            run.Remove("Start");
         }
 
         [Fact]
@@ -147,7 +147,6 @@ namespace Tests
             app.Do("btkey A", "[Start] btkey: ");
             run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(running)");
             app.WaitFor("[Start] program stopped");
-            run.Remove("StartOnKeyPress");
         }
 
         [Fact]
@@ -173,8 +172,6 @@ namespace Tests
                 run.WaitForShown("DisplayPane", "text=\"2\"");
             }
             app.WaitFor("[Start] program stopped");
-            run.Remove("StartOnMessage");
-            run.Remove("Start");
         }
 
         [Fact]
@@ -190,7 +187,6 @@ namespace Tests
             Assert.DoesNotContain("sprite=stopbutton_highlight", run.Shown("StopExecutionButton"));
             Thread.Sleep(1500);
             Assert.DoesNotContain("Display(TextInput=123 running)", run.Program());
-            run.Remove("Start");
         }
     }
 }
