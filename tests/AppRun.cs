@@ -22,6 +22,8 @@ namespace Tests
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         public readonly List<string> Output = new List<string>();
         public readonly List<Process> Children = new List<Process>();
+        /// <summary>Settings the app starts with (environment variables), set by the preparation.</summary>
+        public readonly Dictionary<string, string> Environment = new Dictionary<string, string>();
 
         public string ProjectsDir => Path.Combine(Home, "WeDo", "Projects");
 
@@ -35,6 +37,7 @@ namespace Tests
             info.EnvironmentVariables["HOME"] = Home;
             info.EnvironmentVariables.Remove("XDG_DATA_HOME");
             info.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+            foreach (var setting in Environment) info.EnvironmentVariables[setting.Key] = setting.Value;
             Process = Process.Start(info);
             Process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); else lines.CompleteAdding(); };
             Process.BeginOutputReadLine();
@@ -65,6 +68,15 @@ namespace Tests
         }
 
         public void Send(string command) { Process.StandardInput.WriteLine(command); Process.StandardInput.Flush(); }
+
+        /// <summary>Clicks the object and waits until the desktop's opener (stubs/desktop, a process of its
+        /// own, whose line may come before the click's) was asked to open <paramref name="what"/>.</summary>
+        public void ClickToOpen(string name, string what)
+        {
+            int from = Output.Count;
+            Click(name);
+            if (!Output.Skip(from).Any(l => l.Contains("[xdg-open] " + what))) WaitFor("[xdg-open] " + what);
+        }
 
         /// <summary>Sends a command and waits for the line it ends with (e.g. "[Start] dragged: ").</summary>
         public string Do(string command, string done)
