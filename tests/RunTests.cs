@@ -19,7 +19,13 @@ namespace Tests
             App.ReachLobby();
             App.Click("NewProject");
             App.WaitForState("mode=Programming");
+            HubAppTests.OpenCenter(App, 1);
+            HubAppTests.Connect(App, "Sim Hub");
+            App.Click("Header/CloseButton");
         }
+
+        /// <summary>What the simulated hub was last told.</summary>
+        public string Told() => App.Do("hub told", "[Start] hub ");
 
         // Where each block of a strip is dropped so that it snaps right of the one before.
         static readonly int[] Drops = { 400, 580, 980, 1180 };
@@ -187,6 +193,43 @@ namespace Tests
             Assert.DoesNotContain("sprite=stopbutton_highlight", run.Shown("StopExecutionButton"));
             Thread.Sleep(1500);
             Assert.DoesNotContain("Display(TextInput=123 running)", run.Program());
+        }
+    
+        /// <summary>Runs the strip (a start block and one more before the "on for" second) and returns
+        /// the motor's power while it runs, checking that it brakes when the strip ends.</summary>
+        int MotorPowerWhileRunning(string block)
+        {
+            run.Clear();
+            run.Strip(600, "Start", block, "MotorOnFor");
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "MotorOnFor(NumberInput=1 running)");
+            string told = run.Told();
+            app.WaitFor("[Start] program stopped");
+            Assert.Contains("port1=motor:brake", run.Told());
+            return int.Parse(System.Text.RegularExpressions.Regex.Match(told, @"port1=motor:(-?\d+)").Groups[1].Value);
+        }
+
+        [Fact]
+        public void MotorBlocksSetThePowerAndDirectionOfTheHubsMotorAndOnForStopsIt()
+        {
+            Assert.Contains("port1=motor:0 ", run.Told());
+            int power = MotorPowerWhileRunning("MotorPower");
+            Assert.Equal(80, Math.Abs(power));
+            Assert.Equal(-MotorPowerWhileRunning("MotorThisWay"), MotorPowerWhileRunning("MotorThatWay"));
+            Assert.Equal(80, Math.Abs(MotorPowerWhileRunning("MotorThisWay")));
+        }
+
+        [Fact]
+        public void TheLightTakesTheColourOfItsBlockAndGoesBackWhenTheProgramStops()
+        {
+            string before = run.Told();
+            run.Strip(600, "Start", "Light", "WaitFor");
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "WaitFor(NumberInput=1 running)");
+            Assert.Contains("light=index:1 ", run.Told());
+            app.WaitFor("[Start] program stopped");
+            Thread.Sleep(300);
+            Assert.Equal(before.Substring(before.IndexOf("light")), run.Told().Substring(before.IndexOf("light")));
         }
     }
 }

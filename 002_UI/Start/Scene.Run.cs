@@ -1,5 +1,5 @@
 // The objects that running a program shows: the display pane (label, picture, resize button) with
-// the picture set it draws from, and the stop button that pulses while something runs.
+// its pictures at full size, and the stop button that pulses while something runs.
 using System;
 using System.Linq;
 using Content;
@@ -12,25 +12,12 @@ namespace Start
 {
 	public static partial class Scene
 	{
-		// The display pane's pictures, numbered from 0 (a random picture is one of 0 to 28).
-		const int DisplayPictures = 29;
-
 		static partial void BuildRunArea(GameObject canvas)
 		{
-			// The picture set, small for the picture palette and at full size for the pane.
-			var pictures = canvas.transform.parent.gameObject.GetComponentInChildren<DisplayPaneSpriteManager>(true);
-			pictures.sprites = Enumerable.Range(0, DisplayPictures).Select(i => Placeholders.BlankSprite(i.ToString())).ToList();
-			foreach (Sprite picture in pictures.sprites)
+			// The picture set (Scene.Canvas.cs) at full size for the pane.
+			foreach (Sprite picture in canvas.transform.parent.gameObject.GetComponentInChildren<DisplayPaneSpriteManager>(true).sprites)
 			{
 				FrameLoop.RegisterResource("DisplayPaneImages/" + picture.name, Placeholders.BlankSprite(picture.name, 512));
-			}
-
-			// Each picture in the picture palette is a copy of its picture view.
-			var palette = canvas.GetComponentInChildren<AdornerManager>(true).PicturePalettePrefab.GetComponent<PictureAdornerPanel>();
-			if (!palette.DisplayPicture.GetComponent<DisplayBackgroundPictureView>())
-			{
-				palette.DisplayPicture = (RectTransform)Prefab("DisplayPicture", typeof(LayoutElement), typeof(DisplayBackgroundPictureView)).transform;
-				palette.Content.gameObject.AddComponent<HorizontalLayoutGroup>();
 			}
 
 			var pane = Add<DisplayPane>(canvas, "DisplayPane");
