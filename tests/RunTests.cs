@@ -231,5 +231,42 @@ namespace Tests
             Thread.Sleep(300);
             Assert.Equal(before.Substring(before.IndexOf("light")), run.Told().Substring(before.IndexOf("light")));
         }
+    
+        [Fact]
+        public void AWaitForATiltOrADistanceHoldsTheStripUntilTheSensorChanges()
+        {
+            foreach (var (sensor, plug, change, back) in new[] { ("TiltSensorNeutral", "plug 2 tilt", "tilt forward", "tilt neutral"), ("MotionSensor", "plug 2 motion", "distance 3", "distance 10") })
+            {
+                run.Clear();
+                app.Do("hub " + plug, "[Start] hub ");
+                run.Strip(600, "Start", "WaitFor", "Display");
+                // A parameter dropped on a block takes the place of its own.
+                app.Do("drag " + sensor + " to 600,600", "[Start] dragged: ");
+                run.WaitForShown("ProgrammingCanvas", "WaitFor(" + sensor + "=");
+                app.Click("\"Start IBV\"");
+                run.WaitForShown("ProgrammingCanvas", "running)");
+                Thread.Sleep(1500);
+                Assert.Contains("WaitFor(" + sensor, run.WaitForShown("ProgrammingCanvas", "running)"));
+                Assert.DoesNotContain("Display(TextInput=123 running)", run.Program());
+                app.Do("hub " + change, "[Start] hub ");
+                run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+                app.WaitFor("[Start] program stopped");
+                app.Do("hub " + back, "[Start] hub ");
+            }
+            app.Do("hub plug 2 motion", "[Start] hub ");
+        }
+
+        [Fact]
+        public void ASensorInAParameterIsReadWhenTheBlockRuns()
+        {
+            app.Do("hub distance 6", "[Start] hub ");
+            run.Strip(600, "Start", "Display");
+            app.Do("drag MotionSensor to 600,600", "[Start] dragged: ");
+            run.WaitForShown("ProgrammingCanvas", "Display(MotionSensor=");
+            app.Click("\"Start IBV\"");
+            app.WaitFor("[Start] program stopped");
+            Assert.Contains("text=\"6\"", run.Shown("DisplayLabel"));
+            app.Do("hub distance 10", "[Start] hub ");
+        }
     }
 }
