@@ -12,20 +12,21 @@ namespace Tests
     /// <summary>One started app with a new project open, shared by the tests of running programs.</summary>
     public sealed class ProgramApp : IDisposable
     {
-        public readonly AppRun App = new AppRun();
+        public readonly AppRun App = HubAppTests.Start("SIMULATED_HUBS=2");
 
         public ProgramApp()
         {
             App.ReachLobby();
             App.Click("NewProject");
             App.WaitForState("mode=Programming");
-            HubAppTests.OpenCenter(App, 1);
+            HubAppTests.OpenCenter(App, 2);
             HubAppTests.Connect(App, "Sim Hub");
+            HubAppTests.Connect(App, "Sim Hub 2");
             App.Click("Header/CloseButton");
         }
 
         /// <summary>What the simulated hub was last told.</summary>
-        public string Told() => App.Do("hub told", "[Start] hub ");
+        public string Told(int hub = 1) => App.Do("hub " + hub + " told", "[Start] hub ");
 
         // Where each block of a strip is dropped so that it snaps right of the one before.
         static readonly int[] Drops = { 400, 580, 980, 1180 };
@@ -193,6 +194,15 @@ namespace Tests
             Assert.DoesNotContain("sprite=stopbutton_highlight", run.Shown("StopExecutionButton"));
             Thread.Sleep(1500);
             Assert.DoesNotContain("Display(TextInput=123 running)", run.Program());
+
+            // Dragging a running block away stops it and the blocks after it.
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "WaitFor(NumberInput=1 running)");
+            int mark = app.Output.Count;
+            app.Do("drag \"WaitFor IBV\" by 0,-250", "[Start] dragged: ");
+            if (!app.Output.Skip(mark).Any(l => l.Contains("[Start] program stopped"))) app.WaitFor("[Start] program stopped");
+            Thread.Sleep(2500);
+            Assert.DoesNotContain("running", run.Program());
         }
     
         /// <summary>Runs the strip (a start block and one more before the "on for" second) and returns
@@ -267,6 +277,24 @@ namespace Tests
             app.WaitFor("[Start] program stopped");
             Assert.Contains("text=\"6\"", run.Shown("DisplayLabel"));
             app.Do("hub distance 10", "[Start] hub ");
+        }
+    
+        [Fact]
+        public void ABlockAddressedToTheSecondHubReachesThatHubOnly()
+        {
+            string first = run.Told(1);
+            run.Strip(600, "Start", "Light", "WaitFor");
+            app.Do("press \"Light IBV\"", "[Start] pressed: ");
+            for (int i = 0; i < 6 && !run.Program().Contains("port=Two"); i++)
+            {
+                app.Click("HardwareAddressingView(Clone)");
+            }
+            Assert.Contains("Light(NumberInput=1 port=Two", run.Program());
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "WaitFor(NumberInput=1 running)");
+            Assert.Contains("light=index:1 ", run.Told(2));
+            Assert.Equal(first, run.Told(1));
+            app.WaitFor("[Start] program stopped");
         }
     }
 }
