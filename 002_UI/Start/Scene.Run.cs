@@ -7,6 +7,7 @@ using Messaging;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
+using Views;
 
 namespace Start
 {
@@ -47,7 +48,10 @@ namespace Start
 			stop.ImageHighlightStopButton = Child(stop.gameObject, "StopHighlight", typeof(Image)).GetComponent<Image>();
 			Place(stop.ImageHighlightStopButton.gameObject, Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector2.zero);
 			stop.ButtonStop.onClick.AddListener(stop.StopExecution);
+			// Its highlight, and a waiting block, pulse once a second.
 			stop.ExecutionCurve = new AnimationCurve(new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 0.5f, value = 1f }, new Keyframe { time = 1f, value = 0f });
+			prefabs["InstructionBlockView"].GetComponent<InstructionBlockView>().ExecutionCurve = stop.ExecutionCurve;
+			prefabs["LoopInstructionBlockView"].GetComponent<InstructionBlockView>().ExecutionCurve = stop.ExecutionCurve;
 
 			// The LAN messages' broadcast stays on this machine unless the setting names another address.
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LAN_BROADCAST_ADDRESS")))
