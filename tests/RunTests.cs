@@ -297,4 +297,21 @@ namespace Tests
             app.WaitFor("[Start] program stopped");
         }
     }
+
+    /// <summary>The interpreter's rules where they can break.</summary>
+    public class RunRuleTests
+    {
+        [Theory]
+        [InlineData("DistanceSensorCloser", 4, 5, true)]
+        [InlineData("DistanceSensorCloser", 5, 5, false)]
+        [InlineData("DistanceSensorFurther", 6, 5, true)]
+        [InlineData("DistanceSensorFurther", 4, 5, false)]
+        [InlineData("DistanceSensorChange", 4, 5, true)]
+        [InlineData("DistanceSensorChange", 5, 5, false)]
+        [InlineData("DistanceSensorDefault", 1, 5, false)]
+        public void ADistanceModeComparesTheReadingWithTheOneAtTheStart(string mode, int reading, int atStart, bool holds)
+        {
+            Assert.Equal(holds, Model.WaitForController.ValidateDistanceSensorMode(mode, reading, atStart));
+        }
+    }
 }
