@@ -291,7 +291,7 @@ namespace UnityEngine
 
         public void Stop() => playing = false;
 
-        // As the engine does: a temporary object plays the clip once and goes when it ends.
+        // As the engine does: a temporary object plays the clip and is destroyed when it ends.
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
         {
             var source = new GameObject("One shot audio").AddComponent<AudioSource>();
