@@ -149,10 +149,10 @@ namespace Tests
             Thread.Sleep(500);
             Assert.DoesNotContain("running", run.Program());
             app.Do("key A", "[Start] key: ");
-            run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(running)");
+            run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(key=A running)");
             app.WaitFor("[Start] program stopped");
             app.Do("btkey A", "[Start] btkey: ");
-            run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(running)");
+            run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(key=A running)");
             app.WaitFor("[Start] program stopped");
         }
 
