@@ -1,0 +1,317 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>One started app with a new project open, shared by the tests of running programs.</summary>
+    public sealed class ProgramApp : IDisposable
+    {
+        public readonly AppRun App = HubAppTests.Start("SIMULATED_HUBS=2");
+
+        public ProgramApp()
+        {
+            App.ReachLobby();
+            App.Click("NewProject");
+            App.WaitForState("mode=Programming");
+            HubAppTests.OpenCenter(App, 2);
+            HubAppTests.Connect(App, "Sim Hub");
+            HubAppTests.Connect(App, "Sim Hub 2");
+            App.Click("Header/CloseButton");
+        }
+
+        /// <summary>What the simulated hub was last told.</summary>
+        public string Told(int hub = 1) => App.Do("hub " + hub + " told", "[Start] hub ");
+
+        // Where each block of a strip is dropped so that it snaps right of the one before.
+        static readonly int[] Drops = { 400, 580, 980, 1180 };
+
+        /// <summary>Builds a strip from the palette at height y, each block snapped right of the one before.</summary>
+        public void Strip(int y, params string[] blocks)
+        {
+            for (int i = 0; i < blocks.Length; i++)
+            {
+                App.Do("drag " + blocks[i] + " to " + Drops[i] + "," + y, "[Start] dragged: ");
+                Thread.Sleep(600);
+            }
+        }
+
+        /// <summary>Deletes every strip, dropping its blocks on the palette.</summary>
+        public void Clear()
+        {
+            for (string program = Program(); program.Length > 0; program = Program())
+            {
+                App.Do("drag \"" + program.Split(' ', '(')[2] + " IBV\" to PalettePanel(Clone)", "[Start] dragged: ");
+                Thread.Sleep(600);
+            }
+        }
+
+        public string Program() => string.Join("\n", App.Screen("ProgrammingCanvas").Where(l => l.StartsWith("[Start] strip")));
+
+        public string Shown(string address) => string.Join("\n", App.Screen(address));
+
+        /// <summary>Asks for the screen under the object until it shows <paramref name="text"/>.</summary>
+        public string WaitForShown(string address, string text)
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                string shown = address == "ProgrammingCanvas" ? Program() : Shown(address);
+                if (shown.Contains(text)) return shown;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException(address + " never showed " + text);
+        }
+
+        public void Dispose() => App.Dispose();
+    }
+
+    [Collection("SdkHost")]
+    public class RunTests : IClassFixture<ProgramApp>
+    {
+        readonly ProgramApp run;
+        readonly AppRun app;
+
+        public RunTests(ProgramApp run)
+        {
+            this.run = run;
+            app = run.App;
+            run.Clear();
+        }
+
+        [Fact]
+        public void ATapOnTheStartBlockRunsItsStripBlockByBlockAndReportsTheEnd()
+        {
+            run.Strip(600, "Start", "Display", "DisplayAdd");
+            var clock = Stopwatch.StartNew();
+            app.Click("\"Start IBV\"");
+            Assert.Contains("Start(running)", run.Program());
+            run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+            app.WaitFor("[Start] program stopped");
+            // Each block takes at least 300 ms before the next one runs.
+            Assert.InRange(clock.ElapsedMilliseconds, 900, 5000);
+            Assert.DoesNotContain("running", run.Program());
+            Assert.Contains("text=\"124\"", run.Shown("DisplayPane"));
+        }
+    
+        [Fact]
+        public void TheDisplayShowsTextPictureAndSizeAsTheBlocksSetThem()
+        {
+            run.Strip(600, "Start", "Display", "DisplayBackground", "DisplayResize");
+            app.Click("\"Start IBV\"");
+            app.WaitFor("[Start] program stopped");
+            string pane = run.Shown("DisplayPane");
+            Assert.Contains("DisplayLabel", pane);
+            Assert.Contains("text=\"123\"", pane);
+            Assert.Matches(@"DisplayPicture\S* @960,570 431x266 sprite=1\n", pane);
+            // DisplaySmaller keeps the small pane, with the button that enlarges it.
+            Assert.Contains("DisplayResizeButton @1160,688 40x40 sprite=DisplayLarger", pane);
+            app.Click("DisplayResizeButton");
+            run.WaitForShown("DisplayPane", "DisplayPane @960,570 882x551");
+            Assert.Contains("sprite=DisplaySmaller", run.Shown("DisplayResizeButton"));
+        }
+
+        [Fact]
+        public void ASoundPlaysItsLengthBeforeTheStripGoesOn()
+        {
+            run.Strip(600, "Start", "PlaySound", "Display");
+            app.Click("\"Start IBV\"");
+            Assert.Contains("\"One shot audio\" playing=1", run.WaitForShown("", "One shot audio"));
+            var clock = Stopwatch.StartNew();
+            run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+            Assert.InRange(clock.ElapsedMilliseconds, 300, 3000);
+            app.WaitFor("[Start] program stopped");
+            Assert.DoesNotContain("One shot audio", run.Shown(""));
+        }
+
+        [Fact]
+        public void AWaitForATimeHoldsTheStripThatLong()
+        {
+            run.Strip(600, "Start", "WaitFor", "Display");
+            var clock = Stopwatch.StartNew();
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "WaitFor(NumberInput=1 running)");
+            run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+            // One second, after the start block's 300 ms.
+            Assert.InRange(clock.ElapsedMilliseconds, 1300, 4000);
+            app.WaitFor("[Start] program stopped");
+        }
+
+        [Fact]
+        public void AKeyPressOrABluetoothKeyboardsCharacterStartsTheKeysStrip()
+        {
+            run.Strip(600, "StartOnKeyPress", "WaitFor");
+            app.Do("key b", "[Start] key: ");
+            Thread.Sleep(500);
+            Assert.DoesNotContain("running", run.Program());
+            app.Do("key A", "[Start] key: ");
+            run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(key=A running)");
+            app.WaitFor("[Start] program stopped");
+            app.Do("btkey A", "[Start] btkey: ");
+            run.WaitForShown("ProgrammingCanvas", "StartOnKeyPress(key=A running)");
+            app.WaitFor("[Start] program stopped");
+        }
+
+        [Fact]
+        public void AMessageStartsItsStripHereAndGoesOutOnTheLanWhereAnotherAppsMessageStartsItToo()
+        {
+            run.Strip(400, "StartOnMessage", "DisplayAdd");
+            run.Strip(750, "Start", "SendMessage");
+            using (var lan = new UdpClient())
+            {
+                lan.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                lan.Client.Bind(new IPEndPoint(IPAddress.Any, 61557));
+                lan.Client.ReceiveTimeout = 10000;
+                app.Click("\"Start IBV\"");
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                byte[] sent = lan.Receive(ref from);
+                Assert.Contains("abc", Encoding.UTF8.GetString(sent));
+                run.WaitForShown("DisplayPane", "text=\"1\"");
+                app.WaitFor("[Start] program stopped");
+                // Another machine's app with this project sends the message again.
+                Thread.Sleep(1500);
+                lan.EnableBroadcast = true;
+                lan.Send(sent, sent.Length, new IPEndPoint(IPAddress.Parse("127.255.255.255"), 61557));
+                run.WaitForShown("DisplayPane", "text=\"2\"");
+            }
+            app.WaitFor("[Start] program stopped");
+        }
+
+        [Fact]
+        public void TheStopButtonPulsesWhileAStripRunsAndStopsIt()
+        {
+            run.Strip(600, "Start", "WaitFor", "WaitFor", "Display");
+            app.Click("\"Start IBV\"");
+            Assert.Contains("sprite=stopbutton_highlight", run.WaitForShown("StopExecutionButton", "StopHighlight"));
+            run.WaitForShown("StopExecutionButton", "StopHighlight @1870,944 80x80 sprite=stopbutton_highlight");
+            app.Click("StopExecutionButton");
+            app.WaitFor("[Start] program stopped");
+            Assert.DoesNotContain("running", run.Program());
+            Assert.DoesNotContain("sprite=stopbutton_highlight", run.Shown("StopExecutionButton"));
+            Thread.Sleep(1500);
+            Assert.DoesNotContain("Display(TextInput=123 running)", run.Program());
+
+            // Dragging a running block away stops it and the blocks after it.
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "WaitFor(NumberInput=1 running)");
+            int mark = app.Output.Count;
+            app.Do("drag \"WaitFor IBV\" by 0,-250", "[Start] dragged: ");
+            if (!app.Output.Skip(mark).Any(l => l.Contains("[Start] program stopped"))) app.WaitFor("[Start] program stopped");
+            Thread.Sleep(2500);
+            Assert.DoesNotContain("running", run.Program());
+        }
+    
+        /// <summary>Runs the strip (a start block and one more before the "on for" second) and returns
+        /// the motor's power while it runs, checking that it brakes when the strip ends.</summary>
+        int MotorPowerWhileRunning(string block)
+        {
+            run.Clear();
+            run.Strip(600, "Start", block, "MotorOnFor");
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "MotorOnFor(NumberInput=1 running)");
+            string told = run.Told();
+            app.WaitFor("[Start] program stopped");
+            Assert.Contains("port1=motor:brake", run.Told());
+            return int.Parse(System.Text.RegularExpressions.Regex.Match(told, @"port1=motor:(-?\d+)").Groups[1].Value);
+        }
+
+        [Fact]
+        public void MotorBlocksSetThePowerAndDirectionOfTheHubsMotorAndOnForStopsIt()
+        {
+            Assert.Contains("port1=motor:0 ", run.Told());
+            int power = MotorPowerWhileRunning("MotorPower");
+            Assert.Equal(80, Math.Abs(power));
+            Assert.Equal(-MotorPowerWhileRunning("MotorThisWay"), MotorPowerWhileRunning("MotorThatWay"));
+            Assert.Equal(80, Math.Abs(MotorPowerWhileRunning("MotorThisWay")));
+        }
+
+        [Fact]
+        public void TheLightTakesTheColourOfItsBlockAndGoesBackWhenTheProgramStops()
+        {
+            string before = run.Told();
+            run.Strip(600, "Start", "Light", "WaitFor");
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "WaitFor(NumberInput=1 running)");
+            Assert.Contains("light=index:1 ", run.Told());
+            app.WaitFor("[Start] program stopped");
+            Thread.Sleep(300);
+            Assert.Equal(before.Substring(before.IndexOf("light")), run.Told().Substring(before.IndexOf("light")));
+        }
+    
+        [Fact]
+        public void AWaitForATiltOrADistanceHoldsTheStripUntilTheSensorChanges()
+        {
+            foreach (var (sensor, plug, change, back) in new[] { ("TiltSensorNeutral", "plug 2 tilt", "tilt forward", "tilt neutral"), ("MotionSensor", "plug 2 motion", "distance 3", "distance 10") })
+            {
+                run.Clear();
+                app.Do("hub " + plug, "[Start] hub ");
+                run.Strip(600, "Start", "WaitFor", "Display");
+                // A parameter dropped on a block takes the place of its own.
+                app.Do("drag " + sensor + " to 600,600", "[Start] dragged: ");
+                run.WaitForShown("ProgrammingCanvas", "WaitFor(" + sensor + "=");
+                app.Click("\"Start IBV\"");
+                run.WaitForShown("ProgrammingCanvas", "running)");
+                Thread.Sleep(1500);
+                Assert.Contains("WaitFor(" + sensor, run.WaitForShown("ProgrammingCanvas", "running)"));
+                Assert.DoesNotContain("Display(TextInput=123 running)", run.Program());
+                app.Do("hub " + change, "[Start] hub ");
+                run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+                app.WaitFor("[Start] program stopped");
+                app.Do("hub " + back, "[Start] hub ");
+            }
+            app.Do("hub plug 2 motion", "[Start] hub ");
+        }
+
+        [Fact]
+        public void ASensorInAParameterIsReadWhenTheBlockRuns()
+        {
+            app.Do("hub distance 6", "[Start] hub ");
+            run.Strip(600, "Start", "Display");
+            app.Do("drag MotionSensor to 600,600", "[Start] dragged: ");
+            run.WaitForShown("ProgrammingCanvas", "Display(MotionSensor=");
+            app.Click("\"Start IBV\"");
+            app.WaitFor("[Start] program stopped");
+            Assert.Contains("text=\"6\"", run.Shown("DisplayLabel"));
+            app.Do("hub distance 10", "[Start] hub ");
+        }
+    
+        [Fact]
+        public void ABlockAddressedToTheSecondHubReachesThatHubOnly()
+        {
+            string first = run.Told(1);
+            run.Strip(600, "Start", "Light", "WaitFor");
+            app.Do("press \"Light IBV\"", "[Start] pressed: ");
+            for (int i = 0; i < 6 && !run.Program().Contains("port=Two"); i++)
+            {
+                app.Click("HardwareAddressingView(Clone)");
+            }
+            Assert.Contains("Light(NumberInput=1 port=Two", run.Program());
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "WaitFor(NumberInput=1 running)");
+            Assert.Contains("light=index:1 ", run.Told(2));
+            Assert.Equal(first, run.Told(1));
+            app.WaitFor("[Start] program stopped");
+        }
+    }
+
+    /// <summary>The interpreter's rules where they can break.</summary>
+    public class RunRuleTests
+    {
+        [Theory]
+        [InlineData("DistanceSensorCloser", 4, 5, true)]
+        [InlineData("DistanceSensorCloser", 5, 5, false)]
+        [InlineData("DistanceSensorFurther", 6, 5, true)]
+        [InlineData("DistanceSensorFurther", 4, 5, false)]
+        [InlineData("DistanceSensorChange", 4, 5, true)]
+        [InlineData("DistanceSensorChange", 5, 5, false)]
+        [InlineData("DistanceSensorDefault", 1, 5, false)]
+        public void ADistanceModeComparesTheReadingWithTheOneAtTheStart(string mode, int reading, int atStart, bool holds)
+        {
+            Assert.Equal(holds, Model.WaitForController.ValidateDistanceSensorMode(mode, reading, atStart));
+        }
+    }
+}
