@@ -108,7 +108,7 @@ namespace Tests
                 if (state.Contains(text)) return state;
                 System.Threading.Thread.Sleep(250);
             }
-            throw new TimeoutException("State never had " + text);
+            throw new TimeoutException("State never had " + text + " in:\n" + string.Join("\n", Output.Skip(Math.Max(0, Output.Count - 40))));
         }
 
         /// <summary>Accepts the licence and closes the tour, then waits for the lobby with its projects.</summary>

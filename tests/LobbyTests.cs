@@ -232,9 +232,11 @@ namespace Tests
                 app.ReachLobby();
                 app.Click("ProjectEditButton");
                 app.Click("ProjectExport");
+                // The user imports the archive once it is saved.
+                for (int i = 0; i < 40 && !File.Exists(archive); i++) System.Threading.Thread.Sleep(250);
+                Assert.True(File.Exists(archive));
                 app.Click("ImportProject");
                 app.WaitForState("projects=Car|Car-1");
-                Assert.True(File.Exists(archive));
                 string imported = Directory.GetFiles(app.ProjectsDir, "*.proj").Single(f => File.ReadAllText(f).Contains("Car-1"));
                 Assert.Equal("Car", File.ReadAllText(Path.Combine(Path.ChangeExtension(imported, null), "notes.txt")));
             }

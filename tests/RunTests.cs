@@ -206,14 +206,16 @@ namespace Tests
         }
     
         /// <summary>Runs the strip (a start block and one more before the "on for" second) and returns
-        /// the motor's power while it runs, checking that it brakes when the strip ends.</summary>
-        int MotorPowerWhileRunning(string block)
+        /// the motor's power while it runs, checking that it brakes when the strip ends (and, where given,
+        /// the value the connected hub's panel shows for the motor while it runs).</summary>
+        int MotorPowerWhileRunning(string block, string panelValue = null)
         {
             run.Clear();
             run.Strip(600, "Start", block, "MotorOnFor");
             app.Click("\"Start IBV\"");
             run.WaitForShown("ProgrammingCanvas", "MotorOnFor(NumberInput=1 running)");
             string told = run.Told();
+            if (panelValue != null) Assert.Contains(app.Screen(), l => l.Contains("PortOneValueLabel") && l.EndsWith("text=\"" + panelValue + "\""));
             app.WaitFor("[Start] program stopped");
             Assert.Contains("port1=motor:brake", run.Told());
             return int.Parse(System.Text.RegularExpressions.Regex.Match(told, @"port1=motor:(-?\d+)").Groups[1].Value);
@@ -223,7 +225,7 @@ namespace Tests
         public void MotorBlocksSetThePowerAndDirectionOfTheHubsMotorAndOnForStopsIt()
         {
             Assert.Contains("port1=motor:0 ", run.Told());
-            int power = MotorPowerWhileRunning("MotorPower");
+            int power = MotorPowerWhileRunning("MotorPower", "8");
             Assert.Equal(80, Math.Abs(power));
             Assert.Equal(-MotorPowerWhileRunning("MotorThisWay"), MotorPowerWhileRunning("MotorThatWay"));
             Assert.Equal(80, Math.Abs(MotorPowerWhileRunning("MotorThisWay")));
