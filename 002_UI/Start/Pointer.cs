@@ -20,7 +20,7 @@ namespace Start
 	{
 		const int DragSteps = 10;
 		// The pointer press that down/up commands leave open between lines.
-		internal static PointerEventData pressed;
+		static PointerEventData pressed;
 
 		/// <summary>The active objects, depth first from each root in the scene's order.</summary>
 		public static List<GameObject> Shown()
@@ -85,7 +85,7 @@ namespace Start
 			return camera != null ? (Vector2)camera.WorldToScreenPoint(world) : (Vector2)world;
 		}
 
-		internal static Vector2 ParsePoint(string text)
+		static Vector2 ParsePoint(string text)
 		{
 			string[] xy = text.Split(',');
 			return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
@@ -99,7 +99,7 @@ namespace Start
 			return m.Groups[1].Value;
 		}
 
-		internal static void MovePointer(PointerEventData data, Vector2 position)
+		static void MovePointer(PointerEventData data, Vector2 position)
 		{
 			data.delta = position - data.position;
 			data.position = position;
@@ -197,8 +197,40 @@ namespace Start
 				: ScreenPoint(Find(where));
 			PointerEventData data = Down(source, from);
 			yield return null;
-			data.dragging = data.pointerDrag != null;
-			ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+			for (IEnumerator steps = DragTo(data, to); steps.MoveNext(); )
+			{
+				yield return steps.Current;
+			}
+			yield return null;
+			Up(data, data.pointerDrag ?? source);
+			yield return null;
+			Debug.Log("[Start] dragged: " + address + " to " + to.x.ToString(CultureInfo.InvariantCulture) + "," + to.y.ToString(CultureInfo.InvariantCulture));
+		}
+
+		[Command("move", "move <x>,<y>: drags the pointer held by down to the point, in steps (up releases it there)")]
+		static IEnumerator Move(string point)
+		{
+			if (pressed == null)
+			{
+				throw new InvalidOperationException("the pointer is not down");
+			}
+			for (IEnumerator steps = DragTo(pressed, ParsePoint(point)); steps.MoveNext(); )
+			{
+				yield return steps.Current;
+			}
+			Debug.Log("[Start] moved: " + point);
+		}
+
+		/// <summary>Drags the held pointer to the point in steps, a frame each, beginning the drag where
+		/// it has not begun yet.</summary>
+		static IEnumerator DragTo(PointerEventData data, Vector2 to)
+		{
+			if (!data.dragging)
+			{
+				data.dragging = data.pointerDrag != null;
+				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+			}
+			Vector2 from = data.position;
 			for (int step = 1; step <= DragSteps; step++)
 			{
 				MovePointer(data, Vector2.Lerp(from, to, step / (float)DragSteps));
@@ -206,10 +238,6 @@ namespace Start
 				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
 				yield return null;
 			}
-			yield return null;
-			Up(data, data.pointerDrag ?? source);
-			yield return null;
-			Debug.Log("[Start] dragged: " + address + " to " + to.x.ToString(CultureInfo.InvariantCulture) + "," + to.y.ToString(CultureInfo.InvariantCulture));
 		}
 
 		[Command("tap", "tap <x>,<y>: a pointer press and release at a screen point over no object")]

@@ -126,23 +126,19 @@ namespace Start
 			BuildStartupManager(Add<StartupManager>(canvas, "StartupManager"));
 
 			// The objects of each area of the app, each built in a file of its own (Scene.<Area>.cs).
-			BuildLobbyArea(canvas);
 			BuildCanvasArea(canvas);
 			BuildHubArea(canvas);
 			BuildRunArea(canvas);
 			BuildMediaArea(canvas);
 			BuildWebArea(canvas);
-			BuildStartupArea(canvas);
 			return FillAll(root);
 		}
 
-		static partial void BuildLobbyArea(GameObject canvas);
 		static partial void BuildCanvasArea(GameObject canvas);
 		static partial void BuildHubArea(GameObject canvas);
 		static partial void BuildRunArea(GameObject canvas);
 		static partial void BuildMediaArea(GameObject canvas);
 		static partial void BuildWebArea(GameObject canvas);
-		static partial void BuildStartupArea(GameObject canvas);
 
 		/// <summary>Fills the fields left unset of every behaviour under <paramref name="root"/>.</summary>
 		public static GameObject FillAll(GameObject root)
