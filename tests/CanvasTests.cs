@@ -99,7 +99,7 @@ namespace Tests
                 {
                     // The entries past the screen's right edge are reached by dragging the palette.
                     if (made[i] == "TextInput") app.Do("drag PalettePanel(Clone) by -800,0", "[Start] dragged: ");
-                    app.Do("drag PaletteContent/" + made[i] + " to " + (200 + 450 * (i % 4)) + "," + (950 - 350 * (i / 4)), "[Start] dragged: ");
+                    app.Do("drag PaletteContent/" + made[i] + " to " + (200 + 500 * (i % 4)) + "," + (950 - 350 * (i / 4)), "[Start] dragged: ");
                 }
                 Thread.Sleep(500);
                 List<string> program = Program();
@@ -141,8 +141,8 @@ namespace Tests
         {
             NewProject();
             Drag("MotorPower", "to 600,600");
-            Drag("Light", "to 792,608");
-            Drag("MotorOff", "to 1192,608");
+            Drag("Light", "to 800,600");
+            Drag("MotorOff", "to 1000,600");
             Assert.Equal(new[] { "strip MotorPower(NumberInput=8) > Light(NumberInput=1) > MotorOff" }, Program());
             Drag("\"Light IBV\"", "by 0,350");
             Assert.Equal(new[] { "strip Light(NumberInput=1) > MotorOff", "strip MotorPower(NumberInput=8)" }, Program().OrderBy(l => l, StringComparer.Ordinal));
@@ -153,7 +153,7 @@ namespace Tests
         {
             string name = NewProject();
             Drag("MotorPower", "to 600,600");
-            Drag("Light", "to 792,608");
+            Drag("Light", "to 800,600");
             Drag("\"Light IBV\"", "to PalettePanel(Clone)");
             Assert.Equal(new[] { "strip MotorPower(NumberInput=8)" }, Program());
             Home();

@@ -28,15 +28,13 @@ namespace Tests
         /// <summary>What the simulated hub was last told.</summary>
         public string Told(int hub = 1) => App.Do("hub " + hub + " told", "[Start] hub ");
 
-        // Where each block of a strip is dropped so that it snaps right of the one before.
-        static readonly int[] Drops = { 400, 580, 980, 1180 };
-
         /// <summary>Builds a strip from the palette at height y, each block snapped right of the one before.</summary>
         public void Strip(int y, params string[] blocks)
         {
             for (int i = 0; i < blocks.Length; i++)
             {
-                App.Do("drag " + blocks[i] + " to " + Drops[i] + "," + y, "[Start] dragged: ");
+                // Each block a block's width (200) right of the one before, so that it snaps there.
+                App.Do("drag " + blocks[i] + " to " + (400 + 200 * i) + "," + y, "[Start] dragged: ");
                 Thread.Sleep(600);
             }
         }
@@ -44,9 +42,11 @@ namespace Tests
         /// <summary>Deletes every strip, dropping its blocks on the palette.</summary>
         public void Clear()
         {
+            int tries = 0;
             for (string program = Program(); program.Length > 0; program = Program())
             {
-                App.Do("drag \"" + program.Split(' ', '(')[2] + " IBV\" to PalettePanel(Clone)", "[Start] dragged: ");
+                if (++tries > 10) throw new InvalidOperationException("the canvas keeps " + program);
+                App.Do("drag \"" + program.Split(' ', '(', '\n')[2] + " IBV\" to PalettePanel(Clone)", "[Start] dragged: ");
                 Thread.Sleep(600);
             }
         }
@@ -269,18 +269,70 @@ namespace Tests
         }
 
         [Fact]
-        public void ASensorInAParameterIsReadWhenTheBlockRuns()
+        public void AnInputInAParameterIsReadWhenTheBlockRuns()
         {
-            app.Do("hub distance 6", "[Start] hub ");
-            run.Strip(600, "Start", "Display");
-            app.Do("drag MotionSensor to 600,600", "[Start] dragged: ");
-            run.WaitForShown("ProgrammingCanvas", "Display(MotionSensor=");
+            // Each input in turn, on a display block.
+            foreach (var (setup, block, input, shown) in new[] {
+                ("hub distance 6", "Display", "MotionSensor", "^6$"), ("hub plug 2 tilt;hub tilt forward", "Display", "TiltSensorNeutral", "^9$"),
+                ("hub tilt neutral;hub plug 2 motion;hub distance 10", "Display", "SoundSensorInput", "^0$"),
+                ("hub told", "Display", "RandomInput", "^[1-9]$") })
+            {
+                run.Clear();
+                foreach (string hand in setup.Split(';')) app.Do(hand, "[Start] hub ");
+                run.Strip(600, "Start", block);
+                // The default parameter gives way to the one dropped on the block.
+                app.Do("drag " + input + " to 600,600", "[Start] dragged: ");
+                run.WaitForShown("ProgrammingCanvas", block + "(" + input + "=");
+                app.Click("\"Start IBV\"");
+                app.WaitFor("[Start] program stopped");
+                Func<string> label = () => System.Text.RegularExpressions.Regex.Match(run.Shown("DisplayLabel"), "text=\"([^\"]*)\"").Groups[1].Value;
+                for (int i = 0; i < 20 && !System.Text.RegularExpressions.Regex.IsMatch(label(), shown); i++) Thread.Sleep(100);
+                Assert.Matches(shown, label());
+            }
+        }
+
+        [Fact]
+        public void ARepeatRunsItsInnerBlocksTheCountTimesForeverOrUntilItsSensorChanges()
+        {
+            app.Do("hub plug 2 tilt", "[Start] hub ");
+            run.Strip(600, "Start", "Display", "Repeat");
+            // Into the loop, right of its left bar; its count under its right bar.
+            app.Do("drag DisplayAdd to 920,600", "[Start] dragged: ");
+            Thread.Sleep(600);
+            app.Do("drag NumberInput to 1178,600", "[Start] dragged: ");
+            run.WaitForShown("ProgrammingCanvas", "Repeat(NumberInput=");
+            app.Click("\"NumberInput PBV[1]\"");
+            app.Click("KeyboardThree");
+            app.Do("tap 1500,300", "[Start] tapped: ");
+            Assert.Contains("Display(TextInput=123) > Repeat(NumberInput=3 { DisplayAdd(NumberInput=1 mode=DisplayAdd) })", run.WaitForShown("ProgrammingCanvas", "NumberInput=3"));
             app.Click("\"Start IBV\"");
             app.WaitFor("[Start] program stopped");
-            Assert.Contains("text=\"6\"", run.Shown("DisplayLabel"));
-            app.Do("hub distance 10", "[Start] hub ");
+            // Three passes, each adding one.
+            Assert.Contains("text=\"126\"", run.Shown("DisplayLabel"));
+
+            // With its sensor, the loop runs until the tilt changes.
+            app.Do("drag TiltSensorNeutral to 1178,600", "[Start] dragged: ");
+            run.WaitForShown("ProgrammingCanvas", "Repeat(TiltSensorNeutral=");
+            app.Click("\"Start IBV\"");
+            Thread.Sleep(2500);
+            Assert.Contains("running", run.Program());
+            app.Do("hub tilt forward", "[Start] hub ");
+            app.WaitFor("[Start] program stopped");
+            app.Do("hub tilt neutral", "[Start] hub ");
+            int passes = int.Parse(System.Text.RegularExpressions.Regex.Match(run.Shown("DisplayLabel"), "text=\"(\\d+)\"").Groups[1].Value) - 123;
+            Assert.InRange(passes, 4, 20);
+
+            // Without one, it runs until stopped.
+            app.Do("drag \"TiltSensorNeutral PBV\" to PalettePanel(Clone)", "[Start] dragged: ");
+            run.WaitForShown("ProgrammingCanvas", "Repeat({");
+            app.Click("\"Start IBV\"");
+            Thread.Sleep(2500);
+            Assert.Contains("DisplayAdd(NumberInput=1 mode=DisplayAdd running)", run.WaitForShown("ProgrammingCanvas", "DisplayAdd(NumberInput=1 mode=DisplayAdd running)"));
+            app.Click("StopExecutionButton");
+            app.WaitFor("[Start] program stopped");
+            app.Do("hub plug 2 motion", "[Start] hub ");
         }
-    
+
         [Fact]
         public void ABlockAddressedToTheSecondHubReachesThatHubOnly()
         {

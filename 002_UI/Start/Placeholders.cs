@@ -92,10 +92,12 @@ namespace Start
 			FrameLoop.RegisterResource("Onboarding/TeacherResources", Tour("TeacherResources", typeof(TeacherResourcesManager)));
 		}
 
-		internal static Sprite BlankSprite(string name, int size = 64)
+		internal static Sprite BlankSprite(string name, int size = 64, float width = 0f)
 		{
-			var texture = new Texture2D(size, size) { name = name };
-			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, size, size), new Vector2(0.5f, 0.5f));
+			// A loop's art is wider than high: its bars and one block between them.
+			width = width > 0f ? width : size;
+			var texture = new Texture2D((int)width, size) { name = name };
+			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, width, size), new Vector2(0.5f, 0.5f));
 			sprite.name = name;
 			return sprite;
 		}
@@ -114,7 +116,7 @@ namespace Start
 			// A block's art is as large as the block: 200 pixels square at double resolution.
 			int blockSize = postfix == "" ? 100 : 200;
 			prefab.GetComponent<SpriteManager>().sprites = spriteNames.Except(blocks).Except(parameters).Select(n => BlankSprite(n + postfix))
-				.Concat(blocks.Concat(parameters).Distinct().Select(n => BlankSprite(n + postfix, blockSize))).ToList();
+				.Concat(blocks.Concat(parameters).Distinct().Select(n => BlankSprite(n + postfix, blockSize, n.StartsWith("Loop") ? blockSize / 200f * (Scene.LoopLeftBar + 200f + Scene.LoopRightBar) : blockSize))).ToList();
 			return prefab;
 		}
 

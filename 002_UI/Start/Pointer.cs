@@ -201,6 +201,8 @@ namespace Start
 			{
 				yield return steps.Current;
 			}
+			// The pointer rests for two frames before it lets go: the 2D triggers meet the block where it was put.
+			yield return null;
 			yield return null;
 			Up(data, data.pointerDrag ?? source);
 			yield return null;

@@ -286,9 +286,12 @@ namespace Start
 				}
 				if (block is LoopBlockView loop)
 				{
-					Collider(prefab, "LoopInnerCollider", typeof(LoopInnerCollider));
-					loop.InnerCollider = Collider(prefab, "InnerStaticCollider", null, ColliderType.LoopInsideStatic);
-					loop.TopStaticCollider = Collider(prefab, "TopStaticCollider", null, ColliderType.LoopInsideStatic);
+					// The loop sizes none of these: its right bar takes blocks after the loop, the top
+					// collider (as wide as the loop, the code sets) blocks put inside, and the inner
+					// one, on a dragged empty loop, finds a block to go around.
+					LoopCollider(block.StaticColliders2D[0], new Vector2(1f, 1f), new Vector2(-(LoopRightBar + 30f) / 2f, -82f), new Vector2(LoopRightBar - 30f, 164f));
+					loop.InnerCollider = LoopCollider(Collider(prefab, "LoopInnerCollider", typeof(LoopInnerCollider)), new Vector2(0f, 1f), new Vector2(LoopLeftBar + 100f, -82f), new Vector2(100f, 82f));
+					loop.TopStaticCollider = LoopCollider(Collider(prefab, "TopStaticCollider", null, ColliderType.LoopInsideStatic), new Vector2(0.5f, 1f), new Vector2(-LoopRightBar / 2f, -25f), new Vector2(200f, 50f));
 				}
 			}
 			else if (block is ParameterBlockView)
@@ -296,6 +299,14 @@ namespace Start
 				block.TopCollider = Collider(prefab, "TopCollider", typeof(TopCollider));
 			}
 			FillPrefab(prefab, 1);
+			if (block is LoopBlockView attached)
+			{
+				// Its attach points are placed from its top left corner, as the block places them.
+				foreach (Transform point in new[] { attached.RightAttachPoint, attached.BottomAttachPoint, attached.InnerAttachPoint })
+				{
+					((RectTransform)point).anchorMin = ((RectTransform)point).anchorMax = new Vector2(0f, 1f);
+				}
+			}
 			// A text parameter's, a comment's and the start-on-key block's text field hand the text
 			// on while it is typed and when the edit ends.
 			if (block is ParameterBlockView parameter)
@@ -316,9 +327,23 @@ namespace Start
 			return prefab;
 		}
 
+		// The loop's bars in its art (double resolution): the inside between them holds one block.
+		internal const float LoopLeftBar = 60f, LoopRightBar = 182f;
+
+		static BoxCollider2D LoopCollider(Collider2D collider, Vector2 anchor, Vector2 offset, Vector2 size)
+		{
+			var box = (BoxCollider2D)collider;
+			((RectTransform)box.transform).anchorMin = ((RectTransform)box.transform).anchorMax = anchor;
+			box.offset = offset;
+			box.size = size;
+			return box;
+		}
+
 		static BoxCollider2D Collider(GameObject block, string name, Type script, ColliderType type = ColliderType.None)
 		{
 			GameObject go = Child(block, name, typeof(BoxCollider2D));
+			// Placed from the block's top left corner, as the block sizes its colliders.
+			((RectTransform)go.transform).anchorMin = ((RectTransform)go.transform).anchorMax = new Vector2(0f, 1f);
 			var collider = go.GetComponent<BoxCollider2D>();
 			if (script != null)
 			{
