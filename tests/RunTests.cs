@@ -271,18 +271,19 @@ namespace Tests
         [Fact]
         public void AnInputInAParameterIsReadWhenTheBlockRuns()
         {
-            // Each input in turn, on a display block.
-            foreach (var (setup, block, input, shown) in new[] {
+            // Each input in turn, on the last block of the strip (a display block, or adding the display's value to it).
+            foreach (var (setup, blocks, input, shown) in new[] {
                 ("hub distance 6", "Display", "MotionSensor", "^6$"), ("hub plug 2 tilt;hub tilt forward", "Display", "TiltSensorNeutral", "^9$"),
                 ("hub tilt neutral;hub plug 2 motion;hub distance 10", "Display", "SoundSensorInput", "^0$"),
-                ("hub told", "Display", "RandomInput", "^[1-9]$") })
+                ("hub told", "Display", "RandomInput", "^[1-9]$"), ("hub told", "Display DisplayAdd", "DisplayInput", "^246$") })
             {
                 run.Clear();
                 foreach (string hand in setup.Split(';')) app.Do(hand, "[Start] hub ");
-                run.Strip(600, "Start", block);
+                string[] strip = ("Start " + blocks).Split(' ');
+                run.Strip(600, strip);
                 // The default parameter gives way to the one dropped on the block.
-                app.Do("drag " + input + " to 600,600", "[Start] dragged: ");
-                run.WaitForShown("ProgrammingCanvas", block + "(" + input + "=");
+                app.Do("drag " + input + " to " + (300 + 200 * strip.Length) + ",600", "[Start] dragged: ");
+                run.WaitForShown("ProgrammingCanvas", strip.Last() + "(" + input + "=");
                 app.Click("\"Start IBV\"");
                 app.WaitFor("[Start] program stopped");
                 Func<string> label = () => System.Text.RegularExpressions.Regex.Match(run.Shown("DisplayLabel"), "text=\"([^\"]*)\"").Groups[1].Value;
