@@ -304,7 +304,7 @@ namespace Start
 				// Its attach points are placed from its top left corner, as the block places them.
 				foreach (Transform point in new[] { attached.RightAttachPoint, attached.BottomAttachPoint, attached.InnerAttachPoint })
 				{
-					((RectTransform)point).anchorMin = ((RectTransform)point).anchorMax = new Vector2(0f, 1f);
+					Anchor(point, new Vector2(0f, 1f));
 				}
 			}
 			// A text parameter's, a comment's and the start-on-key block's text field hand the text
@@ -330,10 +330,15 @@ namespace Start
 		// The loop's bars in its art (double resolution): the inside between them holds one block.
 		internal const float LoopLeftBar = 60f, LoopRightBar = 182f;
 
+		static void Anchor(Transform child, Vector2 anchor)
+		{
+			((RectTransform)child).anchorMin = ((RectTransform)child).anchorMax = anchor;
+		}
+
 		static BoxCollider2D LoopCollider(Collider2D collider, Vector2 anchor, Vector2 offset, Vector2 size)
 		{
 			var box = (BoxCollider2D)collider;
-			((RectTransform)box.transform).anchorMin = ((RectTransform)box.transform).anchorMax = anchor;
+			Anchor(box.transform, anchor);
 			box.offset = offset;
 			box.size = size;
 			return box;
@@ -343,7 +348,7 @@ namespace Start
 		{
 			GameObject go = Child(block, name, typeof(BoxCollider2D));
 			// Placed from the block's top left corner, as the block sizes its colliders.
-			((RectTransform)go.transform).anchorMin = ((RectTransform)go.transform).anchorMax = new Vector2(0f, 1f);
+			Anchor(go.transform, new Vector2(0f, 1f));
 			var collider = go.GetComponent<BoxCollider2D>();
 			if (script != null)
 			{
