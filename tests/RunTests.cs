@@ -116,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ASoundPlaysItsLengthBeforeTheStripGoesOn()
+        public void ABuiltInOrRecordedSoundPlaysItsLengthBeforeTheStripGoesOn()
         {
             run.Strip(600, "Start", "PlaySound", "Display");
             app.Click("\"Start IBV\"");
@@ -126,6 +126,20 @@ namespace Tests
             Assert.InRange(clock.ElapsedMilliseconds, 300, 3000);
             app.WaitFor("[Start] program stopped");
             Assert.DoesNotContain("One shot audio", run.Shown(""));
+
+            // A sound the user records (six seconds) becomes the block's sound, and plays as long.
+            app.Click("\"NumberInput PBV\"");
+            app.Click("AddUserSoundButton");
+            app.Click("AudioRecordingDialog(Clone)/Record");
+            Thread.Sleep(6500);
+            app.Do("tap 100,100", "[Start] tapped: ");
+            run.WaitForShown("ProgrammingCanvas", "PlaySound(NumberInput=A)");
+            app.Click("\"Start IBV\"");
+            Assert.Contains("\"One shot audio\" playing=UserClip_00", run.WaitForShown("", "One shot audio"));
+            clock.Restart();
+            run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+            Assert.InRange(clock.ElapsedMilliseconds, 5000, 8000);
+            app.WaitFor("[Start] program stopped");
         }
 
         [Fact]
@@ -245,12 +259,13 @@ namespace Tests
         }
     
         [Fact]
-        public void AWaitForATiltOrADistanceHoldsTheStripUntilTheSensorChanges()
+        public void AWaitForATiltADistanceOrASoundLevelHoldsTheStripUntilTheSensorChanges()
         {
-            foreach (var (sensor, plug, change, back) in new[] { ("TiltSensorNeutral", "plug 2 tilt", "tilt forward", "tilt neutral"), ("MotionSensor", "plug 2 motion", "distance 3", "distance 10") })
+            foreach (var (sensor, plug, change, back) in new[] { ("TiltSensorNeutral", "hub plug 2 tilt", "hub tilt forward", "hub tilt neutral"),
+                ("MotionSensor", "hub plug 2 motion", "hub distance 3", "hub distance 10"), ("SoundSensorInput", "hub told", "mic 0.5", "mic 0") })
             {
                 run.Clear();
-                app.Do("hub " + plug, "[Start] hub ");
+                app.Do(plug, "[Start] hub ");
                 run.Strip(600, "Start", "WaitFor", "Display");
                 // A parameter dropped on a block takes the place of its own.
                 app.Do("drag " + sensor + " to 600,600", "[Start] dragged: ");
@@ -260,10 +275,10 @@ namespace Tests
                 Thread.Sleep(1500);
                 Assert.Contains("WaitFor(" + sensor, run.WaitForShown("ProgrammingCanvas", "running)"));
                 Assert.DoesNotContain("Display(TextInput=123 running)", run.Program());
-                app.Do("hub " + change, "[Start] hub ");
+                app.Do(change, "[Start] " + change.Split(' ')[0]);
                 run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
                 app.WaitFor("[Start] program stopped");
-                app.Do("hub " + back, "[Start] hub ");
+                app.Do(back, "[Start] " + back.Split(' ')[0]);
             }
             app.Do("hub plug 2 motion", "[Start] hub ");
         }
@@ -367,6 +382,20 @@ namespace Tests
         public void ADistanceModeComparesTheReadingWithTheOneAtTheStart(string mode, int reading, int atStart, bool holds)
         {
             Assert.Equal(holds, Model.WaitForController.ValidateDistanceSensorMode(mode, reading, atStart));
+        }
+
+        [Fact]
+        public void TheSoundLevelIsTheTruncatedMeanOfTheLastTwoPeaks()
+        {
+            Model.IMicrophoneModel model = new Model.MicrophoneModel();
+            Assert.Equal(0, model.CalculateVolume());
+            // A peak of 0.5 is -6 dB, level 9; silence is level 0.
+            model.CalculateVolumeFromSamples(new[] { -0.5f, 0.5f });
+            model.CalculateVolumeFromSamples(new[] { 0f, 0f });
+            Assert.Equal(4, model.CalculateVolume());
+            model.CalculateVolumeFromSamples(new[] { 0.5f });
+            model.CalculateVolumeFromSamples(new[] { 0.5f });
+            Assert.Equal(9, model.CalculateVolume());
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine API: textures, sprites and audio as plain data (pixel and sample buffers),
-// AudioSource play state and Microphone (one device that records silence). Images are decoded and encoded
+// AudioSource play state and Microphone (one device that records the loudness it is told to hear). Images are decoded and encoded
 // with System.Drawing; nothing is drawn or heard.
 using System;
 using System.Drawing;
@@ -301,12 +301,17 @@ namespace UnityEngine
         }
     }
 
-    // One device; a recording is a clip of silence whose write position advances in real time.
+    // One device; a recording is a clip whose write position advances in real time, filled as it advances
+    // with what the device hears: a square wave of the peak in Loudness (0, silence, at first).
     public static class Microphone
     {
         static AudioClip recording;
         static bool looping;
         static float startedAt;
+        static int heardUpTo;
+
+        /// <summary>The peak (0..1) of the sound around the device, as the start's input sets it.</summary>
+        public static float Loudness;
 
         public static string[] devices => new[] { "Microphone" };
 
@@ -315,10 +320,16 @@ namespace UnityEngine
             recording = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
             looping = loop;
             startedAt = Time.realtimeSinceStartup;
+            heardUpTo = 0;
             return recording;
         }
 
-        public static void End(string deviceName) => recording = null;
+        public static void End(string deviceName)
+        {
+            if (recording != null)
+                Hear();
+            recording = null;
+        }
 
         public static bool IsRecording(string deviceName) => recording != null && (looping || Recorded < recording.samples);
 
@@ -326,8 +337,21 @@ namespace UnityEngine
         {
             if (recording == null)
                 return 0;
+            Hear();
             int recorded = Recorded;
             return looping ? recorded % recording.samples : Math.Min(recorded, recording.samples);
+        }
+
+        // Writes what was heard since the last write into the recording, wrapping round a looping one.
+        static void Hear()
+        {
+            int upTo = looping ? Recorded : Math.Min(Recorded, recording.samples);
+            var heard = new float[Math.Min(upTo - heardUpTo, recording.samples)];
+            for (int i = 0; i < heard.Length; i++)
+                heard[i] = i % 2 == 0 ? Loudness : -Loudness;
+            if (heard.Length > 0)
+                recording.SetData(heard, heardUpTo % recording.samples);
+            heardUpTo = upTo;
         }
 
         static int Recorded => (int)((Time.realtimeSinceStartup - startedAt) * recording.frequency);
