@@ -312,22 +312,27 @@ namespace Tests
         {
             app.Do("hub plug 2 tilt", "[Start] hub ");
             run.Strip(600, "Start", "Display", "Repeat");
-            // Into the loop, right of its left bar; its count under its right bar.
+            // Into the loop, right of its left bar, and after that block (lower, below the loop's top
+            // bar); its count under its right bar, which has moved right by a block.
             app.Do("drag DisplayAdd to 920,600", "[Start] dragged: ");
             Thread.Sleep(600);
-            app.Do("drag NumberInput to 1178,600", "[Start] dragged: ");
+            app.Do("drag DisplayAdd to 1120,500", "[Start] dragged: ");
+            Thread.Sleep(600);
+            app.Do("drag NumberInput to 1378,600", "[Start] dragged: ");
             run.WaitForShown("ProgrammingCanvas", "Repeat(NumberInput=");
-            app.Click("\"NumberInput PBV[1]\"");
+            Assert.Contains("\"NumberInput PBV\"[2] @1312,445 ", run.Shown("\"Repeat IBV\""));
+            app.Click("\"NumberInput PBV[2]\"");
             app.Click("KeyboardThree");
             app.Do("tap 1500,300", "[Start] tapped: ");
-            Assert.Contains("Display(TextInput=123) > Repeat(NumberInput=3 { DisplayAdd(NumberInput=1 mode=DisplayAdd) })", run.WaitForShown("ProgrammingCanvas", "NumberInput=3"));
+            Assert.Contains("Display(TextInput=123) > Repeat(NumberInput=3 { DisplayAdd(NumberInput=1 mode=DisplayAdd) > DisplayAdd(NumberInput=1 mode=DisplayAdd) })",
+                run.WaitForShown("ProgrammingCanvas", "NumberInput=3"));
             app.Click("\"Start IBV\"");
             app.WaitFor("[Start] program stopped");
-            // Three passes, each adding one.
-            Assert.Contains("text=\"126\"", run.Shown("DisplayLabel"));
+            // Three passes, each adding two.
+            Assert.Contains("text=\"129\"", run.Shown("DisplayLabel"));
 
             // With its sensor, the loop runs until the tilt changes.
-            app.Do("drag TiltSensorNeutral to 1178,600", "[Start] dragged: ");
+            app.Do("drag TiltSensorNeutral to 1378,600", "[Start] dragged: ");
             run.WaitForShown("ProgrammingCanvas", "Repeat(TiltSensorNeutral=");
             app.Click("\"Start IBV\"");
             Thread.Sleep(2500);
@@ -336,7 +341,7 @@ namespace Tests
             app.WaitFor("[Start] program stopped");
             app.Do("hub tilt neutral", "[Start] hub ");
             int passes = int.Parse(System.Text.RegularExpressions.Regex.Match(run.Shown("DisplayLabel"), "text=\"(\\d+)\"").Groups[1].Value) - 123;
-            Assert.InRange(passes, 4, 20);
+            Assert.InRange(passes, 8, 40);
 
             // Without one, it runs until stopped.
             app.Do("drag \"TiltSensorNeutral PBV\" to PalettePanel(Clone)", "[Start] dragged: ");

@@ -301,11 +301,12 @@ namespace Start
 			FillPrefab(prefab, 1);
 			if (block is LoopBlockView attached)
 			{
-				// Its attach points are placed from its top left corner, as the block places them.
-				foreach (Transform point in new[] { attached.RightAttachPoint, attached.BottomAttachPoint, attached.InnerAttachPoint })
-				{
-					Anchor(point, new Vector2(0f, 1f));
-				}
+				// The empty loop's art is its design size; the points after it and for its parameter keep
+				// their place from its right edge as it grows, the inner one from its left.
+				((RectTransform)prefab.transform).sizeDelta = new Vector2(LoopLeftBar + 200f + LoopRightBar, 200f);
+				Anchor(attached.RightAttachPoint, new Vector2(1f, 1f));
+				Anchor(attached.BottomAttachPoint, new Vector2(1f, 1f));
+				Anchor(attached.InnerAttachPoint, new Vector2(0f, 1f));
 			}
 			// A text parameter's, a comment's and the start-on-key block's text field hand the text
 			// on while it is typed and when the edit ends.
