@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine API: textures, sprites and audio as plain data (pixel and sample buffers),
-// AudioSource play state and Microphone (one device that records the loudness it is told to hear). Images are decoded and encoded
-// with System.Drawing; nothing is drawn or heard.
+// AudioSource play state and Microphone (one device that records the loudness it is told to hear). Images
+// are decoded and encoded with System.Drawing; nothing is drawn or heard.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
