@@ -116,7 +116,7 @@ namespace Start
 			// A block's art is as large as the block: 200 pixels square at double resolution.
 			int blockSize = postfix == "" ? 100 : 200;
 			prefab.GetComponent<SpriteManager>().sprites = spriteNames.Except(blocks).Except(parameters).Select(n => BlankSprite(n + postfix))
-				.Concat(blocks.Concat(parameters).Distinct().Select(n => BlankSprite(n + postfix, blockSize, n.StartsWith("Loop") ? blockSize / 200f * (Scene.LoopLeftBar + 200f + Scene.LoopRightBar) : blockSize))).ToList();
+				.Concat(blocks.Concat(parameters).Distinct().Select(n => BlankSprite(n + postfix, blockSize, n.StartsWith("Loop") ? blockSize / 200f * Scene.LoopWidth : blockSize))).ToList();
 			return prefab;
 		}
 

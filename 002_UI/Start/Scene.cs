@@ -303,7 +303,7 @@ namespace Start
 			{
 				// The empty loop's art is its design size; the points after it and for its parameter keep
 				// their place from its right edge as it grows, the inner one from its left.
-				((RectTransform)prefab.transform).sizeDelta = new Vector2(LoopLeftBar + 200f + LoopRightBar, 200f);
+				((RectTransform)prefab.transform).sizeDelta = new Vector2(LoopWidth, 200f);
 				Anchor(attached.RightAttachPoint, new Vector2(1f, 1f));
 				Anchor(attached.BottomAttachPoint, new Vector2(1f, 1f));
 				Anchor(attached.InnerAttachPoint, new Vector2(0f, 1f));
@@ -329,7 +329,7 @@ namespace Start
 		}
 
 		// The loop's bars in its art (double resolution): the inside between them holds one block.
-		internal const float LoopLeftBar = 60f, LoopRightBar = 182f;
+		internal const float LoopLeftBar = 60f, LoopRightBar = 182f, LoopWidth = LoopLeftBar + 200f + LoopRightBar;
 
 		static void Anchor(Transform child, Vector2 anchor)
 		{
