@@ -179,9 +179,15 @@ namespace Tests
             app.Click("\"NumberInput PBV[1]\"");
             app.Click("KeyboardAddSubtract");
             app.Do("tap 1500,700", "[Start] tapped: ");
+            // A loose number takes both keys too.
+            Drag("NumberInput", "to 1000,500");
+            app.Click("\"NumberInput PBV[2]\"");
+            foreach (string key in new[] { "KeyboardThree", "KeyboardAddSubtract", "KeyboardDot", "KeyboardSix" }) app.Click(key);
+            app.Do("tap 1500,700", "[Start] tapped: ");
             List<string> program = Program();
             Assert.Contains(program, l => l.StartsWith("strip DisplayAdd(NumberInput=-1 "));
             Assert.Contains("strip WaitFor(NumberInput=2.5)", program);
+            Assert.Contains("loose NumberInput=-3.6", program);
         }
 
         [Fact]

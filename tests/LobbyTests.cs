@@ -178,15 +178,16 @@ namespace Tests
             {
                 Func<string[]> names = () => Directory.GetFiles(app.ProjectsDir, "*.proj").Select(f => Regex.Match(File.ReadAllText(f), "\"Name\":\"([^\"]*)\"").Groups[1].Value).OrderBy(n => n).ToArray();
                 app.ReachLobby();
+                // The most recently opened project comes first.
                 var tiles = app.Screen("ProjectPanelContent");
-                Assert.Contains(tiles, l => l.EndsWith("text=\"3 days ago\""));
-                Assert.Contains(tiles, l => l.EndsWith("text=\"2 hours ago\""));
+                int recent = tiles.FindIndex(l => l.EndsWith("text=\"2 hours ago\"")), old = tiles.FindIndex(l => l.EndsWith("text=\"3 days ago\""));
+                Assert.True(0 <= recent && recent < old);
                 app.Click("LobbyProject(Clone)[1]");
                 app.WaitForState("mode=Programming");
                 app.Click("HomeTopbarGroup");
                 app.WaitForState("mode=Lobby startup=done lobby=loaded");
 
-                // Tile 0 is the one opened longest ago, A. A taken name gets an index; an empty one keeps the name.
+                // Tile 0 is the one opened last, A. A taken name gets an index; an empty one keeps the name.
                 app.Click("ProjectEditButton[0]");
                 app.Do("type @TitleInput[0] Seeded B", "[Start] typed: ");
                 app.Click("ProjectEditButton[0]");
@@ -200,10 +201,11 @@ namespace Tests
                 string copy = Directory.GetFiles(app.ProjectsDir, "*.proj").Single(f => File.ReadAllText(f).Contains("Seeded B-1-1"));
                 Assert.Equal("Seeded A", File.ReadAllText(Path.Combine(Path.ChangeExtension(copy, null), "notes.txt")));
 
-                app.Click("ProjectEditButton[0]");
+                // The copy comes first; the original is deleted.
+                app.Click("ProjectEditButton[1]");
                 app.Click("ProjectDelete");
                 app.Click("CancelButton");
-                app.Click("ProjectEditButton[0]");
+                app.Click("ProjectEditButton[1]");
                 app.Click("ProjectDelete");
                 app.Click("AcceptButton");
                 app.WaitForState("projects=Seeded B|Seeded B-1-1");
@@ -226,19 +228,38 @@ namespace Tests
             using (var app = LobbyApp.Start(locale: "ja_JP.UTF-8", prepare: a =>
             {
                 LobbyApp.Seed(a, "Car", DateTime.Now);
-                a.Environment["FILE_DIALOG_ANSWER"] = archive = Path.Combine(a.Home, "Car.wedo");
+                // The dialog's answer lacks the archive's extension, which the export adds.
+                a.Environment["FILE_DIALOG_ANSWER"] = Path.Combine(a.Home, "Car");
+                archive = Path.Combine(a.Home, "Car.wedo");
             }))
             {
                 app.ReachLobby();
                 app.Click("ProjectEditButton");
                 app.Click("ProjectExport");
-                // The user imports the archive once it is saved.
                 for (int i = 0; i < 40 && !File.Exists(archive); i++) System.Threading.Thread.Sleep(250);
                 Assert.True(File.Exists(archive));
+                // Exported again after a change, the archive is replaced.
+                DateTime first = File.GetLastWriteTimeUtc(archive);
+                File.WriteAllText(Path.Combine(Directory.GetDirectories(app.ProjectsDir).Single(), "notes.txt"), "Car, changed");
+                app.Click("ProjectEditButton");
+                app.Click("ProjectExport");
+                for (int i = 0; i < 40 && File.GetLastWriteTimeUtc(archive) == first; i++) System.Threading.Thread.Sleep(250);
+                Assert.NotEqual(first, File.GetLastWriteTimeUtc(archive));
+
+                // The answered path holds no archive: nothing is added.
+                app.Click("ImportProject");
+                app.WaitForState("projects=Car");
+                Assert.Contains(app.Output, l => l.Contains("Could not find file"));
+                Assert.DoesNotContain(app.Output, l => l.Contains("Exception"));
+
+                File.Copy(archive, Path.Combine(app.Home, "Car"));
                 app.Click("ImportProject");
                 app.WaitForState("projects=Car|Car-1");
                 string imported = Directory.GetFiles(app.ProjectsDir, "*.proj").Single(f => File.ReadAllText(f).Contains("Car-1"));
-                Assert.Equal("Car", File.ReadAllText(Path.Combine(Path.ChangeExtension(imported, null), "notes.txt")));
+                Assert.Equal("Car, changed", File.ReadAllText(Path.Combine(Path.ChangeExtension(imported, null), "notes.txt")));
+                // After the import button, the new tile comes first.
+                var titles = app.Screen("ProjectPanelContent").Where(l => l.Contains("TitleText")).ToList();
+                Assert.EndsWith("text=\"Car-1\"", titles[0]);
             }
         }
 

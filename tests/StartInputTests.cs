@@ -34,6 +34,10 @@ namespace Tests
                 app.Do("drag \"MotorOff IBV\" to PalettePanel(Clone)", "[Start] dragged: ");
                 Thread.Sleep(500);
                 Assert.Equal(new[] { "[Start] strip MotorPower(NumberInput=8) > Light(NumberInput=1)" }, app.Screen("ProgrammingCanvas").Where(l => l.StartsWith("[Start] strip")));
+                // A repeated name with a space is clicked by the address that the listing prints.
+                Assert.Contains(app.Screen("\"Light IBV\""), l => l.Contains(" \"NumberInput PBV\"[1] @"));
+                Assert.Contains("clicked", app.Do("click \"NumberInput PBV\"[1]", "[Start] clicked: "));
+                app.Do("tap 1500,700", "[Start] tapped: ");
 
                 app.Click("HomeTopbarGroup");
                 app.WaitForState("mode=Lobby");

@@ -60,7 +60,7 @@ namespace Start
 
 		public static GameObject Find(string address)
 		{
-			Match m = Regex.Match(address.Trim().Trim('"'), @"^(.*?)(?:\[(\d+)\])?$");
+			Match m = Regex.Match(address.Trim().Replace("\"", ""), @"^(.*?)(?:\[(\d+)\])?$");
 			string path = m.Groups[1].Value;
 			int index = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 0;
 			List<GameObject> found = Shown().Where(g => g.name == path || (path.Contains("/") && ("/" + PathOf(g)).EndsWith("/" + path))).ToList();

@@ -209,6 +209,10 @@ namespace Start
 			lobby.ProjectPanelContent = Child(lobby.ProjectPanels.gameObject, "ProjectPanelContent");
 			lobby.ProjectPanels.ContenRectTransform = (RectTransform)lobby.ProjectPanelContent.transform;
 			lobby.ProjectPanels.GridLayoutGroup = lobby.ProjectPanelContent.AddComponent<GridLayoutGroup>();
+			// The list's two leading fixed entries, after which the project tiles are inserted: one
+			// that takes no cell of the grid, then the new-project button.
+			Child(lobby.ProjectPanelContent, "LeadingEntry");
+			lobby.NewProject = Add<Button>(lobby.ProjectPanelContent, "NewProject");
 			lobby.ImageExitButton = Child(lobby.gameObject, "LobbyExitButton", typeof(Button)).GetComponent<Image>();
 			lobby.ImageExitButton.GetComponent<Button>().onClick.AddListener(lobby.OnLobbyExitButtonPressed);
 			BuildLobbyParts(lobby);

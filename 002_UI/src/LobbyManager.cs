@@ -226,6 +226,10 @@ public class LobbyManager : MonoBehaviour
                 projectName = GetDuplicatedProjectName(projectName);
             }
             var guid = PersisterUtilities.ImportProject(projectPath);
+            // The project is only moved out and its button built when the import returned an ID.
+            if (String.IsNullOrEmpty(guid)) {
+                return;
+            }
             // ImportProject is expected to unpack into <save path>/temp as <guid>.proj plus its
             // data folder. The project is renamed and given a fresh ID in place there before being
             // moved out.
@@ -251,10 +255,7 @@ public class LobbyManager : MonoBehaviour
                 Directory.Move(file, PersisterUtilities.ApplicationProjectSavePath() + "/" + newGuid.ToString() + ".proj");
             } 
                 
-            // The button is only built when the import returned an ID.
-            if (!String.IsNullOrEmpty(guid)) {
-                LoadNewProject(PersisterUtilities.GetProjectFilePath(newGuid), projectName);
-            }
+            LoadNewProject(PersisterUtilities.GetProjectFilePath(newGuid), projectName);
             
         }
         private void ImportNewProject()

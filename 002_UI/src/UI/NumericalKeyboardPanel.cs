@@ -33,11 +33,13 @@ namespace UI
 		}
 
 		/// <summary>
-		/// Float formats accept the dot and sign keys. Every other format uses the integer path.
+		/// Float formats and unbound parameters accept the dot and sign keys. Every other format uses
+		/// the integer path.
 		/// </summary>
 		public void ButtonClicked(string buttonString)
 		{
-			if (ActiveParameterView.Parameter.ParameterFormat == Model.ParameterFormat.PositiveFloat
+			if (ActiveParameterView.Parameter.Instruction == null
+				|| ActiveParameterView.Parameter.ParameterFormat == Model.ParameterFormat.PositiveFloat
 				|| ActiveParameterView.Parameter.ParameterFormat == Model.ParameterFormat.Float)
 			{
 				ButtonClickedFloat(buttonString);

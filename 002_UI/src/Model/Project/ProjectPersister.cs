@@ -420,6 +420,8 @@ namespace Model.Project
             }
             try
             {
+                // An existing archive is replaced, as the save dialog has allowed.
+                File.Delete(projectPath);
                 ZipFile.CreateFromDirectory(projectDataDir, projectPath, CompressionLevel.NoCompression, true);
                 using (ZipArchive archive = ZipFile.Open(projectPath, ZipArchiveMode.Update))
                 {
