@@ -132,7 +132,7 @@ namespace Tests
             app.Click("AddUserSoundButton");
             app.Click("AudioRecordingDialog(Clone)/Record");
             Thread.Sleep(6500);
-            app.Do("tap 100,100", "[Start] tapped: ");
+            app.Click("DialogManager/BackgroundImage");
             run.WaitForShown("ProgrammingCanvas", "PlaySound(NumberInput=A)");
             app.Click("\"Start IBV\"");
             Assert.Contains("\"One shot audio\" playing=UserClip_00", run.WaitForShown("", "One shot audio"));

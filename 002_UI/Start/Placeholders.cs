@@ -92,9 +92,10 @@ namespace Start
 			FrameLoop.RegisterResource("Onboarding/TeacherResources", Tour("TeacherResources", typeof(TeacherResourcesManager)));
 		}
 
+		/// <summary>A blank sprite, square or as wide as <paramref name="width"/> (a loop's art: its bars
+		/// and one block between them).</summary>
 		internal static Sprite BlankSprite(string name, int size = 64, float width = 0f)
 		{
-			// A loop's art is wider than high: its bars and one block between them.
 			width = width > 0f ? width : size;
 			var texture = new Texture2D((int)width, size) { name = name };
 			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, width, size), new Vector2(0.5f, 0.5f));
