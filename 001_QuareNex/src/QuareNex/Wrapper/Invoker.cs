@@ -10,6 +10,10 @@ namespace QuareNex.Wrapper
     {
         RemotableLegoSdk.IEventSinkInvoker remoteUnityInvoker;
 
+        private readonly object taskLock = new object();
+
+        private Task lastTask;
+
         private static int count;
 
         private const string Tag = "Wrapper:Invoker";
@@ -55,7 +59,12 @@ namespace QuareNex.Wrapper
                         Console.WriteLine("[InvokeOnUIThread] Deferred Task Exception caught: {0}", exception.ToString());
                     }
                 });
-                task.Start();
+                lock (taskLock)
+                {
+                    if (lastTask == null) task.Start();
+                    else lastTask.ContinueWith(t => task.Start());
+                    lastTask = task;
+                }
             }
             catch (Exception exception)
             {
