@@ -40,7 +40,8 @@ using UnityEngine.UI;
 				text.color = this.gameObject == clickedButton ? Consts.BlueTextColor : Consts.BlackColor;
 					// Sits outside the ChangeTextColor check, so the size always shrinks back,
 					// matching the growth on enter.
-					text.fontSize -= sizeFactor;
+					if (text)
+						text.fontSize -= sizeFactor;
 			entered = false;
 		}
 	}
@@ -67,7 +68,8 @@ using UnityEngine.UI;
 				text.color = Consts.LightGrayTextColor;
 			}
 				// Runs even when ChangeTextColor is off; exit undoes it only if entered was set.
-				text.fontSize += sizeFactor;
+				if (text)
+					text.fontSize += sizeFactor;
 
 	        entered = true;
 		}
