@@ -195,10 +195,13 @@ public class WebViewWinDesktopImpl : MonoBehaviour, IWebView
 		public void LoadCompleteProxyDelegate(bool success, string errorMessage)
 		{
 			WebView.loaded = true;
-			if (WebView.OnLoadComplete != null)
+			DoOnMainThread.ExecuteOnMainThread.Enqueue(delegate()
 			{
-				WebView.OnLoadComplete(WebView, success, errorMessage);
-			}
+				if (WebView.OnLoadComplete != null)
+				{
+					WebView.OnLoadComplete(WebView, success, errorMessage);
+				}
+			});
 		}
 
 		public void ReceivedMessageProxyDelegate(string message)
@@ -234,10 +237,13 @@ public class WebViewWinDesktopImpl : MonoBehaviour, IWebView
 
 		public void EvalJavaScriptFinishedProxyDelegate(string result)
 		{
-			if (WebView.OnEvalJavaScriptFinished != null)
+			DoOnMainThread.ExecuteOnMainThread.Enqueue(delegate()
 			{
-				WebView.OnEvalJavaScriptFinished(WebView, result);
-			}
+				if (WebView.OnEvalJavaScriptFinished != null)
+				{
+					WebView.OnEvalJavaScriptFinished(WebView, result);
+				}
+			});
 		}
 
 		public bool WebViewShouldCloseProxyDelegate()
