@@ -71,7 +71,7 @@ public class DrawWaveform : MonoBehaviour
         {
             // The sample count is frequency times clip length in seconds. GetData is skipped when
             // that count is zero.
-            var recordedSamples = new float[Mathf.RoundToInt(GetComponent<AudioSource>().clip.frequency * GetComponent<AudioSource>().clip.length)];
+            var recordedSamples = new float[Mathf.RoundToInt(AudioSource.clip.frequency * AudioSource.clip.length)];
 
             if (recordedSamples.Any())
             {
