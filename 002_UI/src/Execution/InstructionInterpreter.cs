@@ -337,9 +337,8 @@ namespace Execution
                         if (!string.IsNullOrEmpty(param))
                         {
                             AppManager.Instance.AudioManager.PlaySound(param);
-                            // Waits on a freshly read parameter value, not the one already passed
-                            // in.
-                            WaitForController.Instance.InitWithInstruction(instruction, this.InterpretParameter(instruction.Parameter), completionAction);
+                            // Waits on the parameter value already passed in.
+                            WaitForController.Instance.InitWithInstruction(instruction, param, completionAction);
                         }
                         else
                         {
