@@ -86,6 +86,8 @@ public class JSONSerializer
 
 			if (json [index] == '[') {
 				currentItem = new JSONNode (JSONNodeType.Array, ParseArray (json, ref index));
+				// Step past the nested array's own ']'.
+				index++;
 			} else if (json [index] == '{') {
 				currentItem= new JSONNode (JSONNodeType.Dictionary, ParseKeyValue (json, ref index));
 			} else {
@@ -177,6 +179,7 @@ public class JSONSerializer
 		JSONNode result = null;
 
 		bool quote = false;
+		bool escaped = false;
 
 		StringBuilder stringBuilder = new StringBuilder();
 
@@ -185,12 +188,13 @@ public class JSONSerializer
 		while (index < json.Length) 
 		{
 
-			// The quote state flips on every '"', so separators inside quoted text do not end the
-			// token.
-			if (json [index] == '"') 
+			// The quote state flips on every unescaped '"', so separators inside quoted text do not
+			// end the token.
+			if (json [index] == '"' && !escaped) 
 			{
 				quote = !quote;
 			}
+			escaped = quote && !escaped && json [index] == '\\';
 			if (json [index] == '[' && !quote) 
 			{
 				int innerIndex = index + 1;
@@ -201,7 +205,7 @@ public class JSONSerializer
 					innerIndex++;
 				}
 				if (json [innerIndex] == ']' && !quote) {
-					result = new JSONNode (JSONNodeType.Dictionary, new JSONNode[]{ });
+					result = new JSONNode (JSONNodeType.Array, new JSONNode[]{ });
 				} else {
 					result = new JSONNode (JSONNodeType.Array, ParseArray (json, ref index));
 				}
@@ -227,11 +231,11 @@ public class JSONSerializer
 				if(json[index] ==',' || json[index] == ']' || json[index] == '}')
 				{
 					var test = stringBuilder.ToString().Trim();
-					// A quoted token becomes a String with every backslash and quote removed, e.g.
-					// the raw text "a\\b" yields ab.
+					// A quoted token becomes a String with its outer quotes removed and its escape
+					// sequences unescaped.
 					if (test.StartsWith("\"", StringComparison.Ordinal) && test.EndsWith("\"", StringComparison.Ordinal))
                     {
-                        result = new JSONNode(JSONNodeType.String, test.Replace("\\", "").Replace("\"", ""));
+                        result = new JSONNode(JSONNodeType.String, System.Text.RegularExpressions.Regex.Unescape(test.Substring(1, test.Length - 2)));
                         break;
                     }
 
@@ -363,12 +367,12 @@ public class JSONSerializer
             float floatValue = 0f;
             bool boolValue = false;
 
-            if (Int32.TryParse(valueObject.ToString(), System.Globalization.NumberStyles.Integer,
+            if (Int32.TryParse(Convert.ToString(valueObject, CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Integer,
                                CultureInfo.InvariantCulture, out intValue))
             {
                 jsonNode = new JSONNode(JSONNodeType.Int, intValue);
             }
-            else if (float.TryParse(valueObject.ToString(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+            else if (float.TryParse(Convert.ToString(valueObject, CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
                                CultureInfo.InvariantCulture, out floatValue))
             {
                 jsonNode = new JSONNode(JSONNodeType.Float, floatValue);
@@ -383,7 +387,7 @@ public class JSONSerializer
     }
 
 	/// <summary>
-	/// String values are written between quotes as they are, without escaping. Each value is
+	/// String values are written between quotes, with backslashes and quotes escaped. Each value is
 	/// followed by a line break, which is stripped again unless prettyPrint is set.
 	/// </summary>
 	public static string JSONNodeToString(JSONNode jsonNode, bool prettyPrint = false)
@@ -393,7 +397,7 @@ public class JSONSerializer
         switch(jsonNode.Type)
         {
             case JSONNodeType.String:
-                stringBuilder.Append("\"" + jsonNode.GetString() + "\"");
+                stringBuilder.Append("\"" + jsonNode.GetString().Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
                 stringBuilder.AppendLine("");
                 break;
             case JSONNodeType.Int:
@@ -401,7 +405,7 @@ public class JSONSerializer
                 stringBuilder.AppendLine("");
                 break;
             case JSONNodeType.Float:
-                stringBuilder.Append(jsonNode.GetFloat());
+                stringBuilder.Append(jsonNode.GetFloat().ToString(CultureInfo.InvariantCulture));
                 stringBuilder.AppendLine("");
                 break;
             case JSONNodeType.Array:
@@ -440,7 +444,7 @@ public class JSONSerializer
                 stringBuilder.AppendLine("}");
                 break;
             case JSONNodeType.Bool:
-                stringBuilder.Append(jsonNode.GetBool());
+                stringBuilder.Append(jsonNode.GetBool() ? "true" : "false");
                 stringBuilder.AppendLine("");
                 break;
         }
