@@ -321,6 +321,7 @@ public class LanguageManager : MonoBehaviour {
                 {
                     foreach (XmlNode childNode in strings) //XML Detail/TagData Tags
                     {
+                        if (childNode.NodeType == XmlNodeType.Comment) continue;
                         // A repeated tag name throws on Add, which stops loading partway through.
                         dictionaryToFill.Add(childNode.Name, CompensateLeftToRight(childNode.InnerText));
                     }
