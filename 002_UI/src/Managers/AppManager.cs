@@ -271,6 +271,13 @@ namespace Managers
 			// Load project data canvas and start programming mode
 			yield return LoadProjectDataAndGotoProgrammingCoroutine(userProjectId);
 
+			// A failed load has gone back to the lobby: the load screen goes and no library opens.
+			if (ApplicationMode != ApplicationMode.Programming)
+			{
+				LoadScreen.Instance.ShowLoadingBackground(LoadScreen.LoadScreenMode.Off);
+				yield break;
+			}
+
 			// Open library projects panel with the glowing sail
 			TopBar.Instance.ShowLibraryProjects(projectId);
 		}
@@ -350,6 +357,13 @@ namespace Managers
 			catch (Exception e)
 			{
 				Debug.LogError("[AppManager] Failed to load programming canvas properly: " + e);
+				// Remove any partly built canvas content and return to the lobby
+				foreach (Transform child in ProgrammingCanvas.Instance.Content.transform)
+				{
+					if (ProgrammingCanvas.Instance.GhostContainer.transform != child)
+						Destroy(child.gameObject);
+				}
+				SetApplicationMode(ApplicationMode.Lobby);
 			}
 
 			return null;
