@@ -55,6 +55,7 @@ namespace Managers
         private void OnDestroy()
         {
             if(ScreenResolutionManager.Instance)  ScreenResolutionManager.Instance.OnScreenResolutionChanged -= OnScreenResolutionChanged;
+            if (AppManager.Instance != null) AppManager.Instance.OnApplicationModeChanged -= ApplicationModeChangedDelegate;
         }
 
         private void OnScreenResolutionChanged(int newWidth, int newHeight)
