@@ -81,6 +81,8 @@ namespace Messaging
 
         public void Tick()
         {
+            lock (receivedPackages)
+            {
             // check received messages to send 
             if (receivedPackages.Count > 0)
             {
@@ -100,6 +102,7 @@ namespace Messaging
                     receivedPackages.Remove(processedMessage);
                 }
             }
+            }
 
         }
 
@@ -109,13 +112,17 @@ namespace Messaging
             var dataPackage = UnmarshallUDPDataPackage(package);
             if(dataPackage != null)
             {
-                if(receivedPackages.ContainsKey(dataPackage["guid"].GetString()))
+                lock (receivedPackages)
                 {
-                    receivedPackages.Remove(dataPackage["guid"].GetString());
+                string guid = dataPackage["guid"].GetString();
+                if(receivedPackages.ContainsKey(guid) && receivedPackages[guid] == "")
+                {
+                    receivedPackages.Remove(guid);
                 } 
                 else
                 {
-                    receivedPackages.Add(dataPackage["guid"].GetString(), dataPackage["message"].GetString());
+                    receivedPackages[guid] = dataPackage["message"].GetString();
+                }
                 }
             }
         }
@@ -129,8 +136,11 @@ namespace Messaging
         {
             if (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork && initialized)
             {
-                string gUID = Managers.AppManager.Instance.CurrentProjectID.ToString();
-                receivedPackages.Add(gUID.ToString(), "");
+                string gUID = Managers.AppManager.Instance.CurrentProjectID.ToString() + Guid.NewGuid().ToString();
+                lock (receivedPackages)
+                {
+                    receivedPackages.Add(gUID.ToString(), "");
+                }
                 var dataPacket = MarshallUDPDataPackageMessage(message, gUID);
                 byte[] data = System.Text.Encoding.UTF8.GetBytes(JSONSerializer.JSONNodeToString(dataPacket, false));
                 UDPMessenger.SendData(data);
