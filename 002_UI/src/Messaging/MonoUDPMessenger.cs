@@ -68,16 +68,41 @@ namespace Messaging
         {
             if (ReceiverUdpClient != null)
             {
-                Byte[] data = ReceiverUdpClient.EndReceive(ar, ref ReceiveEndPoint);
-
-                if (messengerDelegate != null)
+                Byte[] data;
+                try
                 {
-                    messengerDelegate.DidReceiveData(data);
+                    data = ReceiverUdpClient.EndReceive(ar, ref ReceiveEndPoint);
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+                catch (SocketException)
+                {
+                    data = null;
+                }
+
+                if (messengerDelegate != null && data != null)
+                {
+                    try
+                    {
+                        messengerDelegate.DidReceiveData(data);
+                    }
+                    catch (Exception e)
+                    {
+                        UnityEngine.Debug.LogWarning("Throws away a received UDP package that could not be handled: " + e);
+                    }
                 }
 
                 if (ReceiverUdpClient != null)
                 {
-                    ReceiverUdpClient.BeginReceive(new AsyncCallback(ReceiveDataCallback), null);
+                    try
+                    {
+                        ReceiverUdpClient.BeginReceive(new AsyncCallback(ReceiveDataCallback), null);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 }
             }
         }
@@ -86,7 +111,13 @@ namespace Messaging
         {
             if (SenderUdpClient != null)
             {
-                SenderUdpClient.EndSend(ar);
+                try
+                {
+                    SenderUdpClient.EndSend(ar);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
         }
 
