@@ -263,8 +263,8 @@ namespace Model
                         break;
                     }
                 // A single capital letter is kept and longer text containing capitals becomes "0";
-                // the integer check then overrides, keeping only 1 to 28 as typed. Text matching
-                // neither keeps its raw form.
+                // the integer check then overrides: 1 to 28 stay as typed and any other integer
+                // becomes "0". Text matching neither keeps its raw form.
                 case ParameterFormat.LetterAndNaturalInteger:
                     {
                         if (Regex.IsMatch(rawValueToCorrect, @"[A-Z]"))
@@ -284,6 +284,10 @@ namespace Model
                             if (value > 0 && value < 29)
                             {
                                 correctedValue = rawValueToCorrect;
+                            }
+                            else
+                            {
+                                correctedValue = "0";
                             }
                         }
                         break;
