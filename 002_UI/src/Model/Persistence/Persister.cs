@@ -30,6 +30,7 @@ namespace Model.Persistence
             positionOffset = new Vector2(worldCorners[0].x, worldCorners[0].y);
 
             var reader = new JsonTextReader(new StringReader(json));
+            reader.DateParseHandling = DateParseHandling.None;
    
             // Top-level names are matched anywhere in the stream, but each Read*Array call
             // consumes its own array, so nested "Comments" or "Strips" names are never seen here.
