@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -189,13 +190,13 @@ namespace Model.Project
         public static void WriteSamplesToBinaryFile(string filePath, Single[] objectToWrite)
         {
             IOUtil.Directory.CreateDirectory(Path.GetDirectoryName(filePath));
-            // Writes one sample per line as text in the current culture; the reader parses with
-            // the same culture, so files can differ across cultures.
+            // Writes one sample per line as text in the invariant culture; the reader also accepts
+            // a comma decimal separator, so files read the same across cultures.
             using (StreamWriter sw = new StreamWriter(IOUtil.File.Open(filePath), Encoding.UTF8))
             {
                 foreach (Single sample in objectToWrite)
                 {
-                    sw.WriteLine(sample);
+                    sw.WriteLine(sample.ToString("R", CultureInfo.InvariantCulture));
                 }
             }
             IOUtil.File.CloseFileOutputStream(filePath);
@@ -215,7 +216,7 @@ namespace Model.Project
                 {
                     while (sw.Peek() >= 0)
                     {
-                        SinglesToReturn.Add(float.Parse(sw.ReadLine()));
+                        SinglesToReturn.Add(float.Parse(sw.ReadLine().Replace(',', '.'), CultureInfo.InvariantCulture));
                     }
                 }
 
