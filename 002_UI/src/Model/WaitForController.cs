@@ -112,8 +112,9 @@ namespace Model
 				else
 				{
 					int targetValue = 0;
-					// For the other distance modes, the comparison baseline is the value at setup.
-					// If that value does not parse, the baseline is 0.
+					// For the other distance modes, the comparison baseline is the value when the
+					// condition is built, at setup or on a mode change. If that value does not
+					// parse, the baseline is 0.
 					int.TryParse(Value, out targetValue);
 					
 					return (updatedParameterValue) => {
@@ -192,11 +193,15 @@ namespace Model
 			public void DidChangeMode (string mode)
 			{
 				this.Mode = mode;
-				// Only the tilt condition depends on Mode, so the distance condition is not
+				// Both the tilt and the distance conditions depend on Mode, so they are
 				// rebuilt here.
 				if (Type == ParameterType.TiltSensorNeutral)
 				{
 					Condition = ConditionBlockFromTiltSensorMode ();
+				}
+				if (Type == ParameterType.MotionSensor)
+				{
+					Condition = ConditionBlockFromDistanceSensorMode ();
 				}
 				if (EvaluateCondition ())
 				{
