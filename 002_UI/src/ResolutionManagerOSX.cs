@@ -3,8 +3,8 @@ using Managers;
 
 
 /// <summary>
-/// Mac variant also watches fullscreen toggles, but oldFullScreen is never updated after
-/// Initialize.
+/// Mac variant also watches fullscreen toggles, and oldFullScreen tracks the last applied
+/// fullscreen state.
 /// </summary>
 public class ResolutionManagerOSX : IResolutionManager
 {
@@ -47,6 +47,7 @@ public class ResolutionManagerOSX : IResolutionManager
 			// Forces fullscreen at the display resolution, which brings the window size back in
 			// line with it.
 			Screen.SetResolution (Screen.currentResolution.width, Screen.currentResolution.height, true);
+			oldFullScreen = true;
 
 			// Deselecting and then reselecting the active group makes the top bar lay itself out
 			// again at the new size.
