@@ -58,14 +58,13 @@ public class SDTTopBarGroup : ITopBarGroup
 
                 sdtGroupSelected = value;
 
-                // Runs before the project's stored lock state is loaded below, so the resize
-                // animation uses the previous sdtLocked value and the new Selected value.
-                SetSDTLock(sdtLocked);
+                // When selecting, the project's stored lock state is loaded first, so the resize
+                // animation uses it and the new Selected value.
+                SetSDTLock(sdtGroupSelected ? PersisterUtilities.LoadProjectFile(AppManager.Instance.CurrentProjectID).SDTLockedState : sdtLocked);
 
                 if (sdtGroupSelected)
                 {
-                    //Load the lock state of the project and refresh.
-                    sdtLocked = PersisterUtilities.LoadProjectFile(AppManager.Instance.CurrentProjectID).SDTLockedState;
+                    //Refresh.
                     topBar.WebViewManager.LoadURLViaInternalNavigation(topBar.TabActiveURLs[TopBar.TopBarGroups.StudentDocumentationTool]);
                     SDTGroupBackgroundImage.enabled = sdtGroupSelected;
                     SDTSubButtonGroup.SetActive(sdtGroupSelected);
