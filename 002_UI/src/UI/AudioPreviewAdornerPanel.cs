@@ -272,6 +272,12 @@ public class AudioPreviewAdornerPanel : PictureAdornerPanel
         }
 
         DrawWaveform.DrawToTexture(samples, texture, assignedClipStartTime, assignedClipLength, assignedClipLength, Color.white, Consts.BlueColor, true);
+        var oldSprite = userPreview.DisplayBackgroundImage.sprite;
+        if (userPreview.userSound && oldSprite != null)
+        {
+            Destroy(oldSprite.texture);
+            Destroy(oldSprite);
+        }
         userPreview.DisplayBackgroundImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         // The mirror shares the same sprite as the preview.
         userPreview.Mirror.sprite = userPreview.DisplayBackgroundImage.sprite; //mirror image to make (button) fade prettyS
@@ -392,18 +398,17 @@ public class AudioPreviewAdornerPanel : PictureAdornerPanel
         // playing clip.
         DisplayBackgroundPictureView.PlayingSource = AppManager.Instance.AudioManager.PlaySound(originalSpriteName);
 
-        ExtDebug.Log("Clip is named: " + DisplayBackgroundPictureView.PlayingSource.clip.name);
-
         if (DisplayBackgroundPictureView.PlayingSource != null)
         {
+            ExtDebug.Log("Clip is named: " + DisplayBackgroundPictureView.PlayingSource.clip.name);
             // The coroutine restores the play icon and re-enables the recording controls once
             // playback ends.
             StartCoroutine(MonitorPlaybackOfSource(DisplayBackgroundPictureView.PlayingSource, displayBackgroundPictureView));
-        }
 
-        // Recording controls stay disabled while a preview plays so recording and playback don't
-        // overlap.
-        SetPlayAndRecordButtonsActive(false);
+            // Recording controls stay disabled while a preview plays so recording and playback don't
+            // overlap.
+            SetPlayAndRecordButtonsActive(false);
+        }
     }
 
     public void OnEditButtonClicked(string spriteName, DisplayBackgroundPictureView displayBackgroundPictureView, bool overrule = false)
