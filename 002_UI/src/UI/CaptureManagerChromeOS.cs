@@ -223,9 +223,8 @@ namespace UI
 		/// <param name="url">the path to the URL to open.</param>
 		public void OpenURLInBrowser(string url)
 		{
-			// Routes the URL to PresentPDFToExternalApp, which does nothing on this platform, so
-			// no browser opens.
-			PresentPDFToExternalApp(url);
+			// Opens the URL with the platform's default browser.
+			Application.OpenURL(url);
 		}
 	}
 }
