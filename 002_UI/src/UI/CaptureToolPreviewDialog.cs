@@ -47,6 +47,7 @@ namespace UI
             if (!UseBuildInVideoController())
             {
                 WebViewManager = TopBar.Instance.WebViewManager;
+                WebViewManager.OnContentClicked -= OnContentClicked;
                 WebViewManager.OnContentClicked += OnContentClicked;
             }
         }
@@ -113,6 +114,11 @@ namespace UI
             }
 
             _playerSlider.onValueChanged.RemoveAllListeners();
+
+            if (WebViewManager != null)
+            {
+                WebViewManager.OnContentClicked -= OnContentClicked;
+            }
         }
         void PlayPauseVideo()
         {
