@@ -66,12 +66,17 @@ namespace UI
         {
             var pointerEventData = buttonSelected as PointerEventData;
             // pointerEnter is the object under the pointer. Clicks that land on a nested child
-            // give that child's name, which matches no group.
-            AlignButtonStates(pointerEventData.pointerEnter.name);
+            // are walked up to the button directly under Content.
+            var clicked = pointerEventData.pointerEnter.transform;
+            while (clicked.parent != null && clicked.parent != Content)
+            {
+                clicked = clicked.parent;
+            }
+            AlignButtonStates(clicked.name);
 
             // The button name is placed inside a single-quoted JS string literal, so names must
             // not contain quotes.
-            TopBar.Instance.WebViewManager.EvaluatingJavaScript("window.unityEmitMessage('" + pointerEventData.pointerEnter.name + "')", false);
+            TopBar.Instance.WebViewManager.EvaluatingJavaScript("window.unityEmitMessage('" + clicked.name + "')", false);
         }
 
         public void OnButtonUpdate(bool enable, string buttonName)
