@@ -374,9 +374,9 @@ namespace UI
                 detectedDevice.DoChangeState();
             });
 
-            if (PlatformDefines.IsWindows10StoreOrDesktop())
+            if (PlatformDefines.IsWindows10StoreOrDesktop() && detectedDevices.ContainsKey(deviceID))
             {
-                // Looked up outside the guard above, so an ID not in the list throws here.
+                // Looked up outside the guard above, so an ID not in the list is skipped here.
                 ILEGODevice device = detectedDevices[deviceID].Device;
                 UpdateUWPConnectionFlow(device);
             }
@@ -386,7 +386,7 @@ namespace UI
 
         public void DidChangeConnectingState(string deviceID)
         {
-            if (PlatformDefines.IsWindows10StoreOrDesktop())
+            if (PlatformDefines.IsWindows10StoreOrDesktop() && detectedDevices.ContainsKey(deviceID))
             {
                 ILEGODevice device = detectedDevices[deviceID].Device;
                 UpdateUWPConnectionFlow(device);
