@@ -28,7 +28,7 @@ namespace UI.Lobby
                 {
                     continue;
                 }
-                else if (PlatformDefines.IsDebugBuild() && LanguageManager.Instance.Languages[i].Released == false)
+                else if (!PlatformDefines.IsDebugBuild() && LanguageManager.Instance.Languages[i].Released == false)
                 {
                     continue;
                 }
