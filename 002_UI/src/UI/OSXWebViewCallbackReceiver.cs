@@ -49,9 +49,14 @@ namespace UI
                     //Handle unity <- js callback
                     Dictionary<string, string> messageParameters = new Dictionary<string, string>();
                     string rawMessageWithMethod = msg.Message.Replace("uniwebview://", "");
-                    string method = rawMessageWithMethod.Substring(0, rawMessageWithMethod.IndexOf("?"));
+                    int queryStart = rawMessageWithMethod.IndexOf("?");
+                    if (queryStart < 0)
+                    {
+                        queryStart = rawMessageWithMethod.Length;
+                    }
+                    string method = rawMessageWithMethod.Substring(0, queryStart);
 
-                    int index = rawMessageWithMethod.IndexOf("?") + 1;
+                    int index = queryStart + 1;
 
                     // A message ending right after the "?" yields an empty parameter dictionary.
                     if (index < rawMessageWithMethod.Length)
