@@ -80,9 +80,15 @@ namespace UI
             {
                 AppManager.Instance.LEGODeviceManager.UnregisterDelegate(this);
             }
+            if (AppManager.Instance != null)
+            {
+                AppManager.Instance.OnApplicationModeChanged -= Instance_OnApplicationModeChanged;
+            }
             if (NotificationCenter.Instance != null)
             {
                 NotificationCenter.Instance.PortChangeNotification -= HighlightHubOnPortChange;
+                NotificationCenter.Instance.ParameterAddedToCanvas -= ParameterAdded;
+                NotificationCenter.Instance.ParameterRemovedFromCanvas -= ParameterRemoved;
             }
             if (NotificationCenter.Instance != null)
             {
@@ -224,6 +230,10 @@ namespace UI
 
         private void PopScreenLockPrevent()
         {
+            if (revertSleepTimeoutCoroutine != null)
+            {
+                StopCoroutine(revertSleepTimeoutCoroutine);
+            }
             revertSleepTimeoutToSystemSettingPending = true;
             revertSleepTimeoutCoroutine = StartCoroutine(RevertSleepTimeoutToSystemSetting());
         }
