@@ -264,10 +264,10 @@ namespace UI
                 SnapRuleManager.Instance.ForceSnapValidation();
             }
 
-            if (FindCandidateOwner() != null && !SnappingStrips.Contains(FindCandidateOwner()))
+            SnappingStrips.Remove(draggedView);
+            if (FindCandidateOwner() != null && !SnappingStrips.Contains(draggedView))
             {
-                // The dragged view is added, while the check and the default branch use the
-                // candidate owner.
+                // The dragged view is added, and the default branch removes it again.
                 SnappingStrips.Add(draggedView);
 
                 switch (CurrentlyValidatedSnapRule)
@@ -289,7 +289,7 @@ namespace UI
                         break;
 
                     default:
-                        this.SnappingStrips.Remove(FindCandidateOwner());
+                        this.SnappingStrips.Remove(draggedView);
                         Debug.LogError("Unable to snap based on snapping rule " + CurrentlyValidatedSnapRule);
                         break;
                 }
