@@ -32,7 +32,10 @@ namespace Utils
                 // Resetting sets time to 0 and drops the overshoot.
                 if (time > interval)
                 {
-                    elapsedAction();
+                    if (elapsedAction != null)
+                    {
+                        elapsedAction();
+                    }
                     if (autoReset)
                     {
                         ResetTimer();
