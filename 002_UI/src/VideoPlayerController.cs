@@ -105,7 +105,7 @@ public class VideoPlayerController : MonoBehaviour, IPointerClickHandler
 
 		lastPlayTime = Time.realtimeSinceStartup;
 		// The queue is rebuilt on every accepted call. If no player accepts the extension, nothing
-		// plays and no callback runs.
+		// plays and the completion callback runs.
 		playersToTest.Clear();
 		foreach (IVideoPlayer player in videoPlayers)
 		{
@@ -137,22 +137,20 @@ public class VideoPlayerController : MonoBehaviour, IPointerClickHandler
 				_playerSlider.gameObject.SetActive(_canShowPlaybackControl);
 				_playStopButton.gameObject.SetActive(_canShowPlaybackControl);
 				_closeButton.gameObject.SetActive(_canShowPlaybackControl);
-				break;
+				return;
 			}
 		}
+
+		DoAfterCompletion();
 	}
 
 	public void OnVideoPlaybackFailed()
 	{
 		// Cleanup runs first so the failed player's components and texture are released before the
-		// next player adds its own.
+		// next player adds its own. With no player left that plays it, AttemptPlaybackWithNextPlayer
+		// tells the caller as after completion.
 		CleanupAllVideoPlugins();
 		AttemptPlaybackWithNextPlayer();
-		// With no player left that plays it, the caller is told as after completion.
-		if (!IsPlayingVideo())
-		{
-			DoAfterCompletion();
-		}
 	}
 
 	public void OnVideoPlaybackComplete()
