@@ -331,7 +331,7 @@ namespace Views
             }
             if (TopCollider)
             {
-                TopCollider.offset = transform.position;
+                TopCollider.offset = TopCollider.transform.InverseTransformPoint(transform.position);
                 TopCollider.size = Vector2.one * OwnVisualSizeX * 0.5f;
             }
         }
