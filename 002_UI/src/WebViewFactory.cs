@@ -25,7 +25,7 @@ public class WebViewFactory
     public IWebView CreateWebView(GameObject gameObject)
     {
         IWebView obj = gameObject.GetComponent<WebViewWinDesktopImpl>();
-        if (obj == null)
+        if ((obj as UnityEngine.Object) == null)
         {
             obj = gameObject.AddComponent<WebViewWinDesktopImpl>();
             obj.Init();
@@ -37,7 +37,7 @@ public class WebViewFactory
     private IWebView CreateEditorStub(GameObject gameObject)
     {
         IWebView obj = gameObject.GetComponent<WebViewEditorStubImpl>();
-        if (obj == null)
+        if ((obj as UnityEngine.Object) == null)
         {
             obj = gameObject.AddComponent<WebViewEditorStubImpl>();
             obj.Init();
