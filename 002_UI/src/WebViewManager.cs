@@ -212,7 +212,7 @@ public class WebViewManager : MonoBehaviour
     private void OnDestroy()
     {
         LanguageManager.Instance.OnLanguageChanged -= SetWebContentLanguage;
-        (WebView as WebViewWinDesktopImpl).ShutDown();
+        (WebView as WebViewWinDesktopImpl)?.ShutDown();
     }
 
     public void LoadURL(string url)
