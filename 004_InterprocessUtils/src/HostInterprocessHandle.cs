@@ -64,7 +64,7 @@ namespace InterprocessUtils
             IntPtr handle = Win32APIs.GetActiveWindow();
             uint nStyle = (uint)Win32APIs.GetWindowLongPtr(handle, (int)Win32APIs.GWL_STYLE);
             nStyle |= Win32APIs.WS.WS_CLIPCHILDREN;
-            Win32APIs.SetWindowLongPtr(handle, (int)Win32APIs.GWL_STYLE, new IntPtr(nStyle));
+            Win32APIs.SetWindowLongPtr(handle, (int)Win32APIs.GWL_STYLE, new IntPtr(unchecked((int)nStyle)));
 
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(InterprocessRegistry), "IPCReg", WellKnownObjectMode.Singleton);
 
@@ -116,7 +116,7 @@ namespace InterprocessUtils
 
             Logger.Log("Service: "+ this.ServiceName +" started process, waiting for ready signal.",Logger.LogLevel.Error);
             //wait until the remote sets this to true
-            while (!this.IsClientRunning)
+            while (!this.IsClientRunning && (this.RestartChildIfCrashes || this.ClientProcess != null))
             {
                 Thread.Sleep(10);
             }
@@ -151,6 +151,7 @@ namespace InterprocessUtils
                         RestartChildIfCrashes = false;
                         if (CrashUnityCall != null)
                             CrashUnityCall();
+                        return;
                     }
                 }
 
