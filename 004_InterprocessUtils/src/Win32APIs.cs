@@ -166,7 +166,7 @@ namespace InterprocessUtils
             nStyle &= ~Win32APIs.WS.WS_CAPTION;
             nStyle &= ~Win32APIs.WS.WS_SIZEFRAME;
             nStyle &= ~Win32APIs.WS.WS_SYSMENU;
-            Win32APIs.SetWindowLongPtr(GuestHandle, Win32APIs.GWL_STYLE, new IntPtr(nStyle));
+            Win32APIs.SetWindowLongPtr(GuestHandle, Win32APIs.GWL_STYLE, new IntPtr(unchecked((int)nStyle)));
 
             uint nStyleEx = (uint)Win32APIs.GetWindowLongPtr(GuestHandle, Win32APIs.GWL_EXSTYLE);
             nStyleEx &= ~(Win32APIs.WS_EX.WS_EX_DLGMODALFRAME | Win32APIs.WS_EX.WS_EX_CLIENTEDGE | Win32APIs.WS_EX.WS_EX_STATICEDGE);
