@@ -25,6 +25,11 @@ namespace QuareNex.Wrapper.Pairless
             // empty result yields an empty list.
             var gattCharacteristicsResult = await gattDeviceService.GetCharacteristicsForUuidAsync(characteristicUuid);
             SdkLogger.I(Tag, $"[GetCharacteristics] ({i}) => GetCharacteristics({characteristicUuid}) for service {gattDeviceService.Uuid}");
+            if (gattCharacteristicsResult.Status != Windows.Devices.Bluetooth.GenericAttributeProfile.GattCommunicationStatus.Success)
+            {
+                SdkLogger.I(Tag, $"[GetCharacteristics] ({i}) status {gattCharacteristicsResult.Status} for service {gattDeviceService.Uuid}");
+                return new List<GattCharacteristic>();
+            }
 
             // Each platform characteristic is wrapped, and a new list is returned, so callers
             // never see the platform result object.
