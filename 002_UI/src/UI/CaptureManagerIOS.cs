@@ -154,9 +154,8 @@ namespace UI
 		/// <param name="url">the path to the URL to open.</param>
 		public void OpenURLInBrowser(string url)
 		{
-			// Routes the URL to PresentPDFToExternalApp, which does nothing on iOS, so no browser
-			// opens.
-			PresentPDFToExternalApp(url);
+			// Opens the URL with the platform's default browser.
+			UnityEngine.Application.OpenURL(url);
 		}
 	}
 }

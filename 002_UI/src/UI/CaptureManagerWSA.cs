@@ -104,11 +104,11 @@ namespace UI
         }
 
         /// <summary>
-        /// Sends URLs to PresentPDFToExternalApp, which is empty here, so no browser opens.
+        /// Opens the URL with the platform's default browser.
         /// </summary>
         public void OpenURLInBrowser(string url)
         {
-            PresentPDFToExternalApp(url);
+            Application.OpenURL(url);
         }
 
         public void HandleBackgrouding()
