@@ -309,8 +309,12 @@ namespace Tests
             Drag("PaletteContent/CommentBlock", "to 1500,600");
             app.Click("CommentBV");
             app.Do("type kept", "[Start] typed: ");
+            // A text that reads like a date stays text.
+            Drag("PaletteContent/CommentBlock", "to 1500,300");
+            app.Click("CommentBV[1]");
+            app.Do("type 2024-05-01T10:00:00", "[Start] typed: ");
             List<string> program = Program();
-            Assert.Equal(5, program.Count);
+            Assert.Equal(6, program.Count);
             Home();
             Open(name);
             Assert.Equal(program.OrderBy(l => l, StringComparer.Ordinal), Program().OrderBy(l => l, StringComparer.Ordinal));

@@ -53,6 +53,12 @@ namespace Tests
             {
                 host.ShutDownRemotableProcess();
             }
+
+            // A child that ends before it is ready, and isn't restarted, leaves the host waiting no longer.
+            var gone = new HostInterprocessHandle("Gone", "/bin/true");
+            gone.RegisterRemoteCommChannel(36904);
+            Assert.True(System.Threading.Tasks.Task.Run(() => gone.StartRemotableProcess()).Wait(20000));
+            Assert.False(gone.IsClientRunning);
         }
 
         [Fact]

@@ -191,6 +191,11 @@ namespace Tests
                 lan.EnableBroadcast = true;
                 lan.Send(sent, sent.Length, new IPEndPoint(IPAddress.Parse("127.255.255.255"), 61557));
                 run.WaitForShown("DisplayPane", "text=\"2\"");
+                app.WaitFor("[Start] program stopped");
+                // Sent twice at once, it is not lost.
+                lan.Send(sent, sent.Length, new IPEndPoint(IPAddress.Parse("127.255.255.255"), 61557));
+                lan.Send(sent, sent.Length, new IPEndPoint(IPAddress.Parse("127.255.255.255"), 61557));
+                run.WaitForShown("DisplayPane", "text=\"3\"");
             }
             app.WaitFor("[Start] program stopped");
         }
@@ -280,6 +285,18 @@ namespace Tests
                 app.WaitFor("[Start] program stopped");
                 app.Do(back, "[Start] " + back.Split(' ')[0]);
             }
+            // A distance mode tapped while the strip waits counts from then on.
+            run.Clear();
+            run.Strip(600, "Start", "WaitFor", "Display");
+            app.Do("drag MotionSensor to 600,600", "[Start] dragged: ");
+            app.Click("\"Start IBV\"");
+            run.WaitForShown("ProgrammingCanvas", "mode=DistanceSensorChange running)");
+            app.Click("\"MotionSensor PBV\"");
+            run.WaitForShown("ProgrammingCanvas", "mode=DistanceSensorDefault");
+            app.Do("hub distance 3", "[Start] hub");
+            run.WaitForShown("ProgrammingCanvas", "Display(TextInput=123 running)");
+            app.WaitFor("[Start] program stopped");
+            app.Do("hub distance 10", "[Start] hub");
             app.Do("hub plug 2 motion", "[Start] hub ");
         }
 
