@@ -42,7 +42,7 @@ public class UserSoundClip : MonoBehaviour
 
         this.AudioData = samples;
         // The play range defaults to the first 6 seconds.
-        this.CropClip(0, 6);
+        this.CropClip(0, UI.Consts.UserRecordingLength);
     }
 
     /// <summary>

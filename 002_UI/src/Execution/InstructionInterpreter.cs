@@ -383,7 +383,7 @@ namespace Execution
                                 int level = 0;
                                 int.TryParse(param, out level);
                                 // A sound level of 8 or more ends the loop.
-                                executionFinished = level >= 8;
+                                executionFinished = level >= UI.Consts.VolumeTriggerThreshold;
                             }
                             else if (instruction.Parameter.Type == ParameterType.TiltSensorNeutral)
                             {

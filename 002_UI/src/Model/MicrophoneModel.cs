@@ -10,7 +10,7 @@ namespace Model
 		/// <summary>
 		/// The length is fixed at 6 and the setter discards the value.
 		/// </summary>
-		int IMicrophoneModel.UserRecordingLength { get { return 6; } set { } }
+		int IMicrophoneModel.UserRecordingLength { get { return Consts.UserRecordingLength; } set { } }
 		float IMicrophoneModel.RecordedClipBeginTime { get; set; }
 		private float recordedClipEndTime = 6f;
 		float IMicrophoneModel.RecordedClipEndTime{ get{ return recordedClipEndTime; } set{ recordedClipEndTime = value; }}

@@ -105,7 +105,7 @@ namespace Model
 						int.TryParse (updatedParameterValue, out updatedValue);
 						// The default mode fires when the reading is below 8. For example, a
 						// reading of 7 completes and a reading of 8 keeps waiting.
-						int targetValue = 8;
+						int targetValue = UI.Consts.DistanceSensorTriggerThreshold;
 						return targetValue > updatedValue;
 					};
 				}
@@ -356,7 +356,7 @@ namespace Model
 						action.Condition = (updatedParameterValue) => {
 							// Completes once the averaged microphone level reaches 8.
 							int value = UI.MicrophoneController.Instance.MicrophoneModel.CalculateVolume();
-							if(value >= 8) { 
+							if(value >= UI.Consts.VolumeTriggerThreshold) { 
 								return true;
 							}
 							return false;

@@ -267,7 +267,7 @@ namespace UI
             playing = true;
             // Trim handles go back to the full 0 to 6 second span for the new take.
             SliderLeft.value = 0;
-            SliderRight.value = -6;
+            SliderRight.value = -Consts.UserRecordingLength;
             // ResetButtonStates runs as the completion callback and restores the buttons once
             // recording ends.
             MicrophoneController.Instance.RecordForSeconds(ResetButtonStates, false);

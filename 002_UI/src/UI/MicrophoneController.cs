@@ -265,7 +265,7 @@ namespace UI
             }
 
             // Pushing the start 6 s back makes the recording timer read as already elapsed.
-            RecordingStarted = DateTime.Now.AddSeconds(-6);
+            RecordingStarted = DateTime.Now.AddSeconds(-Consts.UserRecordingLength);
             if (resumeListening)
             {
                 // A one-second looping recording into the volume source only feeds the level
@@ -499,11 +499,11 @@ namespace UI
             // 0.2 s.
             if (Managers.AppManager.Instance.ApplicationMode == ApplicationMode.Programming
                 && !VideoPlayerController.Instance.IsPlayingVideo() && ClipToUse() != null && Microphone.IsRecording(BuiltInMicrophoneName)
-                && lastVolumeTime + 0.2f < Time.timeSinceLevelLoad)
+                && lastVolumeTime + Consts.VolumeIntervalInSeconds < Time.timeSinceLevelLoad)
             {
                 lastVolumeTime = Time.timeSinceLevelLoad;
                 // 0.2 s of samples, e.g. 5600 at 28000 Hz, matching the update interval.
-                var samples       = new float[Mathf.RoundToInt(ClipToUse().frequency * 0.2f)];
+                var samples       = new float[Mathf.RoundToInt(ClipToUse().frequency * Consts.VolumeIntervalInSeconds)];
                 ClipToUse().GetData
                 (
                     samples,
