@@ -55,11 +55,11 @@ public class ProgrammingCamera : MonoBehaviour
                 CaptureToolPane.Instance.LivePreviewRawImage.color = Color.white;
                 // The preview shows only a vertical band of the render, from 0.15625 up to
                 // 0.921875, and the aspect ratio uses the same 0.765625 height fraction.
-                CaptureToolPane.Instance.LivePreviewRawImage.uvRect = new Rect(0, 0.15625f, 1, 0.765625f);
+                CaptureToolPane.Instance.LivePreviewRawImage.uvRect = new Rect(0, Consts.CanvasCaptureY, 1, Consts.CanvasCaptureYHeight);
 
                 CaptureToolPane.Instance.LivePreviewRawImage.texture = ProgrammingRenderTexture;
                 // For example 1920x1080 gives 1920 / 826.875, about 2.32.
-                CaptureToolPane.Instance.LivePreviewRawImage.GetComponent<AspectRatioFitter>().aspectRatio = ProgrammingRenderTexture.width / (ProgrammingRenderTexture.height * 0.765625f);
+                CaptureToolPane.Instance.LivePreviewRawImage.GetComponent<AspectRatioFitter>().aspectRatio = ProgrammingRenderTexture.width / (ProgrammingRenderTexture.height * Consts.CanvasCaptureYHeight);
                 ProgrammingCanvas.Instance.Canvas.worldCamera = GetComponent<Camera>();
             }
             else

@@ -307,7 +307,7 @@ public class CaptureToolPane : MonoBehaviour
 
 	public void Capture()
 	{
-		if (!(Time.realtimeSinceStartup > mediaCaptureTimer + 3f))
+		if (!(Time.realtimeSinceStartup > mediaCaptureTimer + DefaultCaptureMediaTimeout))
 		{
 			return;
 		}
@@ -367,7 +367,7 @@ public class CaptureToolPane : MonoBehaviour
 
 	public void OnShowPreview()
 	{
-		if (!CurrentlyCapturing && !VideoPlayerController.Instance.IsPlayingVideo() && Time.realtimeSinceStartup > mediaCaptureTimer + 3f)
+		if (!CurrentlyCapturing && !VideoPlayerController.Instance.IsPlayingVideo() && Time.realtimeSinceStartup > mediaCaptureTimer + DefaultCaptureMediaTimeout)
 		{
 			mediaCaptureTimer = Time.realtimeSinceStartup;
 			if (LastPreviewButton != null)
@@ -414,7 +414,7 @@ public class CaptureToolPane : MonoBehaviour
 
 	public void OnFlipCamera()
 	{
-		if (!CurrentlyCapturing && Time.realtimeSinceStartup > mediaCaptureTimer + 3f)
+		if (!CurrentlyCapturing && Time.realtimeSinceStartup > mediaCaptureTimer + DefaultCaptureMediaTimeout)
 		{
 			mediaCaptureTimer = Time.realtimeSinceStartup;
 			CurrentCaptureManager.ToggleFrontBackCamera();
@@ -432,8 +432,8 @@ public class CaptureToolPane : MonoBehaviour
 		int height = Mathf.FloorToInt(ProgrammingCamera.Instance.ProgrammingRenderTexture.height);
 		Color[] pixels = null;
 		int previewWidth = Mathf.FloorToInt(width / 4f);
-		int previewHeight = Mathf.FloorToInt(Mathf.FloorToInt(height * 0.765625f) / 4f);
-		int previewY = Mathf.FloorToInt(height * 0.15625f / 4f);
+		int previewHeight = Mathf.FloorToInt(Mathf.FloorToInt(height * Consts.CanvasCaptureYHeight) / 4f);
+		int previewY = Mathf.FloorToInt(height * Consts.CanvasCaptureY / 4f);
 		Texture2D fullTexture = new Texture2D(width, height, TextureFormatHelper.GetTextureFormat(), mipChain: true);
 		fullTexture.ReadPixels(new Rect(0f, 0f, width, height), 0, 0, recalculateMipMaps: true);
 		pixels = fullTexture.GetPixels(0, previewY, previewWidth, previewHeight, 2);
@@ -460,8 +460,8 @@ public class CaptureToolPane : MonoBehaviour
 		RenderTexture.active = ProgrammingCamera.Instance.ProgrammingRenderTexture;
 		int width = ProgrammingCamera.Instance.ProgrammingRenderTexture.width;
 		int height = ProgrammingCamera.Instance.ProgrammingRenderTexture.height;
-		int y = Mathf.FloorToInt(height * 0.15625f);
-		int croppedHeight = Mathf.FloorToInt(height * 0.765625f);
+		int y = Mathf.FloorToInt(height * Consts.CanvasCaptureY);
+		int croppedHeight = Mathf.FloorToInt(height * Consts.CanvasCaptureYHeight);
 		Texture2D fullTexture = new Texture2D(width, height, TextureFormatHelper.GetTextureFormat(), mipChain: false);
 		fullTexture.ReadPixels(new Rect(0f, 0f, width, height), 0, 0, recalculateMipMaps: false);
 		Color[] pixels = fullTexture.GetPixels(0, y, width, croppedHeight);
