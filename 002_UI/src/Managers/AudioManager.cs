@@ -41,7 +41,7 @@ namespace Managers
 
             // A string that fails int.TryParse leaves soundNum at 0, so it also ends up here and
             // returns empty.
-            if (soundNum < 1 || soundNum > 28)
+            if (soundNum < Consts.FirstSoundName || soundNum > Consts.LastSoundName)
             {
                 Debug.LogWarning(string.Format("Trying to play sound {0}, but input number was not between 1 and 21", soundNum));
                 return "";

@@ -177,7 +177,7 @@ namespace UI
 
             foreach (var paletteView in this.paletteViews)
             {
-                paletteView.Show(0.5f);
+                paletteView.Show(Consts.PaletteViewSmoothTime);
             }
 
             // resize the palette

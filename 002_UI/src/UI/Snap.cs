@@ -128,7 +128,7 @@ namespace UI
             {
                 // For a Below snap the existing parameter is lifted by the block height plus 1.15
                 // times its own height to make room.
-                float heightDisplacement = this.currentlyValidatedCandidate.View.OwnVisualSizeY + this.currentlyValidatedCandidate.View.InstructionView.ParameterBlockView.OwnVisualSizeY * 1.15f;
+                float heightDisplacement = this.currentlyValidatedCandidate.View.OwnVisualSizeY + this.currentlyValidatedCandidate.View.InstructionView.ParameterBlockView.OwnVisualSizeY * Consts.ParameterBlockPushOffsetMultiplier;
                 this.currentlyValidatedCandidate.View.InstructionView.ParameterBlockView.SetPositionAndAnimate(this.currentlyValidatedCandidate.View.BottomAttachPoint.position + ViewManager.TranslateVectorToCanvasVector(Vector3.up * heightDisplacement), 3);
             }
         }

@@ -45,7 +45,7 @@ namespace UI.Lobby
             EditNameButtonImage.sprite = ApplicationSpriteManager.Instance.Load("connectionHubDialogRenameHubButton");
             Background.sprite = ApplicationSpriteManager.Instance.Load("lobby_project_background");
 
-            Title.TitleInput.characterLimit = 43;
+            Title.TitleInput.characterLimit = Consts.MaxProjectNameLength;
 
             scrollingContent = GetComponentInParent<CustomScrollRect>();
             EditButton.onClick.AddListener(new UnityEngine.Events.UnityAction(OnEditButtonClicked));
