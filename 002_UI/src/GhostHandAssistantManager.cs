@@ -324,7 +324,7 @@ public class GhostHandAssistantManager : MonoBehaviour
         ghostBlockView.transform.position = initialPos;
 
         // Set fade and resize in a time parameterized way
-        yield return CoroutineHelper.TimedLoop(HideHandSec, progress =>
+        yield return CoroutineHelper.TimedLoop(ScaleHandUpDurationSec, progress =>
         {
             if (!spriteRenderer)
             {
