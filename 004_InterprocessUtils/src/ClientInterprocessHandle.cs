@@ -27,7 +27,7 @@ namespace InterprocessUtils
             string[] args = Environment.GetCommandLineArgs();
 
             int hostPort = 0;
-            int ownPort = 0;
+            int hostProcessId = 0;
             int clientPort = 0;
             IntPtr hwnd = IntPtr.Zero;
 
@@ -47,7 +47,7 @@ namespace InterprocessUtils
                     }
                     else if (args[i] == "-i")
                     {
-                        ownPort = int.Parse(args[++i]);
+                        hostProcessId = int.Parse(args[++i]);
                     }
                     else if (args[i] == "-w")
                     {
@@ -63,7 +63,7 @@ namespace InterprocessUtils
                     }
                 }
 
-                IsStandaloneExecution = (hwnd == IntPtr.Zero) || (hostPort == 0) || (ownPort == 0);
+                IsStandaloneExecution = (hwnd == IntPtr.Zero) || (hostPort == 0) || (hostProcessId == 0);
             }
             catch (Exception ex)
             {
@@ -71,7 +71,7 @@ namespace InterprocessUtils
                 this.IsStandaloneExecution = true;
 
                 hostPort=0;
-                ownPort=0;
+                hostProcessId=0;
                 hwnd=IntPtr.Zero;
                 clientPort=0;
             }
@@ -95,7 +95,7 @@ namespace InterprocessUtils
                 ClientProcess = Process.GetCurrentProcess();
                 ClientProcess.EnableRaisingEvents = true;
 
-                HostProcess = Process.GetProcessById(ownPort);
+                HostProcess = Process.GetProcessById(hostProcessId);
                 HostProcess.EnableRaisingEvents = true;
                 HostProcess.Exited += this.OnParentExited;
                 Logger.Log("Registered OnParentExit event. This process will kill itself when the parent process dies.");

@@ -82,8 +82,8 @@ namespace InterprocessUtils
             try
             {
                 BinaryClientFormatterSinkProvider clientProv = new BinaryClientFormatterSinkProvider();
-                BinaryServerFormatterSinkProvider p = new BinaryServerFormatterSinkProvider();
-                p.TypeFilterLevel = TypeFilterLevel.Full;
+                BinaryServerFormatterSinkProvider serverProv = new BinaryServerFormatterSinkProvider();
+                serverProv.TypeFilterLevel = TypeFilterLevel.Full;
 
                 Hashtable properties = new Hashtable();
                 properties["name"] = Guid.NewGuid().ToString();
@@ -93,10 +93,10 @@ namespace InterprocessUtils
                 properties["typeFilterLevel"] = TypeFilterLevel.Full;
                 properties["secure"] = true;
 
-                TcpChannel t = new TcpChannel(properties, clientProv, p);
-                ChannelServices.RegisterChannel(t, false);
+                TcpChannel channel = new TcpChannel(properties, clientProv, serverProv);
+                ChannelServices.RegisterChannel(channel, false);
 
-                this.LocalPort = new Uri(((ChannelDataStore)t.ChannelData).ChannelUris[0]).Port;
+                this.LocalPort = new Uri(((ChannelDataStore)channel.ChannelData).ChannelUris[0]).Port;
             }
             catch (Exception ex)
             {

@@ -178,11 +178,11 @@ namespace InterprocessUtils
             nStyle = (nStyle & 0x7FFFFFFF) | 0x40000000 | 0x02000000; // drop WS_POPUP, add WS_CHILD and WS_CLIPCHILDREN
             Win32APIs.SetWindowLongPtr(GuestHandle, Win32APIs.GWL_STYLE, new IntPtr(nStyle));
 
-            uint dwProcessId = Win32APIs.GetWindowThreadProcessId(GuestHandle, IntPtr.Zero);
+            uint guestThreadId = Win32APIs.GetWindowThreadProcessId(GuestHandle, IntPtr.Zero);
 
-            uint dwProcessId2 = Win32APIs.GetWindowThreadProcessId(HostHandle, IntPtr.Zero);
+            uint hostThreadId = Win32APIs.GetWindowThreadProcessId(HostHandle, IntPtr.Zero);
 
-            Win32APIs.AttachThreadInput(dwProcessId, dwProcessId2, true);
+            Win32APIs.AttachThreadInput(guestThreadId, hostThreadId, true);
         }
         #endregion
     }

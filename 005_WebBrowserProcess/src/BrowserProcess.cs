@@ -147,11 +147,11 @@ namespace WebBrowserProcess
             Thread.Sleep( 1000 );
             wc.Show();
 
-            string prettifyTestPath = "file:///C:/Program Files (x86)/WeDo 2.0/WeDo 2.0_Data/StreamingAssets/C/";
+            string baseUrl = "file:///C:/Program Files (x86)/WeDo 2.0/WeDo 2.0_Data/StreamingAssets/C/";
 
             Thread.Sleep( 1000 );
 
-            wc.SetLocalUrl( prettifyTestPath + "index.html#/" );
+            wc.SetLocalUrl( baseUrl + "index.html#/" );
             wc.Load();
 
             Thread.Sleep( 2000 );
@@ -159,7 +159,7 @@ namespace WebBrowserProcess
             // These script calls pass false for requiresCallback, so no result is awaited and the
             // order of calls is the only sequencing.
             wc.EvaluatingJavaScript( "unityEmitMessage('LanguageChange', 'ENUS')", false );
-            wc.EvaluatingJavaScript( @"window.setProjectPath('" + prettifyTestPath + @"')", false );
+            wc.EvaluatingJavaScript( @"window.setProjectPath('" + baseUrl + @"')", false );
             wc.EvaluatingJavaScript( @"window.goto('index.html#/documentation')", false );
 
             Thread.Sleep( 100 );
@@ -179,11 +179,11 @@ namespace WebBrowserProcess
             Thread.Sleep( 1000 );
             wc.Show();
 
-            string prettifyTestPath = System.Configuration.ConfigurationManager.AppSettings[ "TestServerUrl" ];
+            string baseUrl = System.Configuration.ConfigurationManager.AppSettings[ "TestServerUrl" ];
 
             Thread.Sleep( 1000 );
 
-            wc.SetLocalUrl( prettifyTestPath + "developerindex.html#/" );
+            wc.SetLocalUrl( baseUrl + "developerindex.html#/" );
             wc.Load();
 
             Thread.Sleep( 2000 );
@@ -195,17 +195,17 @@ namespace WebBrowserProcess
             Thread.Sleep( 1000 );
             wc.Show();
 
-            string prettifyTestPath = "file:///C:/Program Files (x86)/WeDo 2.0/WeDo 2.0_Data/StreamingAssets/C/";
+            string baseUrl = "file:///C:/Program Files (x86)/WeDo 2.0/WeDo 2.0_Data/StreamingAssets/C/";
 
             Thread.Sleep( 1000 );
 
-            wc.SetLocalUrl( prettifyTestPath + "index.html#/" );
+            wc.SetLocalUrl( baseUrl + "index.html#/" );
             wc.Load();
 
             Thread.Sleep( 2000 );
 
             wc.EvaluatingJavaScript( "unityEmitMessage('LanguageChange', 'ENUS')", false );
-            wc.EvaluatingJavaScript( @"window.setProjectPath('" + prettifyTestPath + @"')", false );
+            wc.EvaluatingJavaScript( @"window.setProjectPath('" + baseUrl + @"')", false );
             wc.EvaluatingJavaScript( @"window.goto('index.html#/library')", false );
 
             Thread.Sleep( 200 );

@@ -27,33 +27,33 @@ namespace ProcessHelpers
                 return; // ignore comments
             }
 
-            var readLine = trimmedLine.ToUpper();
+            var upperLine = trimmedLine.ToUpper();
 
-            if ("SHOWWINDOW" == readLine)
+            if ("SHOWWINDOW" == upperLine)
             {
                 showWindow = "showWindow";
                 return;
             }
 
-            if ("LOGTOFILE" == readLine)
+            if ("LOGTOFILE" == upperLine)
             {
                 logToFile = "logToFile";
                 return;
             }
 
-            if ("STANDALONETESTMODE" == readLine)
+            if ("STANDALONETESTMODE" == upperLine)
             {
                 standaloneTestMode = "standaloneTestMode";
                 return;
             }
 
-            if ("DISABLEBTRADIODONGLECHECK" == readLine)
+            if ("DISABLEBTRADIODONGLECHECK" == upperLine)
             {
                 disableBluetoothRadioDongleCheck = true;
                 return;
             }
 
-            string[] split = readLine.Replace(" ", string.Empty).Split('=');
+            string[] split = upperLine.Replace(" ", string.Empty).Split('=');
             if(2 == split.Length)
             {
                 if ("LOGLEVEL" == split[0])

@@ -61,12 +61,12 @@ namespace QuareNex.Helpers
             adapter.btRadio = null;
             SdkLogger.I(Tag, string.Format("[FromIdAsync] Populating Bluetooth Radio into adapter. # BT Adapters found = {0}", adapters.Count()));
 
-            foreach (var otAdapter in adapters)
+            foreach (var bluetoothRadio in adapters)
             {
-                if (otAdapter != null)
+                if (bluetoothRadio != null)
                 {
-                    SdkLogger.I(Tag, string.Format("[FromIdAsync] Bluetooth Radio {0} is ready. Kind = {1}", otAdapter.Name, otAdapter.Kind));
-                    adapter.btRadio = otAdapter;
+                    SdkLogger.I(Tag, string.Format("[FromIdAsync] Bluetooth Radio {0} is ready. Kind = {1}", bluetoothRadio.Name, bluetoothRadio.Kind));
+                    adapter.btRadio = bluetoothRadio;
                     break;
                 } else
                 {

@@ -61,18 +61,18 @@ namespace QuareNex.Helpers
                      + bleDeviceId );
             }
 
-            string containsID = tokensOne[1];
+            string macWithColons = tokensOne[1];
 
-            SdkLogger.I ( Tag, $"[FromBLEDeviceId]: containsID = { containsID }" );
+            SdkLogger.I ( Tag, $"[FromBLEDeviceId]: containsID = { macWithColons }" );
 
 
             // Cutting at '#' keeps any trailing suffix out of the sixth group.
-            if (containsID.Contains("#"))
+            if (macWithColons.Contains("#"))
             { 
-                containsID = containsID.Split(new char[] { '#' })[0];
+                macWithColons = macWithColons.Split(new char[] { '#' })[0];
             }
 
-            string[] tokensTwo = containsID.Split ( new string[] { ":" }, StringSplitOptions.None );
+            string[] tokensTwo = macWithColons.Split ( new string[] { ":" }, StringSplitOptions.None );
             if ( ( tokensTwo ).Length != 6 )
             {
                 SdkLogger.I(Tag, $"[FromBLEDeviceId]: [DeviceId.FromBLEDeviceId] Invalid token count for : = #{tokensTwo.Length}, should have been 6");
@@ -80,7 +80,7 @@ namespace QuareNex.Helpers
                 throw new Exception ( "[DeviceId.FromBLEDeviceId] Invalid token count for ':' = #" +
                     tokensTwo.Length
                     + ", should have been 6 for string = "
-                    + containsID );
+                    + macWithColons );
             }
 
             string macAddress = string.Join ("", tokensTwo );

@@ -19,7 +19,7 @@ namespace QuareNex.Helpers
         /// </summary>
         internal static string FromDevIdToStdServiceGuid (string devId)
         {
-            string macAddrWithColon = "";
+            string serviceGuid = "";
 
             string pattern = @"\{[0-9A-F]{8}-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{12}\}";
 
@@ -27,12 +27,12 @@ namespace QuareNex.Helpers
 
             foreach(Match m in matches)
             {
-                macAddrWithColon = m.Value;
-                macAddrWithColon = macAddrWithColon.Substring(1, macAddrWithColon.Length - 2);
+                serviceGuid = m.Value;
+                serviceGuid = serviceGuid.Substring(1, serviceGuid.Length - 2);
                 break;
             }
 
-            return macAddrWithColon;
+            return serviceGuid;
         }
     }
 }
