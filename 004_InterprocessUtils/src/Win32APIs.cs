@@ -175,7 +175,7 @@ namespace InterprocessUtils
             Win32APIs.SetParent(GuestHandle, HostHandle);
 
             nStyle = (uint)Win32APIs.GetWindowLongPtr(GuestHandle, Win32APIs.GWL_STYLE);
-            nStyle = (nStyle & 0x7FFFFFFF) | 0x40000000 | 0x02000000; // drop WS_POPUP, add WS_CHILD and WS_CLIPCHILDREN
+            nStyle = (nStyle & ~Win32APIs.WS.WS_POPUP) | Win32APIs.WS.WS_CHILD | Win32APIs.WS.WS_CLIPCHILDREN;
             Win32APIs.SetWindowLongPtr(GuestHandle, Win32APIs.GWL_STYLE, new IntPtr(nStyle));
 
             uint guestThreadId = Win32APIs.GetWindowThreadProcessId(GuestHandle, IntPtr.Zero);

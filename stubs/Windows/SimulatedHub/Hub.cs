@@ -338,7 +338,7 @@ namespace SimulatedHub
             if (value.Length < 3 || value[2] != value.Length - 3 || !ports.TryGetValue(value[0], out port)) return false;
             switch (value[1])
             {
-                case 0x01 when port.TypeId == 0x01 && value[2] == 1:
+                case 0x01 when port.TypeId == Motor && value[2] == 1:
                     port.Braking = value[3] == 127;
                     port.Power = port.Braking ? 0 : (sbyte)value[3];
                     SendValue(port, false);
@@ -365,7 +365,7 @@ namespace SimulatedHub
         {
             if (!IsConnected || (!port.Notify && !force)) return;
             float[] values;
-            if (port.TypeId == 0x01) values = new float[] { port.Power };
+            if (port.TypeId == Motor) values = new float[] { port.Power };
             else if (!port.Values.TryGetValue(port.Mode, out values)) return;
             if (!force && port.LastSent != null && port.LastSent.Length == values.Length
                 && values.Zip(port.LastSent, (a, b) => Math.Abs(a - b)).All(d => d < Math.Max(port.Delta, 1e-6f))) return;

@@ -23,7 +23,7 @@ namespace QuareNex.Bluetooth.Definitions.Pairless
         /// </summary>
         private static async Task<Guid> GetStandartServiceDefinitionGUIDAndAwaitServicesForPairlessDevice(Wrapper.IDeviceInformation standartDeviceInformation, BluetoothDevice device)
         {
-            Guid serviceGuid = new Guid("00001523-1212-efde-1523-785feabcd123");
+            Guid serviceGuid = GuidHelper.GetFullGuid(DeviceServiceDefinition.HubService16BitUuid);
             int j = 0;
             if (device.BLEDevice == null)
             {
@@ -113,10 +113,10 @@ namespace QuareNex.Bluetooth.Definitions.Pairless
 
             // 0x180A is the Device Information service and 0x180F is the Battery service.
             // ConvertShortIdToUuid expands each short id into the full Bluetooth base UUID.
-            Guid serviceStd = GattDeviceService.ConvertShortIdToUuid((ushort)0x180a);
+            Guid serviceStd = GattDeviceService.ConvertShortIdToUuid(DeviceInfoServiceDefinition.DeviceInfoServiceUuid);
 
-            Guid ioGuid = GuidHelper.GetFullGuid("4F0E");
-            Guid batteryGuid = GattDeviceService.ConvertShortIdToUuid((ushort)0x180f);
+            Guid ioGuid = GuidHelper.GetFullGuid(IoServiceDefinition.InputServiceUuid);
+            Guid batteryGuid = GattDeviceService.ConvertShortIdToUuid(BluetoothBatteryServiceDefinition.BatteryServiceUuid);
             SdkLogger.I(Tag, string.Format("[LoadDefinitionsPairless]: {0} StdInfoServiceGuid = {1}", j++, serviceStd));
             SdkLogger.I(Tag, string.Format("[LoadDefinitionsPairless]: {0} standartDeviceInformationServiceGuid = {1}", j++, serviceGuid));
             SdkLogger.I(Tag, string.Format("[LoadDefinitionsPairless]: {0} IOGuid = {1}", j++, ioGuid));
