@@ -62,9 +62,9 @@ namespace InterprocessUtils
             }
 
             IntPtr handle = Win32APIs.GetActiveWindow();
-            uint nStyle = (uint)Win32APIs.GetWindowLongPtr(handle, (int)Win32APIs.GWL_STYLE);
+            uint nStyle = (uint)Win32APIs.GetWindowLongPtr(handle, Win32APIs.GWL_STYLE);
             nStyle |= Win32APIs.WS.WS_CLIPCHILDREN;
-            Win32APIs.SetWindowLongPtr(handle, (int)Win32APIs.GWL_STYLE, new IntPtr(unchecked((int)nStyle)));
+            Win32APIs.SetWindowLongPtr(handle, Win32APIs.GWL_STYLE, new IntPtr(unchecked((int)nStyle)));
 
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(InterprocessRegistry), "IPCReg", WellKnownObjectMode.Singleton);
 

@@ -155,11 +155,11 @@ namespace QuareNex.Helpers
 					var radio = LegacyBluetoothRadio.BluetoothRadio.GetFirstRadio();
 					if (radio != null)
 					{
-						SdkLogger.I(Tag, string.Format("[IsBLESupportedViaDongleAndTurnedOn] Radio is welldefined, now investigating...", ""));
+						SdkLogger.I(Tag, "[IsBLESupportedViaDongleAndTurnedOn] Radio is welldefined, now investigating...");
 						return radio.IsBLESupportedViaDongleAndTurnedOn();
 					} else
 					{
-						SdkLogger.I(Tag, string.Format("[IsBLESupportedViaDongleAndTurnedOn] Radio is null", ""));
+						SdkLogger.I(Tag, "[IsBLESupportedViaDongleAndTurnedOn] Radio is null");
 						return false;
 					}
 				}

@@ -49,15 +49,13 @@ namespace QuareNex.Generic
         async void WriteToFileAsync(string line, DateTime now)
         {
             await semaphore.WaitAsync();
-            var interval = now - lastTime;
-            var str = string.Format("{0}", line);
             lastTime = now;
             await Task.Run(() => {
                 try
                 {
-                    logFile.WriteLine(str);
+                    logFile.WriteLine(line);
                     logFile.Flush();
-                    Console.WriteLine(str);
+                    Console.WriteLine(line);
                 }
                 catch (Exception)
                 {

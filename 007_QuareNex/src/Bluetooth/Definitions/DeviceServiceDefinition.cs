@@ -30,7 +30,7 @@ namespace QuareNex.Bluetooth.Definitions
 
         private void Init()
         {
-            ServiceUuid = ServiceUuid = GuidHelper.GetFullGuid(HubService16BitUuid);
+            ServiceUuid = GuidHelper.GetFullGuid(HubService16BitUuid);
             ServiceName = "DeviceService";
             BluetoothCharacteristicDefinition nameCharacteristic = new BluetoothCharacteristicDefinition(
                 "DeviceName",

@@ -50,12 +50,10 @@ namespace QuareNex.Bluetooth.Definitions.Pairless
                     throw new Exception(err);
                 }
                 SdkLogger.I(Tag, string.Format("[GetStandartServiceDefinitionGUIDAndAwaitServicesForPairlessDevice]: {0} bleDeviceId from int64 = 0x{1:x16} ", j++, bleId));
-                var localDevice = device;
                 // FromBluetoothAddressAsync returns null instead of throwing when no device
                 // answers at the address. The null check below turns that result into an
                 // exception.
-                localDevice.BLEDevice = await BluetoothLEDevice.FromBluetoothAddressAsync(bleId);
-                // Checking device works here because localDevice points to the same object.
+                device.BLEDevice = await BluetoothLEDevice.FromBluetoothAddressAsync(bleId);
                 if (device.BLEDevice == null)
                 {
                     SdkLogger.E(Tag, string.Format("[GetStandartServiceDefinitionGUIDAndAwaitServicesForPairlessDevice]: {0} Could not retrieve BLEDevice in std. scenario", j++));
