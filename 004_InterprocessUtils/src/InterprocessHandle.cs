@@ -24,11 +24,11 @@ namespace InterprocessUtils
         private static IntPtr _ownWindowHandle = IntPtr.Zero;
 
         /// <summary>
-        /// Gets the process which started the child
+        /// Gets the child (client) process
         /// </summary>
         public Process ClientProcess { get; protected set; }
         /// <summary>
-        /// Gets the process which is started by us and where we are the client
+        /// Gets the host process, which started the child
         /// </summary>
         public Process HostProcess { get; protected set; }
         /// <summary>

@@ -235,8 +235,7 @@ namespace CameraProcess
 
                 // The canvas keeps its aspect ratio inside the client area, with bars on the
                 // longer side. For a 1600x900 client and a 1024x768 canvas, the ratios are 1.78
-                // and 1.33, so the canvas is 1200x900 with an 80 pixel offset... correction, a 200
-                // pixel horizontal offset.
+                // and 1.33, so the canvas is 1200x900 with a 200 pixel horizontal offset.
                 if (canvasRatio < windowRatio)
                 {
                     canvasWidthOnWindow = windowHeight * canvasRatio;
