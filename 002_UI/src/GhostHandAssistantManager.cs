@@ -239,11 +239,11 @@ public class GhostHandAssistantManager : MonoBehaviour
         paletteView = UI.PalettePanel.Instance.GetView(viewIndex);
 
         RectTransform paletteRectTrans = paletteView.GetComponent<RectTransform>();
-        Rect rectTransform = paletteRectTrans.rect;
+        Rect paletteRect = paletteRectTrans.rect;
 
         // Set initial values
-        initialPos = paletteView.transform.position + paletteView.transform.TransformPoint(new Vector3(-rectTransform.width / 2, rectTransform.height, 0));
-        handOffset = paletteView.transform.TransformVector(new Vector3(-rectTransform.width, rectTransform.height, 0));
+        initialPos = paletteView.transform.position + paletteView.transform.TransformPoint(new Vector3(-paletteRect.width / 2, paletteRect.height, 0));
+        handOffset = paletteView.transform.TransformVector(new Vector3(-paletteRect.width, paletteRect.height, 0));
     }
 
     private static GameObject GetStartBlock()

@@ -230,12 +230,12 @@ public class JSONSerializer
 			{
 				if(json[index] ==',' || json[index] == ']' || json[index] == '}')
 				{
-					var test = stringBuilder.ToString().Trim();
+					var token = stringBuilder.ToString().Trim();
 					// A quoted token becomes a String with its outer quotes removed and its escape
 					// sequences unescaped.
-					if (test.StartsWith("\"", StringComparison.Ordinal) && test.EndsWith("\"", StringComparison.Ordinal))
+					if (token.StartsWith("\"", StringComparison.Ordinal) && token.EndsWith("\"", StringComparison.Ordinal))
                     {
-                        result = new JSONNode(JSONNodeType.String, System.Text.RegularExpressions.Regex.Unescape(test.Substring(1, test.Length - 2)));
+                        result = new JSONNode(JSONNodeType.String, System.Text.RegularExpressions.Regex.Unescape(token.Substring(1, token.Length - 2)));
                         break;
                     }
 
@@ -246,22 +246,22 @@ public class JSONSerializer
 					// Order matters. Int is tried first, so 3 becomes Int and 3.5 Float, while
 					// 3000000000 overflows int and ends up Float. bool.TryParse ignores case, so
 					// True and false both parse.
-					if(int.TryParse(test, System.Globalization.NumberStyles.Integer, CultureInfo.InvariantCulture ,out intValue))
+					if(int.TryParse(token, System.Globalization.NumberStyles.Integer, CultureInfo.InvariantCulture ,out intValue))
 					{
                         result = new JSONNode(JSONNodeType.Int, intValue);
                         break;
                     }
-                    else if (float.TryParse(test, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue))
+                    else if (float.TryParse(token, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue))
                     {
                         result = new JSONNode(JSONNodeType.Float, floatValue);
                         break;
                     }
-                    else if (bool.TryParse(test, out boolValue))
+                    else if (bool.TryParse(token, out boolValue))
                     {
                         result = new JSONNode(JSONNodeType.Bool, boolValue);
                         break;
                     }
-                    else if (test == "null")
+                    else if (token == "null")
                     {
                         // A JSON null is stored as an empty String.
                         result = new JSONNode(JSONNodeType.String, "");

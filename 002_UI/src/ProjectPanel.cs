@@ -54,14 +54,14 @@ public class ProjectPanel : MonoBehaviour, IPointerDownHandler
         {
             float totalContentWidthWithoutPadding = canvasRectTransform.sizeDelta.x - GridLayoutGroup.padding.left - GridLayoutGroup.padding.right;
             // Column width is the cell width alone; spacing is spread from the leftover width.
-            float widthAndSpacing = GridLayoutGroup.cellSize.x;
+            float cellWidth = GridLayoutGroup.cellSize.x;
 
             // At least one column, even when the canvas is narrower than a cell.
-            CurrentWidthCount = Mathf.Max(1, Mathf.FloorToInt(totalContentWidthWithoutPadding / widthAndSpacing));
+            CurrentWidthCount = Mathf.Max(1, Mathf.FloorToInt(totalContentWidthWithoutPadding / cellWidth));
 
             // Leftover width is shared across the gaps: 4 columns with 60 left over gives 20 per
             // gap.
-            float newSpacing = CalculateIndividualSpacing(totalContentWidthWithoutPadding % widthAndSpacing, CurrentWidthCount);
+            float newSpacing = CalculateIndividualSpacing(totalContentWidthWithoutPadding % cellWidth, CurrentWidthCount);
          
             // Gaps thinner than the minimum cost one column and are spread again: 4 columns with
             // 30 left gives 10, so 3 columns share 30 plus one cell width over 2 gaps.
@@ -69,7 +69,7 @@ public class ProjectPanel : MonoBehaviour, IPointerDownHandler
             {
                 --CurrentWidthCount;
 
-                newSpacing = CalculateIndividualSpacing(totalContentWidthWithoutPadding - CurrentWidthCount * widthAndSpacing, CurrentWidthCount);
+                newSpacing = CalculateIndividualSpacing(totalContentWidthWithoutPadding - CurrentWidthCount * cellWidth, CurrentWidthCount);
             }
 
             GridLayoutGroup.spacing = new Vector2(newSpacing, GridLayoutGroup.spacing.y);

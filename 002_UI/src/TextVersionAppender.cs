@@ -22,10 +22,10 @@ public class TextVersionAppender : MonoBehaviour
     {
         if (TextLocalizer && TextLocalizer.Text)
         {
-            Text Text = TextLocalizer.Text;
+            Text text = TextLocalizer.Text;
             // Relies on running after TextLocalizer has just set the text; otherwise the version
             // would be added twice.
-            Text.text = Text.text + " " + AppManager.Instance.Version;
+            text.text = text.text + " " + AppManager.Instance.Version;
         }
        
     }

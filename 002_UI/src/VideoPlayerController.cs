@@ -235,8 +235,8 @@ public class VideoPlayerController : MonoBehaviour, IPointerClickHandler
 		{
 			// The slider holds the played fraction, frame / frameCount. For example, frame 150 of
 			// 300 gives 0.5.
-			float currentFrame = CurrentVideoPlayer.frame / CurrentVideoPlayerFrameCount;
-			_playerSlider.value = currentFrame;
+			float playedFraction = CurrentVideoPlayer.frame / CurrentVideoPlayerFrameCount;
+			_playerSlider.value = playedFraction;
 		}
 
 		if (CurrentVideoPlayer && _playStopButtonImage)
@@ -260,8 +260,8 @@ public class VideoPlayerController : MonoBehaviour, IPointerClickHandler
 		{
 			// Converts the slider fraction back to a frame. For example, 0.25 * 400 gives frame
 			// 100.
-			float currentFrameCount = CurrentVideoPlayerFrameCount * _playerSlider.value;
-			CurrentVideoPlayer.frame = ((long)currentFrameCount);
+			float frame = CurrentVideoPlayerFrameCount * _playerSlider.value;
+			CurrentVideoPlayer.frame = (long)frame;
 			StopAllCoroutines();
 			StartCoroutine(DelayPlayAction());
 		}
@@ -273,8 +273,8 @@ public class VideoPlayerController : MonoBehaviour, IPointerClickHandler
 		// reached, playback resumes, and only then is the drag flag cleared so FixedUpdate cannot
 		// snap the slider back.
 		yield return null;
-		float currentFrame = CurrentVideoPlayer.frame / CurrentVideoPlayerFrameCount;
-		_playerSlider.value = currentFrame;
+		float playedFraction = CurrentVideoPlayer.frame / CurrentVideoPlayerFrameCount;
+		_playerSlider.value = playedFraction;
 		yield return null;
 		CurrentVideoPlayer?.Play();
 		yield return null;

@@ -26,16 +26,16 @@ public class WebViewManager : MonoBehaviour
     {
         get
         {
-            var x = fullInsetsInPixelsFor1024ResolutionLeftAligned;
+            var insets = fullInsetsInPixelsFor1024ResolutionLeftAligned;
             if (CurrentWebViewSize == WebViewSize.Half)
             {
-                x = halfInsetsInPixelsFor1024ResolutionLeftAligned;
+                insets = halfInsetsInPixelsFor1024ResolutionLeftAligned;
             }
             else if (CurrentWebViewSize == WebViewSize.ThreeQuater)
             {
-                x = threeQuatersInsetsInPixelsFor1024ResolutionLeftAligned;
+                insets = threeQuatersInsetsInPixelsFor1024ResolutionLeftAligned;
             }
-            return x;
+            return insets;
         }
     }
 

@@ -101,8 +101,8 @@ namespace Execution
 
         private void ExecutionWasStoppedForStrip(object sender, NotificationCenter.ExecutionStoppedForStripEventArgs args)
         {
-            IInstruction IIStoppedStripStartingInstruction = args.InstructionForStoppedStrip;
-            if(this.Instruction.Equals(IIStoppedStripStartingInstruction))
+            IInstruction stoppedStripStartingInstruction = args.InstructionForStoppedStrip;
+            if(this.Instruction.Equals(stoppedStripStartingInstruction))
             {
                 this.ExecutionWasStopped();
             }

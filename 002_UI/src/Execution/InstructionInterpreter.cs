@@ -389,11 +389,11 @@ namespace Execution
                             {
                                 if (instruction.Parameter.Mode == "TiltSensorChange")
                                 {
-                                    int param2 = 0;
-                                    int.TryParse(param, out param2);
+                                    int tiltValue = 0;
+                                    int.TryParse(param, out tiltValue);
                                     // A change ends the loop only after an entry value has been
                                     // stored, so the first pass never ends it.
-                                    executionFinished = !float.IsNaN(execution.SensorValueOnInstructionEntry) && ((int)execution.SensorValueOnInstructionEntry != param2);
+                                    executionFinished = !float.IsNaN(execution.SensorValueOnInstructionEntry) && ((int)execution.SensorValueOnInstructionEntry != tiltValue);
                                 }
                                 else
                                 {

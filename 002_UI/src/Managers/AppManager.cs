@@ -781,13 +781,13 @@ namespace Managers
 			
 			// Replace the standalone input module with a newly configured one
 			UnityEngine.Object.Destroy(EventSystem.current.GetComponent<StandaloneInputModule>());
-			var tim = EventSystem.current.gameObject.AddComponent<StandaloneInputModule>();
+			var inputModule = EventSystem.current.gameObject.AddComponent<StandaloneInputModule>();
 			// 0.1 actions per second means a held navigation key repeats about once every ten
 			// seconds.
-			tim.inputActionsPerSecond = 0.1f;
+			inputModule.inputActionsPerSecond = 0.1f;
 
 			// keep the input module active even if this is in the asset-loading scene
-			tim.forceModuleActive = true;
+			inputModule.forceModuleActive = true;
 		}
 
 		public void Initialize()

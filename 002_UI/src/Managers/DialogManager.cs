@@ -410,20 +410,20 @@ namespace Managers
         /// </summary>
         private GameObject GetEmptyBaseDialog(GameObject subDialog, out DialogPanel baseDialogPanel ) 
         {
-            var em  = Instantiate(BaseDialogPanelPrefab);
+            var baseDialog  = Instantiate(BaseDialogPanelPrefab);
 
-            em.transform.SetParent(Instance.DialogCanvas.transform, false);
-            baseDialogPanel = em.GetComponent<DialogPanel>();
+            baseDialog.transform.SetParent(Instance.DialogCanvas.transform, false);
+            baseDialogPanel = baseDialog.GetComponent<DialogPanel>();
 
             baseDialogPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 221);
 
-            subDialog.transform.SetParent(em.transform, false);
+            subDialog.transform.SetParent(baseDialog.transform, false);
 
             Destroy(baseDialogPanel.CloseButton.gameObject);
             Destroy(baseDialogPanel.IconImage.gameObject);
             Destroy(baseDialogPanel.IconBackgroundImage.gameObject);
 
-            return em;
+            return baseDialog;
         }
 
         public void DisplayGenericTwoButtonDialog(string messageDescriptionLocalizerKey, Action acceptAction, Action cancelAction = null, string acceptTextKey = "ButtonYes",string cancelTextKey = "ButtonNo")

@@ -227,9 +227,9 @@ namespace UI
             // if the content height is lower than the original.. 
             if (deviceList.Length != 0 && initialContentHeight > 0)
             {
-                DetectedDevice test = ScrollRect.content.GetComponentInChildren<DetectedDevice>();
+                DetectedDevice firstRow = ScrollRect.content.GetComponentInChildren<DetectedDevice>();
                 // Each row counts its preferred height plus 2 units, e.g. 5 rows of 60 give 310.
-                float currDifference = (deviceList.Length*(test.GetComponent<LayoutElement>().preferredHeight + 2));
+                float currDifference = (deviceList.Length*(firstRow.GetComponent<LayoutElement>().preferredHeight + 2));
                 // When rows exceed the start height H by d, content height becomes H minus d.
                 if (currDifference > initialContentHeight)
                 {                

@@ -363,23 +363,23 @@ namespace UI
                 return null;
             }
 
-            var cTCR        = currentTakeClipRef.audioClip;
+            var sourceClip  = currentTakeClipRef.audioClip;
             
-            if (cTCR != null)
+            if (sourceClip != null)
             {
-                var cTCRLength  = cTCR.length;
+                var sourceLength = sourceClip.length;
                 // Samples per second of clip length, e.g. 56000 samples over 2 s gives 28000.
-                var cTCRSampleCount = Mathf.RoundToInt(cTCR.samples / cTCRLength);
+                var samplesPerSecond = Mathf.RoundToInt(sourceClip.samples / sourceLength);
                 var length      = currentTakeClipRef.endTime - currentTakeClipRef.beginTime;
-                var max         = currentTakeClipRef.beginTime;
+                var beginTime   = currentTakeClipRef.beginTime;
                 float[] newSamples = null;
                 // Samples to copy for the trimmed span, e.g. 28000 Hz x 1 channel x 1.5 s = 42000.
-                var  occupiedSamples = Mathf.RoundToInt(cTCR.frequency * cTCR.channels * length);
+                var  occupiedSamples = Mathf.RoundToInt(sourceClip.frequency * sourceClip.channels * length);
                 // Start position in the source clip, e.g. 28000 x 0.5 s begin = 14000.
-                var  offset         = Mathf.RoundToInt(cTCRSampleCount * max);
+                var  offset         = Mathf.RoundToInt(samplesPerSecond * beginTime);
                 newSamples = new float[occupiedSamples];
-                cTCR.GetData(newSamples, offset);
-                var clipCopy    = AudioClip.Create(currentTakeClipRef.fileName, newSamples.Length, cTCR.channels, cTCR.frequency, false);
+                sourceClip.GetData(newSamples, offset);
+                var clipCopy    = AudioClip.Create(currentTakeClipRef.fileName, newSamples.Length, sourceClip.channels, sourceClip.frequency, false);
                 clipCopy.SetData(newSamples, 0);
                 return clipCopy;   
             }
@@ -418,10 +418,10 @@ namespace UI
                         var go = new GameObject(cloneName);
                         go.transform.SetParent(gameObject.transform);
                         go.AddComponent<UserSoundClip>();
-                        var usc_ = go.GetComponent<UserSoundClip>();
-                        usc_.Initialize(cloneName, clone, usc.Samples);
-                        usc_.CropClip(usc.ClipBeginTime, usc.ClipEndTime);
-                        userSoundClips.Add(usc_);
+                        var userSoundClip = go.GetComponent<UserSoundClip>();
+                        userSoundClip.Initialize(cloneName, clone, usc.Samples);
+                        userSoundClip.CropClip(usc.ClipBeginTime, usc.ClipEndTime);
+                        userSoundClips.Add(userSoundClip);
                     }
                     else // if not, add an empty clip
                     {

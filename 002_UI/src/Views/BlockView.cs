@@ -302,12 +302,12 @@ namespace Views
             RectTransform myRect = GetComponent<RectTransform>();
             foreach (var item in StaticColliders2D)
             {
-                var caster = (BoxCollider2D)item;
+                var boxCollider = (BoxCollider2D)item;
                 // Shifts the collider so its left edge sits at the rect's left edge whatever the
                 // pivot; with pivot x 0 the offset is half the visual width. The negative y puts
                 // it below the top.
-                caster.offset = new Vector2(OwnVisualSizeX * 0.5f + OwnVisualSizeX * (0.0f - myRect.pivot.x), -OwnVisualSizeY * 0.5f);
-                caster.size = new Vector2(OwnVisualSizeX , OwnVisualSizeY);
+                boxCollider.offset = new Vector2(OwnVisualSizeX * 0.5f + OwnVisualSizeX * (0.0f - myRect.pivot.x), -OwnVisualSizeY * 0.5f);
+                boxCollider.size = new Vector2(OwnVisualSizeX , OwnVisualSizeY);
             }
         }
 

@@ -212,11 +212,11 @@ namespace Model.Project
             try
             {
                 List<Single> SinglesToReturn = new List<float>();
-                using (StreamReader sw = new StreamReader(IOUtil.File.OpenRead(filePath), Encoding.UTF8))
+                using (StreamReader reader = new StreamReader(IOUtil.File.OpenRead(filePath), Encoding.UTF8))
                 {
-                    while (sw.Peek() >= 0)
+                    while (reader.Peek() >= 0)
                     {
-                        SinglesToReturn.Add(float.Parse(sw.ReadLine().Replace(',', '.'), CultureInfo.InvariantCulture));
+                        SinglesToReturn.Add(float.Parse(reader.ReadLine().Replace(',', '.'), CultureInfo.InvariantCulture));
                     }
                 }
 
