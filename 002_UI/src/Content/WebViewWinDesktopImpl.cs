@@ -27,8 +27,7 @@ public class WebViewWinDesktopImpl : MonoBehaviour, IWebView
 	private bool loaded;
 	private WebViewInsets insets = new WebViewInsets(0, 0, 0, 0, -1, -1);
 
-	// for restart counting
-	private static int rc = 1;
+	private static int restartCount = 1;
 
 	private IntPtr windowHandle;
 
@@ -61,7 +60,7 @@ public class WebViewWinDesktopImpl : MonoBehaviour, IWebView
 
 	private void OnProcessRestarted()
 	{
-		Debug.LogError("Webview process restarted (" + (rc++) + ")");
+		Debug.LogError("Webview process restarted (" + (restartCount++) + ")");
 
 		// re-aquire the iremotehandle object
 		webViewRemoteHandle = (IRemoteWebView)ipcHandle.GetRemoteObject(typeof(IRemoteWebView), "RemoteWebView");

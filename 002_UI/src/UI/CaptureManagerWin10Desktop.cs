@@ -118,7 +118,7 @@ namespace UI
             }
         }
 
-        private static int rc = 1;
+        private static int restartCount = 1;
 
         /// <summary>
         /// A restarted process has no callback object and no window size. The proxy is fetched
@@ -127,8 +127,8 @@ namespace UI
         /// </summary>
         private void OnProcessRestarted()
         {
-            UnityEngine.Debug.LogError($"Camera process restarted ({rc})");
-            rc++;
+            UnityEngine.Debug.LogError($"Camera process restarted ({restartCount})");
+            restartCount++;
 
             rcm = (RemotableCaptureManager.IRemoteCaptureManager)ipcHandle.GetRemoteObject(typeof(RemotableCaptureManager.IRemoteCaptureManager), "RemoteCaptureManager");
             rcm.SetCallbackObject(RemoteCallbackObject);

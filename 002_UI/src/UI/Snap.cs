@@ -199,10 +199,10 @@ namespace UI
             public Instruction Candidate;
             public Transform colliderTransform;
 
-            public DynamicCollision(Instruction v, Transform cT)
+            public DynamicCollision(Instruction candidate, Transform colliderTransform)
             {
-                Candidate = v;
-                colliderTransform = cT;
+                Candidate = candidate;
+                this.colliderTransform = colliderTransform;
             }
         }
 
