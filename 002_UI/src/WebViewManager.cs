@@ -63,9 +63,9 @@ public class WebViewManager : MonoBehaviour
             }
             // Rounding top up and height down keeps top + height at or below the screen height;
             // bottom takes the rest.
-            var top = Mathf.CeilToInt(insetPixels.Top / 768f * ScreenResolutionManager.Instance.Height) + 0;
-            var height = Mathf.FloorToInt(ScreenResolutionManager.Instance.Height * (1 - (insetPixels.Top / 768f) - (insetPixels.Bottom / 768f))) - 0;
-            var excessWidth = Mathf.FloorToInt(ScreenResolutionManager.Instance.Width * (1 - (insetPixels.Left / 1024f) - (insetPixels.Right / 1024f))) - 0;
+            var top = Mathf.CeilToInt(insetPixels.Top / 768f * ScreenResolutionManager.Instance.Height);
+            var height = Mathf.FloorToInt(ScreenResolutionManager.Instance.Height * (1 - (insetPixels.Top / 768f) - (insetPixels.Bottom / 768f)));
+            var excessWidth = Mathf.FloorToInt(ScreenResolutionManager.Instance.Width * (1 - (insetPixels.Left / 1024f) - (insetPixels.Right / 1024f)));
             var bottom = ScreenResolutionManager.Instance.Height - top - height;
             // Left is scaled by the top's scale factor rather than the width ratio. It stays 0
             // while reference Left is 0; if reference Top is 0, the division is by zero.

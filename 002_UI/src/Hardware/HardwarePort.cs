@@ -128,10 +128,7 @@ namespace Hardware
 
         public ZenvaRio.LEGOMotor AttachedMotor()
         {
-            var s = AttachedService() as ZenvaRio.LEGOMotor;
-            if (s != null)
-                return s;
-            return null;
+            return AttachedService() as ZenvaRio.LEGOMotor;
         }
 
         public ZenvaRio.ILEGODevice AttachedHub()

@@ -139,7 +139,7 @@ namespace Messaging
                 string gUID = Managers.AppManager.Instance.CurrentProjectID.ToString() + Guid.NewGuid().ToString();
                 lock (receivedPackages)
                 {
-                    receivedPackages.Add(gUID.ToString(), "");
+                    receivedPackages.Add(gUID, "");
                 }
                 var dataPacket = MarshallUDPDataPackageMessage(message, gUID);
                 byte[] data = System.Text.Encoding.UTF8.GetBytes(JSONSerializer.JSONNodeToString(dataPacket, false));
@@ -174,14 +174,13 @@ namespace Messaging
 
         private JSONNode MarshallUDPDataPackageMessage(string message, string guid)
         {
-            string gUID = guid.ToString();
             string timeStamp;
             DateTime utcTime = DateTime.Now;
             utcTime = utcTime.ToUniversalTime();
             timeStamp = utcTime.ToString();
 
             Dictionary<string, object> dataPackage = new Dictionary<string, object>();
-            dataPackage.Add(LANController.UdpLanBroadcastGuidKey, gUID);
+            dataPackage.Add(LANController.UdpLanBroadcastGuidKey, guid);
             dataPackage.Add(LANController.UdpLanBroadcastTimeStampKey, timeStamp);
             dataPackage.Add(LANController.UdpLanBroadcastMessageKey, message);
 

@@ -36,9 +36,7 @@ namespace Model
 			foreach (var value in volumeMeasures) {
 				// Dividing each value by the count before summing keeps the mean as a float. The
 				// result is truncated, not rounded, so 7.5 becomes 7.
-				var integer = value as int?;
-				float intValue =  integer.Value;
-				volume += intValue / volumeMeasures.Count;
+				volume += (float)value / volumeMeasures.Count;
 			}
 			return (int)volume;
 		}

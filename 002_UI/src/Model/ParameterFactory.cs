@@ -73,8 +73,7 @@ namespace Model
         /// </summary>
         public Parameter CreateParameter(ParameterType parameterType)
         {
-            var allParameterDefinitions = ParameterFactory.Instance;
-            ParameterTypeDefinition requestedParameterDefinition = allParameterDefinitions.CreateParameterTypeDefinition(parameterType);
+            ParameterTypeDefinition requestedParameterDefinition = ParameterFactory.Instance.CreateParameterTypeDefinition(parameterType);
 
             Parameter parameter = new Parameter(requestedParameterDefinition);
             parameter.IsHardwareSensible = false;

@@ -178,7 +178,7 @@ namespace UI
         
         private void SetPortLabel(Text label, int value)
         {
-            label.text = string.Format("{0}", value.ToString());
+            label.text = value.ToString();
         }
 
         public void EnableHubIndexImages(bool enable)

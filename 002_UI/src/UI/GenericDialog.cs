@@ -95,7 +95,7 @@ namespace UI
                 if (acceptDifference > 0)
                 {
                     // rect transform is immediate, we don't need to rebuild the layout.
-                    ((RectTransform) transform.parent).GetComponent<RectTransform>().sizeDelta
+                    ((RectTransform) transform.parent).sizeDelta
                         += new Vector2(acceptDifference , 0);
                     // Height is kept; only the width is set to the padded text width.
                     acceptButtonRectTransform.sizeDelta

@@ -173,8 +173,7 @@ namespace UI
             var clone = AudioClip.Create(cloneName, 1, 1, 3001, false);
             var go = new GameObject(cloneName);
             go.transform.SetParent(gameObject.transform);
-            go.AddComponent<UserSoundClip>();
-            var usc = go.GetComponent<UserSoundClip>();
+            var usc = go.AddComponent<UserSoundClip>();
             usc.Initialize(cloneName, clone, new float[0]);
             if (indexToOverwrite < 0)
             {
@@ -231,8 +230,7 @@ namespace UI
         public int Letter2DigitIndex(string s)
         {
             // 'A' (65) maps to 0, 'C' to 2; only the first character is read.
-            var tryParse = (int) s.ToCharArray()[0] - 65;
-            return tryParse;
+            return (int) s.ToCharArray()[0] - 65;
         }
 
         public string Digit2LetterIndex(int i)
@@ -417,8 +415,7 @@ namespace UI
                         clone.SetData(usc.Samples, 0);
                         var go = new GameObject(cloneName);
                         go.transform.SetParent(gameObject.transform);
-                        go.AddComponent<UserSoundClip>();
-                        var userSoundClip = go.GetComponent<UserSoundClip>();
+                        var userSoundClip = go.AddComponent<UserSoundClip>();
                         userSoundClip.Initialize(cloneName, clone, usc.Samples);
                         userSoundClip.CropClip(usc.ClipBeginTime, usc.ClipEndTime);
                         userSoundClips.Add(userSoundClip);

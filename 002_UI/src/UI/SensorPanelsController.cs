@@ -225,7 +225,7 @@ namespace UI
                 this.revertSleepTimeoutToSystemSettingPending = false;
             }
 
-            Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
         }
 
         private void PopScreenLockPrevent()
@@ -247,7 +247,7 @@ namespace UI
                 yield return null;
             }
 
-            Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
             revertSleepTimeoutToSystemSettingPending = false;
         }
 
