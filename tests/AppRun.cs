@@ -9,12 +9,12 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Runs the app's start (002_UI/Start) as a user would, with a fresh home folder, and acts on it
+    /// Runs the app's start (UI/Start) as a user would, with a fresh home folder, and acts on it
     /// through the start's standard input ("click ...", "state").
     /// </summary>
     public sealed class AppRun : IDisposable
     {
-        static readonly string StartExe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(AppRun).Assembly.CodeBase).LocalPath), "../../../002_UI/Start/bin/Debug/Start.exe"));
+        static readonly string StartExe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(AppRun).Assembly.CodeBase).LocalPath), "../../../UI/Start/bin/Debug/Start.exe"));
 
         public readonly string Home;
         readonly bool ownHome;

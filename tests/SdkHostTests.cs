@@ -20,7 +20,7 @@ namespace Tests
     {
         public const string ExeName = "WeDo 2.0_LEGO Wireless SDK 2.x.exe";
         public const string LogName = "WeDo 2.0_LEGO Wireless SDK 2.x.log";
-        static readonly string BuildDir = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(SdkHost).Assembly.CodeBase).LocalPath), "../../../001_QuareNex/bin/Debug"));
+        static readonly string BuildDir = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(SdkHost).Assembly.CodeBase).LocalPath), "../../../SDKHost/bin/Debug"));
 
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "sdkhost-" + Guid.NewGuid().ToString("N"));
         public string Exe => Path.Combine(Dir, ExeName);

@@ -1,4 +1,4 @@
-// Stand-in for the camera child process (006_CameraProcess: a WPF window showing a camera
+// Stand-in for the camera child process (CameraProcess: a WPF window showing a camera
 // preview), which does not run here. It joins the app through ClientInterprocessHandle like the
 // real child and serves IRemoteCaptureManager as "RemoteCaptureManager", standing in for a
 // machine with two cameras: it shows nothing, a photo is a blank JPEG written where the app asked,

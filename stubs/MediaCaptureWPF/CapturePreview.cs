@@ -1,5 +1,5 @@
 // Stand-in for MediaCaptureWPF.CapturePreview, a third-party WPF image source that shows a
-// MediaCapture's preview, with the members the camera process (006) uses. No registry here serves
+// MediaCapture's preview, with the members the camera process (CameraProcess) uses. No registry here serves
 // it; the capture stand-in delivers no frames, so the image stays empty.
 using System.Threading.Tasks;
 using System.Windows.Interop;

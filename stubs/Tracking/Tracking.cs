@@ -2,7 +2,7 @@
 // LEGORestWrapper builds its tracker from. Analytics is an outside service: this tracker takes
 // every call the app makes and sends nothing, so nothing leaves the machine; the page's usage
 // events (states, help, teacher assistant, videos, custom events) are written to standard output. File wrappers are
-// taken as object: their interface (003's IFileWrapper) is compiled into the app's own assembly.
+// taken as object: their interface (LEGOTracking's IFileWrapper) is compiled into the app's own assembly.
 using System.Collections.Generic;
 using LEGO.Tracking.Interfaces;
 

@@ -1,4 +1,4 @@
-// Stand-in for the web-view child process (005_WebBrowserProcess: a WPF window holding a
+// Stand-in for the web-view child process (WebBrowserProcess: a WPF window holding a
 // browser), which does not run here. It joins the app through ClientInterprocessHandle like the
 // real child and serves IRemoteWebView as "RemoteWebView", keeping the state the app sets (url,
 // insets, dimensions, shown, loaded). It renders nothing and runs no script: a load fetches the

@@ -1,4 +1,4 @@
-// Stand-in for Windows.Foundation.IAsyncAction (WinRT), as the camera process (006) uses it:
+// Stand-in for Windows.Foundation.IAsyncAction (WinRT), as the camera process (CameraProcess) uses it:
 // awaited, or turned into a Task with AsTask.
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;

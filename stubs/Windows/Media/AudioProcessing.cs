@@ -1,4 +1,4 @@
-// Stand-in for Windows.Media.AudioProcessing (WinRT), used by the camera process (006).
+// Stand-in for Windows.Media.AudioProcessing (WinRT), used by the camera process (CameraProcess).
 namespace Windows.Media
 {
     public enum AudioProcessing { Default }

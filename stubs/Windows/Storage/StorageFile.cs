@@ -1,4 +1,4 @@
-// Stand-in for Windows.Storage.StorageFile (WinRT): the members the camera process (006) calls.
+// Stand-in for Windows.Storage.StorageFile (WinRT): the members the camera process (CameraProcess) calls.
 using System.IO;
 using System.Threading.Tasks;
 

@@ -1,4 +1,4 @@
-// Stand-in for the part of Windows.Devices.Enumeration that the camera process (006) calls: a
+// Stand-in for the part of Windows.Devices.Enumeration that the camera process (CameraProcess) calls: a
 // watcher by device class. A video capture watcher watches the devices that
 // MediaDevice.GetVideoCaptureSelector selects; this machine has none.
 namespace Windows.Devices.Enumeration

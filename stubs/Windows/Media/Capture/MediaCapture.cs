@@ -1,5 +1,5 @@
-// Stand-in for Windows.Media.Capture (WinRT): the members the camera process (006) calls. There
-// is no camera here: the calls complete without capturing anything. It lets 006 compile and be
+// Stand-in for Windows.Media.Capture (WinRT): the members the camera process (CameraProcess) calls. There
+// is no camera here: the calls complete without capturing anything. It lets CameraProcess compile and be
 // followed; the camera child that runs here is stubs/CameraProcess.
 using System;
 using Windows.Foundation;

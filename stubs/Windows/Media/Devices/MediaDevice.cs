@@ -1,4 +1,4 @@
-// Stand-in for Windows.Media.Devices (WinRT): the members the camera process (006) calls. This
+// Stand-in for Windows.Media.Devices (WinRT): the members the camera process (CameraProcess) calls. This
 // machine has no microphone, so the default audio capture id is empty.
 namespace Windows.Media.Devices
 {

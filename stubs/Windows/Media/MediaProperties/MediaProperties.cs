@@ -1,4 +1,4 @@
-// Stand-in for Windows.Media.MediaProperties (WinRT): the members the camera process (006) calls.
+// Stand-in for Windows.Media.MediaProperties (WinRT): the members the camera process (CameraProcess) calls.
 namespace Windows.Media.MediaProperties
 {
     public enum VideoEncodingQuality { Auto }

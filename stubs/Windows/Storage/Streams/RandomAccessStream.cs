@@ -1,4 +1,4 @@
-// Stand-in for the WinRT streams the camera process (006) uses: an in-memory stream copied into a
+// Stand-in for the WinRT streams the camera process (CameraProcess) uses: an in-memory stream copied into a
 // file's stream (Windows.Storage.Streams), and System.IO's AsOutputStream that wraps a .NET stream.
 using System;
 using System.IO;
