@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using InterprocessUtils;
 using TestChild;
 using Xunit;
@@ -57,7 +58,7 @@ namespace Tests
             // A child that ends before it is ready, and isn't restarted, leaves the host waiting no longer.
             var gone = new HostInterprocessHandle("Gone", "/bin/true");
             gone.RegisterRemoteCommChannel(36904);
-            Assert.True(System.Threading.Tasks.Task.Run(() => gone.StartRemotableProcess()).Wait(20000));
+            Assert.True(Task.Run(() => gone.StartRemotableProcess()).Wait(20000));
             Assert.False(gone.IsClientRunning);
         }
 

@@ -361,7 +361,9 @@ namespace Managers
 				foreach (Transform child in ProgrammingCanvas.Instance.Content.transform)
 				{
 					if (ProgrammingCanvas.Instance.GhostContainer.transform != child)
+					{
 						Destroy(child.gameObject);
+					}
 				}
 				SetApplicationMode(ApplicationMode.Lobby);
 			}

@@ -83,25 +83,25 @@ namespace Messaging
         {
             lock (receivedPackages)
             {
-            // check received messages to send 
-            if (receivedPackages.Count > 0)
-            {
-                List<string> processedMessages = new List<string>();
-                foreach (KeyValuePair<string, string> keyPair in receivedPackages)
+                // check received messages to send 
+                if (receivedPackages.Count > 0)
                 {
-                    if (keyPair.Value != "" && keyPair.Key.Contains(Managers.AppManager.Instance.CurrentProjectID.ToString()))
+                    List<string> processedMessages = new List<string>();
+                    foreach (KeyValuePair<string, string> keyPair in receivedPackages)
                     {
-                        NotifyDelegateOnMessage(keyPair.Value);
-                        processedMessages.Add(keyPair.Key);
+                        if (keyPair.Value != "" && keyPair.Key.Contains(Managers.AppManager.Instance.CurrentProjectID.ToString()))
+                        {
+                            NotifyDelegateOnMessage(keyPair.Value);
+                            processedMessages.Add(keyPair.Key);
+                        }
+                    }
+
+                    // cleaning the records
+                    foreach (string processedMessage in processedMessages)
+                    {
+                        receivedPackages.Remove(processedMessage);
                     }
                 }
-
-                // cleaning the records
-                foreach (string processedMessage in processedMessages)
-                {
-                    receivedPackages.Remove(processedMessage);
-                }
-            }
             }
 
         }
@@ -114,15 +114,15 @@ namespace Messaging
             {
                 lock (receivedPackages)
                 {
-                string guid = dataPackage["guid"].GetString();
-                if(receivedPackages.ContainsKey(guid) && receivedPackages[guid] == "")
-                {
-                    receivedPackages.Remove(guid);
-                } 
-                else
-                {
-                    receivedPackages[guid] = dataPackage["message"].GetString();
-                }
+                    string guid = dataPackage["guid"].GetString();
+                    if(receivedPackages.ContainsKey(guid) && receivedPackages[guid] == "")
+                    {
+                        receivedPackages.Remove(guid);
+                    } 
+                    else
+                    {
+                        receivedPackages[guid] = dataPackage["message"].GetString();
+                    }
                 }
             }
         }

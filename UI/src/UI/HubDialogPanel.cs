@@ -376,7 +376,7 @@ namespace UI
 
             if (PlatformDefines.IsWindows10StoreOrDesktop() && detectedDevices.ContainsKey(deviceID))
             {
-                // Looked up outside the guard above, so an ID not in the list is skipped here.
+                // An ID no longer in the list is skipped here, as in the guard above.
                 ILEGODevice device = detectedDevices[deviceID].Device;
                 UpdateUWPConnectionFlow(device);
             }

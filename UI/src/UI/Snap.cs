@@ -265,7 +265,7 @@ namespace UI
             }
 
             SnappingStrips.Remove(draggedView);
-            if (FindCandidateOwner() != null && !SnappingStrips.Contains(draggedView))
+            if (FindCandidateOwner() != null)
             {
                 // The dragged view is added, and the default branch removes it again.
                 SnappingStrips.Add(draggedView);

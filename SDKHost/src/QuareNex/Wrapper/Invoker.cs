@@ -61,8 +61,14 @@ namespace QuareNex.Wrapper
                 });
                 lock (taskLock)
                 {
-                    if (lastTask == null) task.Start();
-                    else lastTask.ContinueWith(t => task.Start());
+                    if (lastTask == null)
+                    {
+                        task.Start();
+                    }
+                    else
+                    {
+                        lastTask.ContinueWith(t => task.Start());
+                    }
                     lastTask = task;
                 }
             }
