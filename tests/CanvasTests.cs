@@ -309,6 +309,8 @@ namespace Tests
             Drag("PaletteContent/CommentBlock", "to 1500,600");
             app.Click("CommentBV");
             app.Do("type kept", "[Start] typed: ");
+            // The comment is as big as its bubble, not half again as big.
+            Assert.Equal(Where("CommentBV/Background").Skip(2), Where("CommentBV").Skip(2));
             // A text that reads like a date stays text.
             Drag("PaletteContent/CommentBlock", "to 1500,300");
             app.Click("CommentBV[1]");

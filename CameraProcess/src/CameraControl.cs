@@ -163,7 +163,9 @@ namespace CameraProcess
 
         public void StopCaptureSession()
         {
-            ProcessManager.RootWindow.Dispatcher.BeginInvoke(new Action(() =>
+            // A synchronous Invoke, so a session started right after (which calls this on the
+            // dispatcher) is not stopped and released by a stop still queued.
+            ProcessManager.RootWindow.Dispatcher.Invoke(new Action(() =>
             {
                 if (Capture == null)
                     return;

@@ -9,8 +9,34 @@ namespace UI
     {
         public static UI.ICaptureManager CreateCaptureManager()
         {
-            // Returns the Windows 10 desktop manager on every platform; no platform check is made
-            // here.
+            if (PlatformDefines.IsEditor())
+            {
+                return new CaptureManagerEditorStub();
+            }
+            if (PlatformDefines.IsIosApp())
+            {
+                return new CaptureManagerIOS();
+            }
+            if (PlatformDefines.IsStandaloneOSXApp())
+            {
+                return new CaptureManagerOSX();
+            }
+            if (PlatformDefines.IsChromeApp())
+            {
+                return new CaptureManagerChromeOS();
+            }
+            if (PlatformDefines.IsAndroidApp())
+            {
+                return new CaptureManagerAndroid();
+            }
+            if (PlatformDefines.IsWindowsStoreApp() || PlatformDefines.IsWindows10StoreApp() || PlatformDefines.IsWindowsUWP())
+            {
+                return new CaptureManagerWSA();
+            }
+            if (PlatformDefines.IsWindows7DesktopApp())
+            {
+                return new CaptureManagerWindows();
+            }
             return new CaptureManagerWin10Desktop();
         }
     }

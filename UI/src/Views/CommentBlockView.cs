@@ -20,11 +20,10 @@ namespace Views
         #region ArbitrarySizing
 
         /// <summary>
-        /// The 1.5 factor makes these depend on the rect, so SetBackgroundSize grows the rect by
-        /// 1.5 each time it is called.
+        /// The bounds are the rect itself, so SetBackgroundSize keeps the rect as it is.
         /// </summary>
-        public override float OwnBounderySizeX { get { return BlockViewRectTransform.sizeDelta.x * 1.5f; } }
-        public override float OwnBounderySizeY { get { return BlockViewRectTransform.sizeDelta.y * 1.5f; } }
+        public override float OwnBounderySizeX { get { return BlockViewRectTransform.sizeDelta.x; } }
+        public override float OwnBounderySizeY { get { return BlockViewRectTransform.sizeDelta.y; } }
         public override float TotalVisualSizeX() { return OwnVisualSizeX; }
         #endregion
 
