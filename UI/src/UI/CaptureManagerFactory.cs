@@ -1,5 +1,6 @@
 namespace UI
 {
+    using Managers;
     using Utils;
 
     /// <summary>
@@ -9,35 +10,29 @@ namespace UI
     {
         public static UI.ICaptureManager CreateCaptureManager()
         {
+            // The editor is no WeDoPlatform of its own, so it is asked first.
             if (PlatformDefines.IsEditor())
             {
                 return new CaptureManagerEditorStub();
             }
-            if (PlatformDefines.IsIosApp())
+            switch (AppManager.CurrentWeDoPlatform)
             {
-                return new CaptureManagerIOS();
+                case AppManager.WeDoPlatform.iOS:
+                    return new CaptureManagerIOS();
+                case AppManager.WeDoPlatform.OSX:
+                    return new CaptureManagerOSX();
+                case AppManager.WeDoPlatform.ChromeOS:
+                    return new CaptureManagerChromeOS();
+                case AppManager.WeDoPlatform.Android:
+                    return new CaptureManagerAndroid();
+                case AppManager.WeDoPlatform.WindowsStoreApp:
+                case AppManager.WeDoPlatform.UniveralWindowsPackage:
+                    return new CaptureManagerWSA();
+                case AppManager.WeDoPlatform.Windows7Desktop:
+                    return new CaptureManagerWindows();
+                default:
+                    return new CaptureManagerWin10Desktop();
             }
-            if (PlatformDefines.IsStandaloneOSXApp())
-            {
-                return new CaptureManagerOSX();
-            }
-            if (PlatformDefines.IsChromeApp())
-            {
-                return new CaptureManagerChromeOS();
-            }
-            if (PlatformDefines.IsAndroidApp())
-            {
-                return new CaptureManagerAndroid();
-            }
-            if (PlatformDefines.IsWindowsStoreApp() || PlatformDefines.IsWindows10StoreApp() || PlatformDefines.IsWindowsUWP())
-            {
-                return new CaptureManagerWSA();
-            }
-            if (PlatformDefines.IsWindows7DesktopApp())
-            {
-                return new CaptureManagerWindows();
-            }
-            return new CaptureManagerWin10Desktop();
         }
     }
 }
